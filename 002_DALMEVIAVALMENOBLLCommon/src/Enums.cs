@@ -1,0 +1,26 @@
+namespace DALMEVIA.VALMENO.BLL.Common
+{
+    /// <summary>
+    /// 登陆应用软件后的结果
+    /// </summary>
+    public enum AppOpenFormResult
+    {
+        /// <summary>
+        ///发生权限变化
+        /// </summary>
+        PowerChange,
+        /// <summary>
+        /// 无结束
+        /// </summary>
+        None
+    }
+
+    /// <summary>
+    /// Kind of tax-control disk the client works with.
+    /// </summary>
+    public enum TaxControl
+    {
+        JinShuiPan,
+        ShuiKongPan
+    }
+}

@@ -1,0 +1,33 @@
+namespace DALMEVIA.VALMENO.BLL
+{
+    /// <summary>
+    /// E366任务结果代码
+    /// </summary>
+    public enum AppTaskResultCode
+    {
+        /// <summary>
+        /// 没有执行
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// 成功
+        /// </summary>
+        Success = 1,
+        /// <summary>
+        /// 错误
+        /// </summary>
+        Error = 2,
+        /// <summary>
+        /// 服务端配置处理错误
+        /// </summary>
+        ServerConfigError=3,
+        /// <summary>
+        /// 正在操作中
+        /// </summary>
+        AppTasking=4,
+        /// <summary>
+        /// 关联研发的升级(如运维程序是由研发的主程序更新所触发的，由于可能正在安装或其它，运维的更新会被拒绝，但这是是正常。)
+        /// </summary>
+        RelationAppForceUpdate=5
+    }
+}
