@@ -56,6 +56,7 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// </summary>
         public string isEnable { get; set; }
         public string parameter { get; set; }
+        public string isTaxDisc { get; set; }
         /// <summary>
         /// 需要关闭的程序
         /// </summary>

@@ -1,3 +1,4 @@
+using DALMEVIA.Common;
 using System.Collections.Generic;
 
 namespace DALMEVIA.VALMENO.BLL.Model
