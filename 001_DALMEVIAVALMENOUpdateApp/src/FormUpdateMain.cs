@@ -88,6 +88,11 @@ namespace DALMEVIA.VALMENO.UpdateApp
             }).BeginInvoke(null, null);
         }
 
+        public FormUpdateMain(PipeMessageManager pipeManager) : this()
+        {
+            _pipeManager = pipeManager;
+        }
+
         private void MyLoad()
         {
             this.Invoke(new Action(() =>
