@@ -22,9 +22,9 @@ namespace veltelix
     /// demand. The other drains FpkjUploadQueue and FpkjZfUploadQueue in batches and records the
     /// uploaded time range.
     /// </summary>
-    public class InvoiceSyncService : IDisposable
+    public class IDC : IDisposable
     {
-        private static volatile InvoiceSyncService instance = null;
+        private static volatile IDC instance = null;
         private static object lockHelper = new object();
         private static object lockStartThread = new object();
         private static int testCount = 0;
@@ -47,7 +47,7 @@ namespace veltelix
         /// place. If the device read reports an error, the constructor returns early. TaxpayerCode
         /// then stays empty, so Start refuses to run until the settings are filled in.
         /// </summary>
-        private InvoiceSyncService()
+        private IDC()
         {
             LogHelper.WriteLog("veltelix.IDC");
             Global.SettingModel = new SettingModel();
@@ -130,7 +130,7 @@ namespace veltelix
             {
                 if (IntervalValue == null)
                 {
-                    IntervalValue = Convert.ToInt32(InvoiceSyncService.GetSettingValueByKey("UoloadInoiceInfoTime"));
+                    IntervalValue = Convert.ToInt32(IDC.GetSettingValueByKey("UoloadInoiceInfoTime"));
                 }
                 return IntervalValue.Value;
             }
@@ -152,7 +152,7 @@ namespace veltelix
             {
                 if (IsUpLoadValue == null)
                 {
-                    IsUpLoadValue = InvoiceSyncService.GetSettingValueByKey("UoloadInoiceInfoSwitch");
+                    IsUpLoadValue = IDC.GetSettingValueByKey("UoloadInoiceInfoSwitch");
                 }
                 if (string.IsNullOrEmpty(IsUpLoadValue))
                 {
@@ -176,7 +176,7 @@ namespace veltelix
         /// built instance. The constructor runs once per process, including the database restore
         /// and the device read.
         /// </summary>
-        public static InvoiceSyncService Instance
+        public static IDC Instance
         {
             get
             {
@@ -186,7 +186,7 @@ namespace veltelix
                     {
                         if (instance == null)
                         {
-                            instance = new InvoiceSyncService();
+                            instance = new IDC();
                         }
                     }
                 }
@@ -913,7 +913,7 @@ namespace veltelix
         /// <summary>
         /// 析构函数
         /// </summary>
-        ~InvoiceSyncService()
+        ~IDC()
         {
             Dispose(false);
         }

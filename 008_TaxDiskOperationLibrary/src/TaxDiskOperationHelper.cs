@@ -238,7 +238,7 @@ namespace TaxDiskOperationLibrary
         /// <param name="strProvider"></param>
         /// <param name="pwd"></param>
         /// <returns></returns>
-        public static TaxDiskInfo GetTaxDiskInfo(out string msg,string strProvider="", string pwd="")
+        public static TaxDiskInfo GetTaxDiskInfo(ref string msg,string strProvider="", string pwd="")
         {
             msg = "";
             TaxDiskInfo message = new TaxDiskInfo();
