@@ -35,7 +35,7 @@ namespace CertificateDetectionService
                 
             }           
             base.OnStartup(e);           
-            this.StartupUri = new Uri("MainTabWindow.xaml", UriKind.Relative);
+            this.StartupUri = new Uri("MainWindow.xaml", UriKind.Relative);
  
         }
 

@@ -163,6 +163,8 @@ namespace CertificateDetectionService
             _sm.OnDisConnected += new ServerSocket.OnReceiveMsgHandler(OnDisConnected);
             //开始监听，并定时判断与客户端的连接是否正常
             _sm.Start();
+            //服务已启动：删除主程序等待的标记文件
+            System.IO.File.Delete(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestTxt.txt"));
             richstate.Dispatcher.Invoke(new Action(delegate
             {
                 richstate.Text = "已开启证书检测服务";

@@ -59,6 +59,15 @@ namespace CertificateDetectionService
             set { _nsrsbh = value; }
         }
 
+        /// <summary>
+        /// 纳税人识别号：消息中的名称，与 TaxpayerId 同一字段
+        /// </summary>
+        public virtual string nsrsbh
+        {
+            get { return _nsrsbh; }
+            set { _nsrsbh = value; }
+        }
+
         private string _certPWD;
         public virtual string certPWD
         {
