@@ -124,7 +124,8 @@ namespace DALMEVIA.CALibrary
                         md.caType = "07";
 
                         string bacSessionId = "";
-                        string result1 = NetRequestHelper.HttpPostCALogin("https://etax.beijing.chinatax.gov.cn/sso/login?service=https://etax.beijing.chinatax.gov.cn/xxmh/html/index_login.html?t=" + timeStamp, interCookie, ref bacSessionId, md.ToPostParam());
+                        string statusCode = "";
+                        string result1 = NetRequestHelper.HttpPostCALogin("https://etax.beijing.chinatax.gov.cn/sso/login?service=https://etax.beijing.chinatax.gov.cn/xxmh/html/index_login.html?t=" + timeStamp, interCookie, ref bacSessionId, md.ToPostParam(), ref statusCode);
                         if (result1.Contains("CAS登录成功"))
                         {
                             //调用ajax登录返回的cookie内容， 拼接到 cookie 后面，作为调用税务平台接口的cookie值
