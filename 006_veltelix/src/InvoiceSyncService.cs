@@ -100,7 +100,7 @@ namespace veltelix
             try
             {
                 string requestUrl = DALMEVIA.VALMENO.Framework.GlobalManager.instance.get143APIUrl("getPsystemValueByKey");
-                long tick = DALMEVIA.VALMENO.Framework.SystemHelper.GetTimestamp();
+                long tick = Convert.ToInt64(DALMEVIA.VALMENO.Framework.SystemHelper.GetTimestamp());
                 string sign = DALMEVIA.VALMENO.Framework.SystemHelper.getSign("{\"key\":\"" + key + "\"}");
                 string result = DALMEVIA.VALMENO.Framework.NetRequestHelper.SendAutoJsonRequest(requestUrl, sign, 10000);
                 if (result == "网络连接异常")
