@@ -23,7 +23,7 @@ namespace DALMEVIA.VALMENO.MainApp
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using System.Windows.Threading;
-    using DALMEVIA.DAL.IDAL;
+    using DALMEVIA.DAL;
     using DALMEVIA.VALMENO.BLL;
     using DALMEVIA.VALMENO.BLL.Common;
     using DALMEVIA.VALMENO.BLL.Model;

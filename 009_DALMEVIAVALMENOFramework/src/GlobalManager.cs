@@ -58,7 +58,7 @@ namespace DALMEVIA.VALMENO.Framework
         {
             string baseDir = AppDomain.CurrentDomain.BaseDirectory;
             string dir = baseDir.Substring(0, baseDir.Length - 1);
-            _connectionClientString = string.Format("data source={0};password=YOUR_DB_PASSWORD", Path.Combine(dir.Substring(0, dir.LastIndexOf("\\")), "DataBase\\invoice.db"));
+            _connectionClientString = string.Format("data source={0};password=YOUR_DB_PASSWORD", Path.Combine(dir.Substring(0, dir.LastIndexOf(Path.DirectorySeparatorChar)), "DataBase\\invoice.db"));
         }
 
         private string _switchAppPluginParam = "";

@@ -12,10 +12,11 @@ using System.Security.Cryptography.X509Certificates;
 using System.IO.Compression;
 using System.Web.UI;
 using DALMEVIA.VALMENO.BLL.Model;
-using DALMEVIA.DAL.IDAL;
+using DALMEVIA.DAL;
 using DALMEVIA.VALMENO.Framework.RequestData;
+using DALMEVIA.VALMENO.Framework.ClassLib;
 using System.Windows.Forms;
-using DALMEVIA.VALMENO.DAL.Factory;
+using DALMEVIA.VALMENO.DAL;
 
 
 namespace DALMEVIA.VALMENO.Framework

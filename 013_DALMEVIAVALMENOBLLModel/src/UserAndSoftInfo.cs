@@ -36,6 +36,12 @@ namespace DALMEVIA.VALMENO.BLL.Model
         public static LoginSuccessInfo loginReturnInfo { get; set; }
         /// 4.1
         public static CompanyInfoModel companyInfo { get; set; }
+
+        //当前客户端版本号（主窗口启动时写入）
+        public static string clientversion { get; set; }
+        //JWT 访问令牌与刷新令牌
+        public static string currentAccessJWT { get; set; }
+        public static string currentRefreshJWT { get; set; }
     }
     public class subSoftInfo
     {

@@ -8,7 +8,6 @@ namespace Cryp_Ctl
     /// match the registered component, or calls fail at runtime.
     /// </summary>
     [Guid("B28666A1-EB13-4CE8-9BCD-C83BE40A1BDF")]
-    [TypeIdentifier]
     [ComImport]
     public interface _CryptCtl
     {

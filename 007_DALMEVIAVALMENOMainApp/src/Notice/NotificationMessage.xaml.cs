@@ -3,7 +3,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using DALMEVIA.VALMENO.BLL.Common;
-using DALMEVIA.DAL.IDAL;
+using DALMEVIA.DAL;
 using DALMEVIA.VALMENO.BLL.Model;
 using TaxDiskOperationLibrary;
 using DALMEVIA.VALMENO.Framework;

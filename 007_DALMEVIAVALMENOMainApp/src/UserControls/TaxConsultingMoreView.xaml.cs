@@ -14,7 +14,7 @@ using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.Common.Controls;
 using System.Runtime.Remoting.Messaging;
 using DALMEVIA.VALMENO.Plugin;
-using DALMEVIA.DAL.IDAL;
+using DALMEVIA.DAL;
 
 namespace DALMEVIA.VALMENO.MainApp.UserControls
 {
