@@ -12,6 +12,7 @@ using DALMEVIA.VALMENO.Common.Controls;
 using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.Common.Library;
 using DALMEVIA.VALMENO.Framework;
+using DALMEVIA.VALMENO.Plugin.UserCenter;
 
 namespace DALMEVIA.VALMENO.Plugin
 {

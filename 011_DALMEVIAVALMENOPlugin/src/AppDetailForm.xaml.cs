@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.BLL.Model;
-using DALMEVIA.VALMENO.BLL.EntityManager;
 using DALMEVIA.VALMENO.Framework;
-using EnumsNS.NetSvrResultEnum;
 
 namespace DALMEVIA.VALMENO.Plugin
 {

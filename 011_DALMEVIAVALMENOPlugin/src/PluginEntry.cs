@@ -1,4 +1,3 @@
-using EnumsNS;
 using System;
 using System.Net;
 using System.Windows;
@@ -36,6 +35,7 @@ namespace DALMEVIA.VALMENO.Plugin
         public string PluginName
         {
             get { return "AppCenter"; }
+            set { }
         }
         public string PluginIco
         {
@@ -45,6 +45,7 @@ namespace DALMEVIA.VALMENO.Plugin
         public string PluginMainMenuTitle
         {
             get { return "应用中心"; }
+            set { }
         }
 
         public UserControl PluginMainForm
@@ -145,6 +146,18 @@ namespace DALMEVIA.VALMENO.Plugin
             return "";
         }
 
+        bool IPlugin.IsOpenUrl { get { return IsOpenUrl(); } set { } }
+
+        string IPlugin.Url { get { return Url(); } set { } }
+
+        public bool IsOfflineMode { get; set; }
+
+        public string OfflineHTML { get; set; }
+
+        public void CloseBrowser()
+        {
+        }
+
         #region IPlugin 成员
 
         public bool IsShowMainFormRightPanel
@@ -183,6 +196,7 @@ namespace DALMEVIA.VALMENO.Plugin
         public bool IsNeedLogin
         {
             get { return true; }
+            set { }
         }
 
         #endregion

@@ -1,16 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
 using DALMEVIA.VALMENO.Framework;
-using EnumsNS;
 using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Common.Library;
-using EnumsNS.NetSvrResultEnum;
 using DALMEVIA.VALMENO.BLL.Update;
 using System.Windows.Threading;
-using DALMEVIA.VALMENO.BLL.EntityManager;
-using AutoUpdaterDotNET;
-using DALMEVIA.VALMENO.BLL.Configer;
 using System.Media;
 using Microsoft.Win32;
 using DALMEVIA.VALMENO.Plugin.MyApp.ViewModel;
