@@ -341,7 +341,7 @@ namespace DALMEVIA.VALMENO.Plugin
             var m = UserBLL.GetScoreRecordList();
             if (m != null)
             {
-                if (m.type.Equals("success"))
+                if (m.type.Equals("SUCCESS"))
                 {
                     UserAndSoftInfo.loginReturnInfo.PERSONALEXPERIENCE = m.data.personalIntegral;
                     UserAndSoftInfo.loginReturnInfo.EXPERIENCE = m.data.experience;

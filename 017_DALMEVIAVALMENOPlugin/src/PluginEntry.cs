@@ -12,14 +12,18 @@ namespace DALMEVIA.VALMENO.Plugin
     public class PluginEntry : IPlugin
     {
         PluginMainUI _mainui = null;
+        string _pluginName = "我要反馈";
+        string _pluginMainMenuTitle = "意见反馈";
+        bool _isNeedLogin = true;
         #region IPlugin 成员
         public  string PluginName
         {
             
             get
             {
-                return "我要反馈";
+                return _pluginName;
             }
+            set { _pluginName = value; }
         }
         public  string PluginIco
         {
@@ -35,7 +39,8 @@ namespace DALMEVIA.VALMENO.Plugin
         /// </summary>
         public  string PluginMainMenuTitle
         {
-            get { return "意见反馈"; }
+            get { return _pluginMainMenuTitle; }
+            set { _pluginMainMenuTitle = value; }
         }
 
         /// <summary>
@@ -114,8 +119,26 @@ namespace DALMEVIA.VALMENO.Plugin
             {
                 // Login is required because PanelAdvise builds its form URL from the logged-in
                 // user's name and taxpayer details.
-                return true;
+                return _isNeedLogin;
             }
+            set { _isNeedLogin = value; }
+        }
+
+        public object PluginUI
+        {
+            get { return PluginMainForm; }
+        }
+
+        public bool IsOpenUrl { get; set; }
+
+        public bool IsOfflineMode { get; set; }
+
+        public string OfflineHTML { get; set; }
+
+        public string Url { get; set; }
+
+        public void CloseBrowser()
+        {
         }
         #endregion
     }

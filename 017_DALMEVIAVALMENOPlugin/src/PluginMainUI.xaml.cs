@@ -39,6 +39,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 // here.
                 if (item.Header.Equals("我要反馈"))
                 {
+                    item.Content = new PanelChoujiang();
                 }
                 else if (item.Header.Equals("意见反馈"))
                 {

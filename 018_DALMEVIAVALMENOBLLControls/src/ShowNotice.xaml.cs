@@ -394,7 +394,7 @@ namespace DALMEVIA.VALMENO.BLL.Controls
             }
             // Every page view reports the notice as read, including repeat views. Only on success
             // is the local flag set and the unread counter on the main window refreshed.
-            Boolean boolState = noticeControlBll.SetReadNew(UserName, _model.ID, userID, userType, orgId, ip, userCode, ref faileInfo);
+            Boolean boolState = noticeControlBll.SetReadNew(UserName, _model.ID, userID, userType, orgId, ip, userCode, out faileInfo);
             if (boolState == true)
             {
                 noticeControlBll.ReadFlag(_model.ID);

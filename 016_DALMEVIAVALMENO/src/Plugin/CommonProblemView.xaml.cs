@@ -108,7 +108,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 MessageBoxHelper.Show("请输入关键字进行查询！", "提示", MessageBoxButton.OK, 347, 187);
             }
             else
-                ShowCommonProblemQueryView(keyWords, "");
+                ShowCommonProblemQueryView(keyWords, OpenWay.menu.ToString());
 
         }
 
@@ -123,7 +123,7 @@ namespace DALMEVIA.VALMENO.Plugin
             // The template binds Tag to Title, so the clicked question's title becomes the
             // keyword.
             string keyWords = link.Tag.ToString();
-            ShowCommonProblemQueryView(keyWords, "lstCommon");
+            ShowCommonProblemQueryView(keyWords, OpenWay.menu.ToString());
         }
 
         /// <summary>

@@ -10,6 +10,9 @@ namespace DALMEVIA.VALMENO.Plugin
     {
         private PluginMainUI _mainui;
         private PluginRightUI _rightui;
+        private string _pluginName = "MyVALMENO";
+        private string _pluginMainMenuTitle = "我的E366";
+        private bool _isNeedLogin = false;
 
         #region IPlugin 成员
 
@@ -20,7 +23,8 @@ namespace DALMEVIA.VALMENO.Plugin
         {
             // The host requires plugin names to be unique; changing this value can clash with
             // another plugin.
-            get { return "MyVALMENO"; }
+            get { return _pluginName; }
+            set { _pluginName = value; }
         }
 
         public string PluginIco
@@ -34,7 +38,8 @@ namespace DALMEVIA.VALMENO.Plugin
         /// </summary>
         public string PluginMainMenuTitle
         {
-            get { return "我的E366"; }
+            get { return _pluginMainMenuTitle; }
+            set { _pluginMainMenuTitle = value; }
         }
 
         /// <summary>
@@ -129,7 +134,25 @@ namespace DALMEVIA.VALMENO.Plugin
         public bool IsNeedLogin
         {
             // The home page is shown without requiring a login.
-            get { return false; }
+            get { return _isNeedLogin; }
+            set { _isNeedLogin = value; }
+        }
+
+        public object PluginUI
+        {
+            get { return PluginMainForm; }
+        }
+
+        public bool IsOpenUrl { get; set; }
+
+        public bool IsOfflineMode { get; set; }
+
+        public string OfflineHTML { get; set; }
+
+        public string Url { get; set; }
+
+        public void CloseBrowser()
+        {
         }
 
         #endregion
