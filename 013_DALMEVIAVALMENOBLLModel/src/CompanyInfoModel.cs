@@ -203,6 +203,11 @@ namespace DALMEVIA.VALMENO.BLL.Model
             set { _industryCate = value; }
         }
         /// <summary>
+        /// 所属行业（一级、二级代码）
+        /// </summary>
+        public string industryCodeFirst { get; set; }
+        public string industryCodeSecond { get; set; }
+        /// <summary>
         /// 有效标志
         /// </summary>
         public string yxbz

@@ -103,6 +103,11 @@ namespace DALMEVIA.VALMENO.BLL.Model
             set { _industryCate = value; }
         }
         /// <summary>
+        ///  所属行业（一级、二级代码）
+        /// </summary>
+        public string INDUSTRYCODEFIRST { get; set; }
+        public string INDUSTRYCODESECOND { get; set; }
+        /// <summary>
         /// 单位地址
         /// </summary>
         public string BUSINESSADDRESS

@@ -72,6 +72,11 @@ namespace DALMEVIA.VALMENO.BLL.Model
         public string PERSONALEXPERIENCE { get; set; }
 
         /// <summary>
+        /// 当前关联企业的信息
+        /// </summary>
+        public CompanyInfoModel orgInfo { get; set; }
+
+        /// <summary>
         /// 职位
         /// </summary>
         public string POSITION { get; set; }

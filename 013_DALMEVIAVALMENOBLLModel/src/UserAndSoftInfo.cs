@@ -36,6 +36,8 @@ namespace DALMEVIA.VALMENO.BLL.Model
         public static LoginSuccessInfo loginReturnInfo { get; set; }
         /// 4.1
         public static CompanyInfoModel companyInfo { get; set; }
+        /// 新添加（注册）的关联企业
+        public static ManageUserRegInfo tempEntReg { get; set; }
     }
     public class subSoftInfo
     {
