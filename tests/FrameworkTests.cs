@@ -48,3 +48,20 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>009 Framework: the 143 channel through the settings of app.config.</summary>
+    public class FrameworkServerTests
+    {
+        [Fact]
+        public void GetJwtSignsTheRequestAndKeepsTheTokensTheServerIssues()
+        {
+            DALMEVIA.VALMENO.BLL.Model.UserAndSoftInfo.currentAccessJWT = null;
+            Assert.NotNull(ConfiguredPlatformServer.Instance);
+            string res = NetRequestHelper.getJWT();
+            Assert.NotEqual("网络连接异常", res);
+            Assert.False(string.IsNullOrEmpty(DALMEVIA.VALMENO.BLL.Model.UserAndSoftInfo.currentAccessJWT));
+        }
+    }
+}
