@@ -65,3 +65,74 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>009 Framework: request signing, the last-user settings file and the input rules.</summary>
+    public class FrameworkHelperTests
+    {
+        private static string Md5Upper(string s)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(s))).Replace("-", "");
+            }
+        }
+
+        [Fact]
+        public void GetSignHashesTheTimestampAndTheSortedNonNullParameters()
+        {
+            var signed = Newtonsoft.Json.Linq.JObject.Parse(SystemHelper.getSign("{\"b\":\"2\",\"a\":\"1\",\"c\":null}"));
+            string ts = (string)signed["timestamp"];
+            Assert.Equal(13, ts.Length);
+            Assert.Equal(Md5Upper("timestamp=" + ts + "&a=1&b=2"), (string)signed["sign"]);
+            Assert.Equal("1", (string)signed["a"]);
+
+            var bare = Newtonsoft.Json.Linq.JObject.Parse(SystemHelper.getSign());
+            Assert.Equal(Md5Upper("timestamp=" + (string)bare["timestamp"]), (string)bare["sign"]);
+        }
+
+        [Fact]
+        public void LastUserSettingsAreWrittenToAndReadFromLastInfoXml()
+        {
+            string key = "k" + Guid.NewGuid().ToString("N");
+            GlobalManager.instance.SetLastUserInfoConfig(key, "first");
+            GlobalManager.instance.SetLastUserInfoConfig(key, "second");
+            Assert.Equal("second", GlobalManager.instance.GetLastUserInfoConfig(key));
+            Assert.Equal("second", GlobalManager.instance.GetLastUserInfoConfig("lastUinfo", key));
+            Assert.Equal("", GlobalManager.instance.GetLastUserInfoConfig("k" + Guid.NewGuid().ToString("N")));
+
+            string child = "c" + Guid.NewGuid().ToString("N");
+            GlobalManager.instance.SetLastUserInfoConfig(key, child, "v");
+            Assert.Equal("v", GlobalManager.instance.GetLastUserInfoConfig(key, child));
+        }
+
+        [Theory]
+        [InlineData("abc123", true)]
+        [InlineData("abcdef", false)]
+        [InlineData("123456", false)]
+        [InlineData("a1b2c", false)]
+        public void PasswordNeedsSixCharactersWithALetterAndADigit(string pwd, bool ok)
+        {
+            Assert.Equal(ok, PasswordHelper.isPwd(pwd));
+        }
+
+        [Theory]
+        [InlineData(" user.name@mail.example.com ", true)]
+        [InlineData("user@example", false)]
+        [InlineData("user@example.toolong", false)]
+        public void EmailRule(string mail, bool ok)
+        {
+            Assert.Equal(ok, DALMEVIA.VALMENO.Framework.ClassLib.CheckInPutHelper.IsEmaile(mail));
+        }
+
+        [Fact]
+        public void PluginIsCreatedOnlyWhenItsClassImplementsTheNamedInterface()
+        {
+            object ok = AssemblyHelper.GetClassAssembly("Microsoft.Practices.Prism.PubSubEvents", "Microsoft.Practices.Prism.PubSubEvents.EventAggregator", "IEventAggregator");
+            Assert.IsType<Microsoft.Practices.Prism.PubSubEvents.EventAggregator>(ok);
+            Assert.Null(AssemblyHelper.GetClassAssembly("Microsoft.Practices.Prism.PubSubEvents.dll", "Microsoft.Practices.Prism.PubSubEvents.EventAggregator", "IPlugin"));
+            Assert.Null(AssemblyHelper.GetClassAssembly("NoSuchPlugin", "X", "IPlugin"));
+        }
+    }
+}
