@@ -98,7 +98,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// <param name="appid"></param>
         /// <param name="appver"></param>
         /// <param name="ls"></param>
-        public static void AddAppInfoToLocalDBNew(string appid,string appver, AppLocalSetupState ls = AppLocalSetupState.WEB)
+        public static void AddAppInfoToLocalDBNew(string appid,string appver, AppLocalSetupState ls = AppLocalSetupState.NONE)
         {
             IDAL localdal = GlobalManager.instance.GetLocalDAL();
 
@@ -162,7 +162,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// <param name="appid"></param>
         /// <param name="appver"></param>
         /// <param name="ls"></param>
-        public static void AddOrUpdateLocalOrgApp(string orgId, string appid, string appver, AppLocalSetupState ls = AppLocalSetupState.WEB, string localexepath="")
+        public static void AddOrUpdateLocalOrgApp(string orgId, string appid, string appver, AppLocalSetupState ls = AppLocalSetupState.NONE, string localexepath="")
         {
             // Delete then insert acts as an upsert keyed on OrgID and AppID; all three statements
             // run in one transaction so a failure never leaves the app without its row.
@@ -582,7 +582,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 return false;
             }
             AppDownloadBLL dbll = new AppDownloadBLL(model.productId, model.productInstallUrl, model.productMd5);
-            if (dbll.StartDownLoad(false) == ResultTypeEnum.SUCCESS)
+            if (dbll.StartDownLoad(false) == ResultTypeEnum.OK)
             {
                 AppSetupBLL sbll = new AppSetupBLL(model.productId, model.productInstallPath);
                 string sr = sbll.StartSetup();

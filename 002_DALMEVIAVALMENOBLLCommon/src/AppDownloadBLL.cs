@@ -107,32 +107,32 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 {
                     if (!filemd5.Equals(_md5))
                     {
-                        return ResultTypeEnum.FILE_MD5_ISNULL;
+                        return ResultTypeEnum.MD5Error;
                     }
                     else
                     {
-                        return ResultTypeEnum.SUCCESS;
+                        return ResultTypeEnum.OK;
                     }
                 }
                 else
                 {
-                    return ResultTypeEnum.SUCCESS;
+                    return ResultTypeEnum.OK;
                 }
             }
             catch(UriFormatException)
             {
-                return ResultTypeEnum.NO_URL;
+                return ResultTypeEnum.UrlError;
             }
             catch (Exception ex)
             {
                 LogHelper.ErrorLog(null, ex);
                 if(ex.Message.Contains("404"))
                 {
-                    return ResultTypeEnum.NO_URL;
+                    return ResultTypeEnum.UrlError;
                 }
                 else
                 {
-                    return ResultTypeEnum.FILE_ERROR;
+                    return ResultTypeEnum.Error;
                 }
                 
             }

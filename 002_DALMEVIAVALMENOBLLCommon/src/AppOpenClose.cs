@@ -1429,12 +1429,12 @@ namespace DALMEVIA.VALMENO.BLL.Common
             {
                 AppOpenForm mm = new AppOpenForm(roleModel);
                 mm.ShowDialog();
-                if (mm.AppOpenResult == AppOpenFormResult.OK)
+                if (mm.AppOpenResult == AppOpenFormResult.PowerChange)
                 {
                     //处理内存
                     AppBLLNew.RemoveAppOpenRoleFromCache(appid);
                 }
-                if (mm.AppOpenResult == AppOpenFormResult.OK && powerChangeFunc != null)
+                if (mm.AppOpenResult == AppOpenFormResult.PowerChange && powerChangeFunc != null)
                 {
                     powerChangeFunc(appid);
                 }

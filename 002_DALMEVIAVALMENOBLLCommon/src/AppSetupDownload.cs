@@ -116,7 +116,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             if (_lastIsComplete == "1")
             {
                 // A previous run already verified this file.
-                return ResultTypeEnum.Success;
+                return ResultTypeEnum.OK;
             }
 
             string filepath = Path.Combine(PathModel.ProductDownloadPath, _appid + ".dl");
@@ -192,7 +192,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 if (Md5ToString.MD5File(filepath).Equals(_md5))
                 {
                     SaveConfig(count, "1");
-                    return ResultTypeEnum.Success;
+                    return ResultTypeEnum.OK;
                 }
                 else
                 {
@@ -237,9 +237,9 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 // failure (Fail).
                 if (!NetWorkHelper.IsConnectedInternet())
                 {
-                    return ResultTypeEnum.UnNet;
+                    return ResultTypeEnum.NetError;
                 }
-                return ResultTypeEnum.Fail;
+                return ResultTypeEnum.Error;
             }
         }
 

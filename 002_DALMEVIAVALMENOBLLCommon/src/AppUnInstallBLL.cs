@@ -19,6 +19,39 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
         public delegate void UpdateProgressHandler(string msg, int maxvalue, int curvalue, object par1);
 
+        /// <summary>
+        /// 卸载应用：关闭应用，删除应用目录和本地记录，并通知服务器
+        /// </summary>
+        /// <param name="appExceptNotice">失败原因</param>
+        public static bool UnInstallApp(string appid, ref string appExceptNotice, UpdateProgressHandler progress)
+        {
+            try
+            {
+                AppInfoModel model = AppBLLNew.GetAppInfoFromDB(appid);
+                string installPath = model == null ? "" : model.InstallPath;
+                if (progress != null) progress("正在关闭应用", 3, 1, null);
+                if (!string.IsNullOrEmpty(installPath))
+                {
+                    AppOpenClose.CloseApp(appid, installPath);
+                }
+                if (progress != null) progress("正在删除应用", 3, 2, null);
+                if (!DeleteAppDirectory(appid, installPath))
+                {
+                    appExceptNotice = "应用文件被占用，删除失败";
+                    return false;
+                }
+                if (progress != null) progress("卸载完成", 3, 3, null);
+                AppBLL.DelOrgIDAppFromServer(appid);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.ErrorLog(typeof(AppUnInstallBLL).ToString() + ".UnInstallApp", ex);
+                appExceptNotice = ex.Message;
+                return false;
+            }
+        }
+
         //删除已安装应用目录
         public static bool DeleteAppDirectory(string appid, string installpath)
         {

@@ -56,9 +56,9 @@ namespace DALMEVIA.VALMENO.BLL.Common
             catch (Exception ex)
             {
                 LogHelper.ErrorLog("升级安装文件失败", ex);
-                return ResultTypeEnum.FAILD;
+                return ResultTypeEnum.Error;
             }
-            return ResultTypeEnum.SUCCESSFUL;
+            return ResultTypeEnum.OK;
         }
 
         /// <summary>

@@ -14,13 +14,4 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// </summary>
         None
     }
-
-    /// <summary>
-    /// Kind of tax-control disk the client works with.
-    /// </summary>
-    public enum TaxControl
-    {
-        JinShuiPan,
-        ShuiKongPan
-    }
 }

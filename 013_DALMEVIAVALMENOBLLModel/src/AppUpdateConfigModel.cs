@@ -116,6 +116,11 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// <summary>
         /// Set only after all the flags above are done; until then the run counts as unfinished.
         /// </summary>
+        /// <summary>
+        /// 静默升级的小版本号
+        /// </summary>
+        public string silentver { get; set; }
+
         private bool _IsAllComplete;
 
         /// <summary>

@@ -17,6 +17,22 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// 非单机版，网站模式
         /// </summary>
         NONE = 2,
+        /// <summary>
+        /// 未安装（本地库中没有记录）
+        /// </summary>
+        NOSETUP = 3,
+        /// <summary>
+        /// 本机已安装的第三方应用（记录其程序路径）
+        /// </summary>
+        Installed = 4,
+        /// <summary>
+        /// 待安装
+        /// </summary>
+        ToSetup = 5,
+        /// <summary>
+        /// 安装成功
+        /// </summary>
+        Succ = 6,
     }
     /// <summary>
     /// 客户端类型

@@ -28,6 +28,10 @@ namespace DALMEVIA.VALMENO.BLL
         /// <summary>
         /// 关联研发的升级(如运维程序是由研发的主程序更新所触发的，由于可能正在安装或其它，运维的更新会被拒绝，但这是是正常。)
         /// </summary>
-        RelationAppForceUpdate=5
+        RelationAppForceUpdate=5,
+        /// <summary>
+        /// 跳转到应用自带的安装程序，安装结果由应用回调
+        /// </summary>
+        跳转到应用自安装界面=6
     }
 }
