@@ -6,14 +6,12 @@ using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.Framework.ClassLib;
 using ICSharpCode.SharpZipLib.Zip;
-using DALMEVIA.VALMENO.BLL.Office;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
 using System.Data;
 using System.Data.SQLite;
-using DALMEVIA.VALMENO.Common.Library.Controls;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 

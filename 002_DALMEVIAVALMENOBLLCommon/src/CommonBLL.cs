@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DALMEVIA.VALMENO.Framework;
-using DALMEVIA.DAL.IDAL;
+using DALMEVIA.DAL;
 using DALMEVIA.VALMENO.BLL.Model;
 using Newtonsoft.Json;
 using System.Text.RegularExpressions;

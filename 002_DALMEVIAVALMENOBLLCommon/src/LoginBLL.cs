@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.Text;
 using System.Xml;
-using DALMEVIA.DAL.IDAL;
+using DALMEVIA.DAL;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Framework;
 using System.Linq;
