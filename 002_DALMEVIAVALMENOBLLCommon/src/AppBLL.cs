@@ -733,7 +733,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
             ArrayList sqlAL = new ArrayList();
             string sql = "";
-            foreach (OrgAppInfo ainfo in oai.list)
+            foreach (Model.OrgAppInfo ainfo in oai.list)
             {
                 //进销存主程序上传版本很混乱导致数据错误
                 if (ainfo.clientId == "DALMEVIA_Update" || ainfo.clientId == "DALMEVIA_iManager")

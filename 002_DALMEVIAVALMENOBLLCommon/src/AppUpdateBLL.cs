@@ -346,7 +346,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         public static bool? IsRelationAppForceUpdate(string appid, out string forceUpdateRelAppNames)
         {
             forceUpdateRelAppNames = string.Empty;//应用关联强制更新的应用名称
-            AppServerInfoModel appinfo = AppBLL.GetAppDetailInfo(appid);
+            AppServerInfoModel appinfo = AppBLLNew.GetNewestAppInfoFromWeb(appid);
             //只要服务器端需要强制更新，则本地需要强制更新
             if (appinfo != null)
             {
@@ -361,7 +361,8 @@ namespace DALMEVIA.VALMENO.BLL.Common
                         {
                             try
                             {
-                                AppServerInfoModel relappinfo = AppBLL.GetAppServerRoleInfoRealTime2(item);
+                                string errormsg;
+                                AppServerInfoModel relappinfo = AppBLL.GetOpenAppRole(item, out errormsg);
                                 if (relappinfo != null)
                                 {
                                     if (relappinfo.productUpgrade == "0" && relappinfo.isForce == "1")

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Framework;
+using RequestData = DALMEVIA.VALMENO.Framework.RequestData;
 
 namespace DALMEVIA.VALMENO.BLL.Common
 {
@@ -111,7 +112,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                             // of 2020-05-01 00:00:00, a record created on 2020-04-30 is updated
                             // while one created on 2020-05-02 is inserted. A null createDate makes
                             // DateTime.Parse throw and ends the whole sync.
-                            DateTime createTime = DateTime.Parse(item.createDate);
+                            DateTime createTime = DateTime.Parse(item.createTime);
                             if (dtUpdateTime >= createTime)//修改
                             {
                                 entSqlArrList.Add(string.Format("update T_Area set AreaName='{0}',PAreaCode='{1}',AreaShortName='{2}',CreateUser='{3}',UpdateUser='{4}',IsValidate='1',CreateTime='{5}',UpdateTime='{6}' where AreaCode='{7}'", SqlValues(
@@ -120,8 +121,8 @@ namespace DALMEVIA.VALMENO.BLL.Common
                                     item.areaShortName == null ? "" : item.areaShortName,
                                     item.createUser == null ? "" : item.createUser,
                                     item.updateUser == null ? "" : item.updateUser,
-                                    item.createDate == null ? "" : item.createDate,
-                                    item.updateDate == null ? "" : item.updateDate,
+                                    item.createTime == null ? "" : item.createTime,
+                                    item.updateTime == null ? "" : item.updateTime,
                                     item.areaCode == null ? "" : item.areaCode)));
                             }
                             else//新增
@@ -133,8 +134,8 @@ namespace DALMEVIA.VALMENO.BLL.Common
                                     item.areaShortName == null ? "" : item.areaShortName,
                                     item.createUser == null ? "" : item.createUser,
                                     item.updateUser == null ? "" : item.updateUser,
-                                    item.createDate == null ? "" : item.createDate,
-                                    item.updateDate == null ? "" : item.updateDate)));
+                                    item.createTime == null ? "" : item.createTime,
+                                    item.updateTime == null ? "" : item.updateTime)));
                             }
                         }
                     }
@@ -179,7 +180,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                         {
                             // The same createDate rule as for areas: at or before the last sync
                             // time means update, otherwise insert.
-                            DateTime createTime = DateTime.Parse(item.createDate);
+                            DateTime createTime = DateTime.Parse(item.createTime);
                             if (dtUpdateTime >= createTime)//修改
                             {
                                 entSqlArrList.Add(string.Format("update T_Group set GroupNum='{0}',GroupName='{1}',GroupType='{2}',GroupShort='{3}',PGroupID='{4}',AreaCode='{5}',CreateUser='{6}',UpdateUser='{7}',IsValidate='1',CreateTime='{8}',UpdateTime='{9}' where GroupID='{10}'", SqlValues(
@@ -191,8 +192,8 @@ namespace DALMEVIA.VALMENO.BLL.Common
                                     item.areaCode == null ? "" : item.areaCode,
                                     item.createUser == null ? "" : item.createUser,
                                     item.updateUser == null ? "" : item.updateUser,
-                                    item.createDate == null ? "" : item.createDate,
-                                    item.updateDate == null ? "" : item.updateDate,
+                                    item.createTime == null ? "" : item.createTime,
+                                    item.updateTime == null ? "" : item.updateTime,
                                     item.groupId == null ? "" : item.groupId)));
                             }
                             else//新增
@@ -207,8 +208,8 @@ namespace DALMEVIA.VALMENO.BLL.Common
                                     item.areaCode == null ? "" : item.areaCode,
                                     item.createUser == null ? "" : item.createUser,
                                     item.updateUser == null ? "" : item.updateUser,
-                                    item.createDate == null ? "" : item.createDate,
-                                    item.updateDate == null ? "" : item.updateDate)));
+                                    item.createTime == null ? "" : item.createTime,
+                                    item.updateTime == null ? "" : item.updateTime)));
                             }
                         }
                     }

@@ -20,7 +20,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             {
                 return null;
             }
-            SubSoftInfoModel subSoftInfo = SystemBLL.Instance().GetSubSoftInfoByName("DALMEVIA_iManager");
+            subSoftInfo subSoftInfo = SystemBLL.Instance().GetSubSoftInfoByName("DALMEVIA_iManager");
             string clientVersion = subSoftInfo.subVersion;
             string parData = "nsrsbh=" + nsrsbh + "&orgID=" + orgID + "&clientVersion=" + clientVersion;
             ReturnCompanyInfoModel returnCompanyInfoModel = JsonConvert.DeserializeObject<ReturnCompanyInfoModel>
@@ -82,7 +82,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// <returns></returns>
         public CompanyInfoModel GetUserOrg(string nsrsbh)
         {
-            SubSoftInfoModel subSoftInfo = SystemBLL.Instance().GetSubSoftInfoByName("DALMEVIA_iManager");
+            subSoftInfo subSoftInfo = SystemBLL.Instance().GetSubSoftInfoByName("DALMEVIA_iManager");
             string clientVersion = subSoftInfo.subVersion;
             string parData = "nsrsbh=" + nsrsbh + "&clientVersion=" + clientVersion;
             ReturnCompanyInfoModel returnCompanyInfoModel = JsonConvert.DeserializeObject<ReturnCompanyInfoModel>
@@ -114,7 +114,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         public CompanyInfoModel NewGetUserOrg(string nsrsbh,out string msgstr)
         {
             msgstr = "";
-            SubSoftInfoModel subSoftInfo = SystemBLL.Instance().GetSubSoftInfoByName("DALMEVIA_iManager");
+            subSoftInfo subSoftInfo = SystemBLL.Instance().GetSubSoftInfoByName("DALMEVIA_iManager");
             string clientVersion = subSoftInfo.subVersion;
             string parData = "nsrsbh=" + nsrsbh + "&clientVersion=" + clientVersion;
             ReturnCompanyInfoModel returnCompanyInfoModel = JsonConvert.DeserializeObject<ReturnCompanyInfoModel>

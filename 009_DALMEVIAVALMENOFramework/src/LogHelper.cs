@@ -76,7 +76,7 @@ namespace DALMEVIA.VALMENO.Framework
         /// </summary>
         /// <param name="info">信息</param>
         /// <param name="ex">错误对象</param>
-        public static void ErrorLog(string info, Exception ex)
+        public static void ErrorLog(string info, Exception ex = null)
         {
             if (!string.IsNullOrEmpty(info) && ex == null)
             {

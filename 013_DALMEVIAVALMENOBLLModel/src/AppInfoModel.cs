@@ -113,5 +113,10 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// one a caller fills is not decided in this class.
         /// </summary>
         public string LocalPath;
+
+        /// <summary>
+        /// 纳税人识别号与设备序列号（启动应用时传给应用）
+        /// </summary>
+        public System.Collections.Generic.List<SN> sn { get; set; }
     }
 }

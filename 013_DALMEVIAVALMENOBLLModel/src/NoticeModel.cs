@@ -87,5 +87,25 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// 弹出类型
         /// </summary>
         public string popupType { get; set; } 
+
+        /// <summary>
+        /// 弹窗标题
+        /// </summary>
+        public string windowTitle { get; set; }
+
+        /// <summary>
+        /// 弹窗地址
+        /// </summary>
+        public string windowUrl { get; set; }
+
+        /// <summary>
+        /// 弹窗打开方式
+        /// </summary>
+        public string windowWay { get; set; }
+
+        /// <summary>
+        /// 摘要（HTML）
+        /// </summary>
+        public string summaryHtml { get; set; }
     }
 }

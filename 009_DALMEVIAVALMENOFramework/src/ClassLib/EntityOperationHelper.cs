@@ -10,7 +10,7 @@ namespace DALMEVIA.VALMENO.Framework.ClassLib
     /// <summary>
     /// 实体操作辅助类
     /// </summary>
-    public class EntityOperationHelper
+    public static class EntityOperationHelper
     {
         #region DataSetToEntity --根据数据集合和需转化的实体，得到实体对象
         /// <summary>
@@ -201,7 +201,7 @@ namespace DALMEVIA.VALMENO.Framework.ClassLib
         /// </summary>
         /// <typeparam name="T">类型</typeparam>
         /// <returns>对象列表</returns>
-        public static List<T> PutAll<T>(System.Data.DataSet ds) where T : new()
+        public static List<T> PutAll<T>(this System.Data.DataSet ds) where T : new()
         {
             try
             {
