@@ -1,0 +1,7 @@
+-- Stand-in for the billing program's invoice database (kprj.db for a Golden Tax disk, skpkprj.db for a tax-control
+-- disk), which 006's CollectDataMethods reads from DataBase\. The billing program can't be had here; this is the
+-- plainest form its code reads: issued invoices (fpkj; zfbz 'Y' = voided on zfrq) and their items (fpkjmx; qdbz 'Y' =
+-- list item), columns named as the invoice fields. kprj.db beside this file is built from it (tests fill it):
+--   rm -f kprj.db && sqlite3 kprj.db < kprj.sql
+CREATE TABLE fpkj (fpzldm TEXT, fpdm TEXT, fphm TEXT, kpjh TEXT, skpbh TEXT, skm TEXT, kprq TEXT, hjje TEXT, sl TEXT, se TEXT, jshj TEXT, fpzt TEXT, kpr TEXT, zyspmc TEXT, gf_nsrmc TEXT, gf_nsrsbh TEXT, gf_dzdh TEXT, gf_yhzh TEXT, xf_nsrmc TEXT, xf_nsrsbh TEXT, xf_dzdh TEXT, xf_yhzh TEXT, xsbm TEXT, ydxs_bz TEXT, jmbbh TEXT, spsm TEXT, jzpzhm TEXT, bz TEXT, fhr TEXT, skr TEXT, qdbz TEXT, xsdjbh TEXT, gfbh TEXT, bmbh TEXT, spbh TEXT, jym TEXT, xzbz TEXT, pzlb TEXT, pzhm TEXT, pzywh TEXT, pzzt TEXT, pzrq TEXT, yfpdm TEXT, yfphm TEXT, tzdbh TEXT, ssyf TEXT, zfr TEXT, zfrq TEXT, csbz TEXT, csrq TEXT, bsq TEXT, bsbz TEXT, dybz TEXT, djbz TEXT, wkbz TEXT, xfbz TEXT, dyqz TEXT, ncpbz TEXT, bbh TEXT, slbz TEXT, spsm_bm TEXT, zfbz TEXT);
+CREATE TABLE fpkjmx (fpzldm TEXT, fpdm TEXT, fphm TEXT, fpmxxh TEXT, fphxz TEXT, je TEXT, sl TEXT, se TEXT, spmc TEXT, spsm TEXT, ggxh TEXT, jldw TEXT, spsl TEXT, spdj TEXT, hsbz TEXT, spbm TEXT, xsdjbh TEXT, djmxxh TEXT, hsdj TEXT, hsje TEXT, scbm TEXT, mslx TEXT, yhzcbz TEXT, yhzc TEXT, qdbz TEXT);
