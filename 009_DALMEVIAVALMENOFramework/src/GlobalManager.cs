@@ -19,6 +19,14 @@ namespace DALMEVIA.VALMENO.Framework
     {
         public static readonly GlobalManager instance = new GlobalManager();
         public static readonly GlobalManager instanceClient = new GlobalManager(1);
+
+        /// <summary>
+        /// Config\LastInfo.xml 中的键名
+        /// </summary>
+        public static class ConfigKey
+        {
+            public const string UserID_STRING = "userId";
+        }
         private readonly string _connectionString; //发票验证数据库连接
         private readonly string _connectionClientString; //票样数据库连接
         private readonly string _connectionLog4H5 = string.Format("data source={0};password=YOUR_DB_PASSWORD", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DataBase\\log4h5.db"));

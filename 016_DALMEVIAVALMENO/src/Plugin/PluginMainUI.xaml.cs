@@ -682,7 +682,7 @@ namespace DALMEVIA.VALMENO.Plugin
                          // disabled again and its progress is restored from the task manager.
                          if (taskInfo != null)
                          {
-                             if (taskInfo.TaskState == DALMEVIA.VALMENO.BLL.AppTaskState.STUpdating)
+                             if (taskInfo.TaskState == DALMEVIA.VALMENO.BLL.AppTaskState.Updateing)
                              {
                                  btImage.IsEnabled = false;
                                  btImage.SetProgressVisible(System.Windows.Visibility.Visible);
@@ -833,11 +833,11 @@ namespace DALMEVIA.VALMENO.Plugin
             {
                 // The task is marked as updating before the download, so a list rebuilt meanwhile
                 // shows the progress bar.
-                AppTaskManager.Instance.SetAppTaskState(appid, new AppTaskStateInfo() { TaskState = AppTaskState.STUpdating});
+                AppTaskManager.Instance.SetAppTaskState(appid, new AppTaskStateInfo() { TaskState = AppTaskState.Updateing});
                 UpdateLog.WriteLog(appid, string.Format("开始下载应用更新 {0} {1} {2} {3} {4}", appinfo.clientId, appinfo.clientVersion, curApp.InstallPath, appinfo.url, appinfo.md5));
                 // appBtn is passed through to ReportProgress as par1.
                 UpdateResult ret = UpdateBLL.UpdateAppV02(appinfo.clientId, appinfo.clientVersion,curApp.InstallPath,appinfo.url, appinfo.md5, ReportProgress, appBtn);
-                if (ret.ResultCode == ResultCode.eUpdateError)
+                if (ret.ResultCode == ResultCode.Error)
                 {
                     UpdateLog.WriteLog(appid, "应用更新出错。" + ret.ExceptMsg);
                     return false;
@@ -915,7 +915,7 @@ namespace DALMEVIA.VALMENO.Plugin
                         IAppCenter appcenter = service as IAppCenter;
                         // The app center is told the app is back to its plain state, and its list
                         // is refreshed.
-                        appcenter.UpdateMyAppState(appbtn.AppID, AppState.asNone);
+                        appcenter.UpdateMyAppState(appbtn.AppID, AppState.Normal);
                         appcenter.RefreshMyAppList();
                     }
 
@@ -961,7 +961,7 @@ namespace DALMEVIA.VALMENO.Plugin
             if (service != null)
             {
                 IAppCenter appcenter = service as IAppCenter;
-                appcenter.UpdateMyAppState(appbtn.AppID, AppState.asInstalled);
+                appcenter.UpdateMyAppState(appbtn.AppID, AppState.WorkComplete);
 
                 //刷新myapplist和appstorelist
                 while (!appcenter.CanRefreshMyAppList() || !appcenter.CanRefreshAppStoreList())
