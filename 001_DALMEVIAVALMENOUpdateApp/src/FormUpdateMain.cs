@@ -370,7 +370,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
                 this.UpdatePrompt("备份主程序");
                 Log.WriteLog("备份主程序");
                 result = UpdateBLL.BakMainApp(UpdateProgress);
-                if (result.ResultCode == ResultCode.Fail)
+                if (result.ResultCode == ResultCode.Error)
                 {
                     this.UpdateFail(upModel, "升级失败，请重试。");
                     Log.WriteLog("备份主程序失败" + result.ExceptMsg);
@@ -389,7 +389,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
                 Log.WriteLog(string.Format("下载安装包：{0}", upModel.Url));
                 string tempFilePath = UpdateBLL.GetAppUpdateZipFilePath("DALMEVIA_iManager");
                 result = UpdateBLL.DownLoadApp(upModel.Url, tempFilePath, this.UpdateProgress, null);
-                if (result.ResultCode == ResultCode.Fail)
+                if (result.ResultCode == ResultCode.Error)
                 {
                     this.UpdateFail(upModel, "服务器连接异常,请您先检查网络状态！");
                     Log.WriteLog("下载失败" + result.ExceptMsg);
@@ -414,7 +414,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
                 Log.WriteLog("解压安装包");
                 this.UpdatePrompt("解压安装包");
                 result = UpdateBLL.UnZipApp("DALMEVIA_iManager");
-                if (result.ResultCode == ResultCode.Fail)
+                if (result.ResultCode == ResultCode.Error)
                 {
                     this.UpdateFail(upModel, "文件解压失败，请重试。");
                     Log.WriteLog("文件解压失败" + result.ExceptMsg);
@@ -429,7 +429,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
             this.UpdatePrompt("安装中");
             lstDelFiles = new List<string>();
             result = UpdateBLL.SetupMainAppUpdate(lstDelFiles);
-            if (result.ResultCode == ResultCode.Fail)
+            if (result.ResultCode == ResultCode.Error)
             {
                 upModel.IsSetupUpdateFiles = true;
                 this.UpdateFail(upModel, lstDelFiles, "安装失败，请联系服务商。");
@@ -443,7 +443,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
             Log.WriteLog("执行数据库升级脚本");
             this.UpdatePrompt("数据库升级中");
             result = UpdateBLL.UpdateDB("DALMEVIA_iManager");
-            if (result.ResultCode == ResultCode.Fail)
+            if (result.ResultCode == ResultCode.Error)
             {
                 UpdateBLL.RollbackDB("DALMEVIA_iManager");
                 this.UpdateFail(upModel, lstDelFiles, "安装失败，请联系服务商。");
@@ -715,7 +715,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
 
                 string strLoginTaxid = string.Empty;    //登录企业税号
                 string enterId;    //登录企业编码
-                UpdateBLL.GetLastLoginTaxID(out strLoginTaxid, out enterId);
+                AppBLL.GetLastLoginTaxID(out strLoginTaxid, out enterId);
 
                 //未登录状态下，无税号数据时直接跳过检索
                 if (string.IsNullOrEmpty(enterId))

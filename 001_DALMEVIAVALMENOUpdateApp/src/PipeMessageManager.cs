@@ -22,10 +22,10 @@ namespace DALMEVIA.VALMENO.UpdateApp
         {
             Log.WriteLog("SendMessageSuccess");
             Log.WriteLog("SendMessageSuccess.Action");
-            // The launcher's pipe is the default. Only StarterType.MainAPP switches to the main
+            // The launcher's pipe is the default. Only StarterType.MainApp switches to the main
             // program's pipe.
             string pipeName = "startappPipe";
-            if (starter == StarterType.MainAPP)
+            if (starter == StarterType.MainApp)
             {
                 pipeName = "mainappPipe";//向主程序管道输出消息
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using DALMEVIA.VALMENO.BLL.Update;
+using DALMEVIA.VALMENO.Framework;
 
 namespace DALMEVIA.VALMENO.UpdateApp
 {
@@ -46,6 +47,9 @@ namespace DALMEVIA.VALMENO.UpdateApp
                 UpdateBLL.RunMainApp("updateapp rpu");
                 return;
             }
+
+            //取得访问服务端的凭证（静默升级接口需要accessToken）
+            NetRequestHelper.getJWT();
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
