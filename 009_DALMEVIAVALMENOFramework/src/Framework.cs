@@ -102,5 +102,6 @@ namespace DALMEVIA.VALMENO.Framework
         WM_UPDATEUSERINFO = WM_USER + 44,/*更新个人中心的用户信息*/
         WM_SETJWT = WM_USER + 45,/*设置token给h5窗口*/
         WM_SHOWCLOSE= WM_USER + 46,/*显示关闭按钮*/
+        MqMain_Refresh_Req = WM_USER + 47,/*请求主窗口刷新jwt，参数为GetJWTReqModel的JSON*/
     };
 }

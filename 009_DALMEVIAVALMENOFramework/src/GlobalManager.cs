@@ -76,6 +76,14 @@ namespace DALMEVIA.VALMENO.Framework
             set { _switchAppPluginParam = value; }
         }
         /// <summary>
+        /// tab跳转参数（用户中心要打开的页签）
+        /// </summary>
+        public string SwitchtabPluginParam
+        {
+            get { return _switchtabPluginParam; }
+            set { _switchtabPluginParam = value; }
+        }
+        /// <summary>
         /// tab跳转来源参数
         /// </summary>
         public string SwitchtabFromPluginParam

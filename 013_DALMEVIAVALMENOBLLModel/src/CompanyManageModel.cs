@@ -108,6 +108,10 @@ namespace DALMEVIA.VALMENO.BLL.Model
         public string INDUSTRYCODEFIRST { get; set; }
         public string INDUSTRYCODESECOND { get; set; }
         /// <summary>
+        ///  联系人手机
+        /// </summary>
+        public string CONTACTMOBILE { get; set; }
+        /// <summary>
         /// 单位地址
         /// </summary>
         public string BUSINESSADDRESS

@@ -30,7 +30,7 @@ namespace PlatformServer
             { "NSRMC", "orgName" }, { "LAWPERSONNAME", "lawPersonName" }, { "ORGTYPE", "orgType" }, { "AREACODE", "areaCode" },
             { "INDUSTRYCATE", "industryCate" }, { "INDUSTRYCODEFIRST", "industryCodeFirst" }, { "INDUSTRYCODESECOND", "industryCodeSecond" },
             { "BUSINESSADDRESS", "businessAddress" }, { "POSTALCODE", "postalCode" }, { "CONTACTNAME", "contactName" },
-            { "CONTACTPHONE", "contactPhone" }, { "EMAIL", "mail" }, { "FAX", "fax" }, { "CONTACTADDRESS", "contactAddress" },
+            { "CONTACTPHONE", "contactPhone" }, { "CONTACTMOBILE", "mobile" }, { "EMAIL", "mail" }, { "FAX", "fax" }, { "CONTACTADDRESS", "contactAddress" },
         };
 
         public void AddPerson(string userName, string userId, string password, string realName)
