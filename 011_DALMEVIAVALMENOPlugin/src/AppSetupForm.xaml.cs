@@ -120,7 +120,7 @@ namespace DALMEVIA.VALMENO.Plugin {
                     // the progress bar is filled straight to done.
                     if (BLL.Common.AppBLL.IsOtherOrgUseApp(this._model.AppID) && BLL.Common.AppOpenClose.AppInstallDirExist(this._model.InstallPath))
                     {
-                        BLL.Common.AppBLL.AddAppInfoToLocalDBNew(this._model.AppID, this._model.LocalVer, BLL.Model.AppLocalSetupState.安装成功);
+                        BLL.Common.AppBLL.AddAppInfoToLocalDBNew(this._model.AppID, this._model.LocalVer, BLL.Model.AppLocalSetupState.Succ);
 
                         //已安装的应用上报到服务器
                         BLL.Common.AppBLL.UploadOrgidAppToServer(this._model.AppID, this._model.AppName, this._model.ShowName, this._model.LocalVer);
@@ -133,7 +133,7 @@ namespace DALMEVIA.VALMENO.Plugin {
                         this.btnClose.IsEnabled = true;
 
                         // Marks success so that closing the window returns DialogResult true.
-                        _downloadResult = Framework.ResultTypeEnum.成功;
+                        _downloadResult = Framework.ResultTypeEnum.OK;
                     }
                     else
                     {
@@ -201,7 +201,7 @@ namespace DALMEVIA.VALMENO.Plugin {
             System.Runtime.Remoting.Messaging.AsyncResult result = r as System.Runtime.Remoting.Messaging.AsyncResult;
             Func<Framework.ResultTypeEnum> asyncDown = (Func<Framework.ResultTypeEnum>)result.AsyncDelegate;
             this._downloadResult = asyncDown.EndInvoke(r);
-            if (_downloadResult == Framework.ResultTypeEnum.成功)
+            if (_downloadResult == Framework.ResultTypeEnum.OK)
             {
                 System.Diagnostics.Debug.Print("下载完成");
                 //调用安装程序
@@ -213,7 +213,7 @@ namespace DALMEVIA.VALMENO.Plugin {
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (this._downloadResult == Framework.ResultTypeEnum.连接失败)
+                    if (this._downloadResult == Framework.ResultTypeEnum.NetError)
                     {
                         this.tbTishi.Text = "服务器连接异常,请您先检查网络状态！";
                         this.tbTishi2.Text = "当前应用安装失败";
@@ -270,7 +270,7 @@ namespace DALMEVIA.VALMENO.Plugin {
                 }
                 else
                 {
-                    BLL.Common.AppBLL.AddAppInfoToLocalDBNew(this._model.AppID, this._model.LocalVer, BLL.Model.AppLocalSetupState.安装成功);
+                    BLL.Common.AppBLL.AddAppInfoToLocalDBNew(this._model.AppID, this._model.LocalVer, BLL.Model.AppLocalSetupState.Succ);
                 }
 
                 //已安装的应用上报到服务器
@@ -356,7 +356,7 @@ namespace DALMEVIA.VALMENO.Plugin {
         private void btnClose_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // Anything but a successful download or install closes with DialogResult false.
-            if (this._downloadResult != Framework.ResultTypeEnum.成功)
+            if (this._downloadResult != Framework.ResultTypeEnum.OK)
             {
                 this.DialogResult = false;
             }

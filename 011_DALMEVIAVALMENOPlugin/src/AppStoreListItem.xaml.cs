@@ -113,7 +113,7 @@ namespace DALMEVIA.VALMENO.Plugin
             // a rebuilt item reflects it.
             var taskState = AppTaskManager.Instance.GetAppTaskState(_model.AppID);
 
-            if (taskState != null && taskState.TaskState == AppTaskState.任务中)
+            if (taskState != null && taskState.TaskState == AppTaskState.Setuping)
             {
                 prgSetup.Visibility = Visibility.Visible;
                 btnSetup.IsEnabled = false;
@@ -276,7 +276,7 @@ namespace DALMEVIA.VALMENO.Plugin
             }
 
             string strMsg = "";
-            if (!AppBLL.CheckAppNeedPlatVerNew(_model.AppNeedPlatformMinVer, ref strMsg))
+            if (!AppBLL.CheckAppNeedPlatVerNew(_model.AppNeedPlatformMinVer, out strMsg))
             {
                 MessageBoxHelper.Show(strMsg, "提示");
                 return;

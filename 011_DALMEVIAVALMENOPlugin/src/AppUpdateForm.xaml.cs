@@ -139,7 +139,7 @@ namespace DALMEVIA.VALMENO.Plugin
                     UpdateBLL.DelUpdateFolder(_model.AppID);
 
                     //先更新本地的版本号到本地的宝迪里，保证“打开应用能起到升级的作用”
-                    AppBLL.UpdateAppVerToLocalDB(_model.AppID, serverModel.productVersion);
+                    AppBLL.UpdateAppVerToLocalDBNew(_model.AppID, serverModel.productVersion);
                     //再更新服务端的版本号
                     UpdateLog.WriteLog(_model.AppID, "开始上传服务端版本号");
 
@@ -320,7 +320,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 UpdateBLL.DelUpdateFolder(_model.AppID);
 
                 //先更新本地的版本号到本地的宝迪里，保证“打开应用能起到升级的作用”
-                AppBLL.UpdateAppVerToLocalDB(_model.AppID, sModel.productVersion);
+                AppBLL.UpdateAppVerToLocalDBNew(_model.AppID, sModel.productVersion);
                 //再更新服务端的版本号
                 UpdateLog.WriteLog(_model.AppID, "开始上传服务端版本号");
 

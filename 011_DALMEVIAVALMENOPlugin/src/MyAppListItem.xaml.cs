@@ -151,9 +151,9 @@ namespace DALMEVIA.VALMENO.Plugin
                 
                 //处理升级的显示状态
                 AppTaskStateInfo taskInfo = AppTaskManager.Instance.GetAppTaskState(_appid);
-                if (taskInfo != null && taskInfo.TaskState == AppTaskState.AppUpdating)
+                if (taskInfo != null && taskInfo.TaskState == AppTaskState.Updateing)
                 {
-                    StartTasking(AppTaskState.AppUpdating);
+                    StartTasking(AppTaskState.Updateing);
                     prgMyapp.Maximum = taskInfo.MaxValue;
                     prgMyapp.Value = taskInfo.CurValue;
 
@@ -284,7 +284,7 @@ namespace DALMEVIA.VALMENO.Plugin
             // marshalled with a blocking Invoke.
             this.Dispatcher.Invoke(new Action(() =>
             {
-                StartTasking(AppTaskState.AppUnSetupiing);
+                StartTasking(AppTaskState.UnSetuping);
                 prgMyapp.Maximum = maxvalue;
                 prgMyapp.Value = curvalue;
             }));
@@ -304,7 +304,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 // The row switches to "卸载中" before the background work starts. On failure
                 // EndTasking resets it. On success the row is left as it is, and the My Apps list
                 // is refreshed instead.
-                StartTasking(AppTaskState.AppUnSetupiing);
+                StartTasking(AppTaskState.UnSetuping);
                 // The uninstall runs on a thread-pool thread through BeginInvoke, so the UI stays
                 // responsive.
                 new Action(() =>
@@ -428,7 +428,7 @@ namespace DALMEVIA.VALMENO.Plugin
         {
             this.Dispatcher.Invoke(new Action(() =>
             {
-                StartTasking(AppTaskState.AppUpdating);
+                StartTasking(AppTaskState.Updateing);
                 prgMyapp.Maximum = maxvalue;
                 prgMyapp.Value = curvalue;
             }));
@@ -466,7 +466,7 @@ namespace DALMEVIA.VALMENO.Plugin
             string depMsg = null;
             // depMsg is filled by the check and shown as is, so it must describe why the platform
             // is too old for this app.
-            if (!AppBLL.CheckAppNeedPlatVerNew(_model.AppNeedPlatformMinVer, ref depMsg))
+            if (!AppBLL.CheckAppNeedPlatVerNew(_model.AppNeedPlatformMinVer, out depMsg))
             {
                 MessageBoxHelper.Show(depMsg, "提示", System.Windows.MessageBoxButton.OK, 347, 187); 
                 return;
@@ -495,7 +495,7 @@ namespace DALMEVIA.VALMENO.Plugin
 
             // The "updating" state is shown before the work is queued, so the button cannot appear
             // idle while the update starts.
-            StartTasking(AppTaskState.AppUpdating);
+            StartTasking(AppTaskState.Updateing);
             new Action(() =>
             {
                 // The name and id are captured here so the fail message and log refer to this app
@@ -681,10 +681,10 @@ namespace DALMEVIA.VALMENO.Plugin
             string taskStr = "";
             switch (taskState)
             {
-                case AppTaskState.AppUpdating:
+                case AppTaskState.Updateing:
                     taskStr = "更新中";
                     break;
-                case AppTaskState.AppUnSetupiing:
+                case AppTaskState.UnSetuping:
                     taskStr = "卸载中";
                     break;
                 // Any other state leaves the label empty, but the progress bar and the label
