@@ -218,6 +218,7 @@ namespace DALMEVIA.VALMENO.Framework
                 // UTF-8.
                 reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("GBK"));
                 string responseResult = reader.ReadToEnd();
+                response.Close();
 
                 return responseResult;
             }
@@ -288,6 +289,7 @@ namespace DALMEVIA.VALMENO.Framework
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("GBK"));
                 string responseResult = reader.ReadToEnd();
+                response.Close();
 
                 return responseResult;
             }
@@ -354,6 +356,7 @@ namespace DALMEVIA.VALMENO.Framework
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string responseResult = reader.ReadToEnd();
+                response.Close();
 
                 return responseResult;
             }
@@ -492,6 +495,7 @@ namespace DALMEVIA.VALMENO.Framework
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string responseResult = reader.ReadToEnd();
+                response.Close();
 
                 return responseResult;
             }
@@ -671,6 +675,7 @@ namespace DALMEVIA.VALMENO.Framework
                 // it.
                 reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8"));
                 string responseResult = reader.ReadToEnd();
+                response.Close();
 
                 return responseResult;
             }

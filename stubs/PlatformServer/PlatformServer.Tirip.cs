@@ -82,7 +82,9 @@ namespace PlatformServer
                 new XElement("jm", content == null ? "0" : "1"),
                 new XElement("businessContent", content),
                 new XElement("returnState", new XElement("returnCode", code), new XElement("returnMessage", message)));
-            return Reply.Text("<?xml version=\"1.0\" encoding=\"utf-8\"?>" + reply, 200, "text/xml; charset=utf-8");
+            // The client reads replies on this channel as GBK.
+            Encoding gbk = Encoding.GetEncoding("GBK");
+            return new Reply { ContentType = "text/xml; charset=GBK", Body = gbk.GetBytes("<?xml version=\"1.0\" encoding=\"GBK\"?>" + reply) };
         }
 
         /// <summary>KeyChange.GetResString's rule: MD5 of the lower-cased rnd + user name, each byte as upper-case hex without padding, first 16 characters.</summary>
