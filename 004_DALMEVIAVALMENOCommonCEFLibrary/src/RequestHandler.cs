@@ -1,0 +1,8 @@
+using CefSharp;
+
+namespace DALMEVIA.VALMENO.Common.CEFLibrary
+{
+    class RequestHandler : IRequestHandler
+    {
+    }
+}
