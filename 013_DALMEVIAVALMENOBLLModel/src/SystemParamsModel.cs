@@ -17,6 +17,10 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// 系统参数实体集合
         /// </summary>
         public List<SystemParamInfo> LIST { get; set; }
+        /// <summary>
+        /// 按键查询的参数（getPsystemValueByKey 的 data）
+        /// </summary>
+        public SysParamObj data { get; set; }
     }
 
     public class SystemParamInfo{

@@ -12,7 +12,7 @@ namespace veltelix.Methods
     /// <summary>
     /// 采集开票软件的发票：读取开票软件的发票库（金税盘 kprj.db，税控盘 skpkprj.db，位于 DataBase 目录），
     /// 把本纳税人尚未上传的开具发票（开票日期在已上传区间 BeginDt..EndDt 之外）放入 FpkjUploadQueue，
-    /// 作废发票（作废日期在 ZfBeginDt..ZfEndDt 之外）放入 FpkjZfUploadQueue，并计入 NeedUploadCount。
+    /// 作废发票（开票日期在 ZfBeginDt..ZfEndDt 之外；上传回执按开票日期记录作废区间）放入 FpkjZfUploadQueue，并计入 NeedUploadCount。
     /// </summary>
     public class CollectDataMethods
     {
@@ -67,7 +67,7 @@ namespace veltelix.Methods
                 }
                 from = Global.ZfBeginDt.ToString("yyyy-MM-dd HH:mm:ss");
                 to = Global.ZfEndDt.ToString("yyyy-MM-dd HH:mm:ss");
-                foreach (Fpkj fpkj in Read(conn, "select * from fpkj where xf_nsrsbh=@nsrsbh and zfbz='Y' and (zfrq<@begin or zfrq>@end)", taxpayerNo, from, to))
+                foreach (Fpkj fpkj in Read(conn, "select * from fpkj where xf_nsrsbh=@nsrsbh and zfbz='Y' and (kprq<@begin or kprq>@end)", taxpayerNo, from, to))
                 {
                     FpkjZfUploadQueue.Instance.EnQueue(fpkj);
                     Global.NeedUploadCount++;
