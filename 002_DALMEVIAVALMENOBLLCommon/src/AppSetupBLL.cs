@@ -247,7 +247,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
         private void CopyDirectory(string srcdir, string desdir)
         {
-            string folderName = srcdir.Substring(srcdir.LastIndexOf("\\") + 1);
+            string folderName = Path.GetFileName(srcdir);
             // desfolderdir is the target folder named after the source folder's last path part,
             // e.g. "C:\a\App" into "C:\b" gives "C:\b\App".
             string desfolderdir = desdir + "\\" + folderName;
@@ -264,7 +264,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             {
                 if (Directory.Exists(file))
                 {
-                    string curdir = desfolderdir + "\\" + file.Substring(file.LastIndexOf("\\") + 1);
+                    string curdir = desfolderdir + "\\" + Path.GetFileName(file);
                     if (!Directory.Exists(curdir))
                     {
                         Directory.CreateDirectory(curdir);
@@ -275,7 +275,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 }
                 else
                 {
-                    string srcfileName = file.Substring(file.LastIndexOf("\\") + 1);
+                    string srcfileName = Path.GetFileName(file);
                     srcfileName = desfolderdir + "\\" + srcfileName;
 
                     if (!Directory.Exists(desfolderdir))

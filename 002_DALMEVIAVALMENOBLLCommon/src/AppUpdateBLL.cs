@@ -188,7 +188,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// <param name="desdir">拷贝到的目录</param>
         private void CopyDirectory(string srcdir, string desdir)
         {
-            string folderName = srcdir.Substring(srcdir.LastIndexOf(@"\") + 1);
+            string folderName = Path.GetFileName(srcdir);
 
             string destfolderdir = desdir + @"\" + folderName;
             if (desdir.LastIndexOf(@"\") == (desdir.Length - 1))
@@ -202,7 +202,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             {
                 if (Directory.Exists(file))// 先当作目录处理如果存在这个目录就递归Copy该目录下面的文件
                 {
-                    string currentdir = destfolderdir + @"\" + file.Substring(file.LastIndexOf(@"\") + 1);
+                    string currentdir = destfolderdir + @"\" + Path.GetFileName(file);
                     if (!Directory.Exists(currentdir))
                     {
                         Directory.CreateDirectory(currentdir);
@@ -211,7 +211,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 }
                 else// 否则直接 Copy文件
                 {
-                    string srcfileName = file.Substring(file.LastIndexOf(@"\") + 1);
+                    string srcfileName = Path.GetFileName(file);
 
                     srcfileName = destfolderdir + @"\" + srcfileName;
                     if (!Directory.Exists(destfolderdir))

@@ -179,6 +179,7 @@ namespace DALMEVIA.VALMENO.Framework
                 HttpWebResponse httpResp = (HttpWebResponse)httpReq.GetResponse();
                 sr = new StreamReader(httpResp.GetResponseStream(), Encoding.UTF8);
                 string result = sr.ReadToEnd();
+                httpResp.Close();
                 returnModel.returnCode = "0000";
                 returnModel.returnMsg = string.Format("连接服务器正常", returnModel.returnCode);
                 returnModel.content = result;

@@ -2,7 +2,8 @@
 // {orgid, clientVersions[{clientId, clientVersion}]} authorizes each app the package folder offers
 // for the company (a trial, no purchase) and counts it as one download of that app; ProductRankingUrl
 // ranks the offered apps by those downloads; ProductRecommendUrl lists the apps the caller recommends
-// (RecommendedProducts), in that order.
+// (RecommendedProducts), in that order. An optional "<package>.json" beside a package sets more of its
+// fields, e.g. {"productInstallPath": "AppX\\AppX.exe", "platformVersion": "1.6.0", "productShowName": "..."}.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,15 @@ namespace PlatformServer
 
         /// <summary>The product ids ProductRecommendUrl answers, in order.</summary>
         public List<string> RecommendedProducts { get; } = new List<string>();
+
+        /// <summary>Fields from "&lt;package&gt;.json" (when there is one) over those read from the package file.</summary>
+        void AddProductSettings(Package p, Dictionary<string, object> info)
+        {
+            string json = p.FullPath + ".json";
+            if (!System.IO.File.Exists(json)) return;
+            foreach (JProperty f in JObject.Parse(System.IO.File.ReadAllText(json)).Properties())
+                info[f.Name] = (string)f.Value;
+        }
 
         [Business("getUpdateInfoAndAuth")]
         object GetUpdateInfoAndAuth(Call call, JToken content)

@@ -97,7 +97,7 @@ namespace PlatformServer
             string ver = p.Version.ToString();
             string date = p.Date.ToString("yyyy-MM-dd HH:mm:ss");
             string force = p.IsForce ? "Y" : "N";
-            return new Dictionary<string, object>
+            Dictionary<string, object> info = new Dictionary<string, object>
             {
                 ["productId"] = p.ProductId, ["clientId"] = p.ProductId,
                 ["productName"] = p.ProductId, ["productShowName"] = p.ProductId,
@@ -110,6 +110,8 @@ namespace PlatformServer
                 ["isForce"] = force, ["isforce"] = force,
                 ["isLocalInstalled"] = "0",
             };
+            AddProductSettings(p, info);
+            return info;
         }
 
         /// <summary>143 channel: the newest silent upgrade of the main version the client names.</summary>
