@@ -8,7 +8,8 @@ using Xunit;
 namespace Tests
 {
     // 003: CAHelper's constructor creates the CA COM object by CLSID, which aborts Mono; the tests hand it the
-    // library object instead (stubs/XTXAppCOMLib with no key, or a key the test describes).
+    // library object instead (stubs/XTXAppCOMLib with no key, or a key the test describes). UrlEncode is not run:
+    // under Mono, System.Web's HttpUtility swaps the process's configuration for a web one, hiding tests/app.config.
     public class CALibraryTests
     {
         private class Key : XTXAppClass, XTXApp
@@ -56,13 +57,12 @@ namespace Tests
         }
 
         [Fact]
-        public void LoginPageFieldsAreReadAndPostValuesEncodedInUpperCase()
+        public void LoginPageFieldsAreReadFromTheHiddenInputs()
         {
             var login = new ETaxLoginHelper();
             string page = "<form>\n<input name=\"lt\" value=\"LT-1-abc\"/>\n<input name=\"execution\" value=\"e1s1\"/></form>";
             Assert.Equal("LT-1-abc", login.GetInput(page, "lt"));
             Assert.Equal("e1s1", login.GetInput(page, "execution"));
-            Assert.Equal("a%2Bb%3D%2F", login.UrlEncode("a+b=/"));
         }
     }
 }
