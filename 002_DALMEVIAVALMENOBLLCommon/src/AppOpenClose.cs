@@ -1466,6 +1466,20 @@ namespace DALMEVIA.VALMENO.BLL.Common
             }
             BeginRunApp(appid, localModel.LocalVer, "1", IntPtr.Zero.ToString(), localModel.InstallPath);
         }
+
+        /// <summary>
+        /// 取得启动参数并启动应用，启动参数中带上窗口句柄，应用启动后据此回发消息（如应用更新后的校验）
+        /// </summary>
+        public static void SetParamsAndOpenApp(string appid, string startType, IntPtr winHandle)
+        {
+            AppInfoModel localModel = AppBLLNew.GetMyAppInfoFromDB(appid);
+            if (localModel == null)
+            {
+                LogHelper.WriteLog(appid + "在我的应用基本信息缓存中找不到");
+                return;
+            }
+            BeginRunApp(appid, localModel.LocalVer, startType, winHandle.ToString(), localModel.InstallPath);
+        }
         #endregion
 
 

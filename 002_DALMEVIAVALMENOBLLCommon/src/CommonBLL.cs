@@ -200,6 +200,26 @@ namespace DALMEVIA.VALMENO.BLL.Common
         }
 
         /// <summary>
+        /// 查找下级地区列表（code为空时为省级地区）
+        /// </summary>
+        /// <param name="code">上级地区行政区划代码</param>
+        public static AreaInfoResult GetAreaInfo(string code)
+        {
+            System.Data.DataSet ds = GlobalManager.instance.GetLocalDAL().Query("select AreaCode,AreaName,PAreaCode,AreaShortName from T_Area where PAreaCode=@PAreaCode and IsValidate='1' order by AreaCode",
+                new System.Data.IDataParameter[] { new System.Data.SQLite.SQLiteParameter("@PAreaCode", string.IsNullOrEmpty(code) ? "000000" : code) });
+            if (ds == null || ds.Tables.Count == 0)
+            {
+                return null;
+            }
+            AreaInfoResult result = new AreaInfoResult() { ERROR = "1", SUCCESS = "成功", List = new List<AreaInfo>() };
+            foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
+            {
+                result.List.Add(new AreaInfo() { isOpenBusiness = "1", areaCode = dr["AreaCode"].ToString(), areaName = dr["AreaName"].ToString(), pAreaCode = dr["PAreaCode"].ToString(), jC = dr["AreaShortName"].ToString() });
+            }
+            return result;
+        }
+
+        /// <summary>
         /// 查找对应行政区划代码的地区信息
         /// </summary>
         /// <param name="code">地区行政区划代码</param>

@@ -892,9 +892,10 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// <param name="ipstr"></param>
         /// <param name="gykey"></param>
         /// <returns></returns>
-        public string ChekedLoginForManager(string userName, string password, string taxID, string orgid, string url, string ipstr, ref string gykey)
+        public string ChekedLoginForManager(string userName, string password, string taxID, string orgid, string url, string ipstr, out string gykey)
         {
             string returnStr = "", tokenStr = "", gystr = "";
+            gykey = "";
             try
             {
                 gystr = GetTokenOrKey.GetChangeKey(url, out tokenStr);              

@@ -16,7 +16,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// 获取财税资讯栏目列表
         /// </summary>
         /// <param name="ismor">是否查看更多</param>
-        public static List<TaxColumn> GetTaxConsultingColumnList(bool ismor)
+        public static List<TaxColumn> GetTaxConsultingColumnList(bool ismor = false)
         {
             List<TaxColumn> results = new List<TaxColumn>();
             try

@@ -48,6 +48,20 @@ namespace DALMEVIA.VALMENO.BLL.Common
             return _resource;
         }
         /// <summary>
+        /// 更新纳税人的税控设备密码（同时重置上传标志）
+        /// </summary>
+        /// <param name="pwd">密码</param>
+        /// <param name="taxpayerNo">纳税人识别号</param>
+        public bool UpdateTaxdiscPwd(string pwd, string taxpayerNo)
+        {
+            SQLiteParameter[] parms = {
+                new SQLiteParameter("@pwd", pwd),
+                new SQLiteParameter("@narsbh", taxpayerNo),
+            };
+            return dal.ExecuteNonQuery("update taxdisc set pwd=@pwd,updatedate=datetime(),isuploaded=0 where taxpayerid=(select taxpayerid from taxpayer where narsbh=@narsbh)", parms) > 0;
+        }
+
+        /// <summary>
         /// Asks the web service for disks matching a disk number and taxpayer id and returns only
         /// the first match. Returns null when the service reports success with no records; msgStr
         /// then stays empty and carries the service message only when the status is not "200".
