@@ -79,7 +79,7 @@ namespace DALMEVIA.VALMENO.Framework
             reqModel.body.content = strReqContent;
             string strReqData = JsonConvert.SerializeObject(reqModel);
 
-            ReturnDataModel requestResult = SendPostRequest(ServerUrl, strReqData, timeout);
+            ReturnDataModel requestResult = SendPostRequest(string.IsNullOrEmpty(ServerUrl) ? GlobalManager.instance.GetServiceUrl() : ServerUrl, strReqData, timeout);
             ReturnDataModel returnModel = new ReturnDataModel();
             // "0000" only means the HTTP exchange worked. The service's own code then replaces it
             // from the response head.
