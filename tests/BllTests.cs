@@ -211,20 +211,20 @@ namespace Tests
             Stand server = Stand.StartOnFreePort(Path.Combine(Path.GetTempPath(), "bll-packages-" + Guid.NewGuid()));
             string pkg = Path.Combine(server.PackageFolder, "bll_app_1.0.1.zip");
             Directory.CreateDirectory(appDir);
-            File.WriteAllText(Path.Combine(appDir, "a.exe"), "v1");
-            Zip(pkg, new Dictionary<string, string> { [folder + "/a.exe"] = "v2" });
+            File.WriteAllText(Path.Combine(appDir, "bllprobe.exe"), "v1");
+            Zip(pkg, new Dictionary<string, string> { [folder + "/bllprobe.exe"] = "v2" });
             try
             {
                 string url = server.Url + "packages/bll_app_1.0.1.zip";
-                UpdateResult r = UpdateBLL.UpdateApp("bll_app", "1.0.1", folder + "\\a.exe", url, "00000000000000000000000000000000", null);
+                UpdateResult r = UpdateBLL.UpdateApp("bll_app", "1.0.1", folder + "\\bllprobe.exe", url, "00000000000000000000000000000000", null);
                 Assert.Equal(ResultCode.Error, r.ResultCode);
-                Assert.Equal("v1", File.ReadAllText(Path.Combine(appDir, "a.exe")));
+                Assert.Equal("v1", File.ReadAllText(Path.Combine(appDir, "bllprobe.exe")));
 
-                r = UpdateBLL.UpdateApp("bll_app", "1.0.1", folder + "\\a.exe", url, Md5ToString.MD5File(pkg), null);
+                r = UpdateBLL.UpdateApp("bll_app", "1.0.1", folder + "\\bllprobe.exe", url, Md5ToString.MD5File(pkg), null);
                 Assert.Equal(ResultCode.Success, r.ResultCode);
-                Assert.Equal("v2", File.ReadAllText(Path.Combine(appDir, "a.exe")));
-                UpdateBLL.UpdateAppRollback("bll_app", folder + "\\a.exe");
-                Assert.Equal("v1", File.ReadAllText(Path.Combine(appDir, "a.exe")));
+                Assert.Equal("v2", File.ReadAllText(Path.Combine(appDir, "bllprobe.exe")));
+                UpdateBLL.UpdateAppRollback("bll_app", folder + "\\bllprobe.exe");
+                Assert.Equal("v1", File.ReadAllText(Path.Combine(appDir, "bllprobe.exe")));
             }
             finally
             {

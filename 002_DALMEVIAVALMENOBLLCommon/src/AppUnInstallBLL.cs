@@ -32,7 +32,15 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 if (progress != null) progress("正在关闭应用", 3, 1, null);
                 if (!string.IsNullOrEmpty(installPath))
                 {
-                    AppOpenClose.CloseApp(appid, installPath);
+                    try
+                    {
+                        AppOpenClose.CloseApp(appid, installPath);
+                    }
+                    catch (InvalidOperationException ex)
+                    {
+                        //遍历进程时有进程退出
+                        LogHelper.ErrorLog(typeof(AppUnInstallBLL).ToString() + ".UnInstallApp关闭应用", ex);
+                    }
                 }
                 if (progress != null) progress("正在删除应用", 3, 2, null);
                 if (!DeleteAppDirectory(appid, installPath))

@@ -328,8 +328,17 @@ namespace DALMEVIA.VALMENO.BLL
         /// </summary>
         private static bool CloseRunningApp(string appid, string installPath, AppIsRunHandler isRun)
         {
-            if (string.IsNullOrEmpty(installPath) || !AppOpenClose.IsAppRun(appid, installPath))
+            try
             {
+                if (string.IsNullOrEmpty(installPath) || !AppOpenClose.IsAppRun(appid, installPath))
+                {
+                    return true;
+                }
+            }
+            catch (InvalidOperationException ex)
+            {
+                //遍历进程时有进程退出，视为应用未运行
+                LogHelper.ErrorLog("检查应用是否运行失败：" + appid, ex);
                 return true;
             }
             if (isRun != null && !isRun())

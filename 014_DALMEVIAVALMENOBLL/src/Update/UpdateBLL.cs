@@ -620,7 +620,15 @@ namespace DALMEVIA.VALMENO.BLL.Update
                 return result;
             }
             Report(progress, "正在关闭应用", 4, 2, par1);
-            AppOpenClose.CloseApp(appid, installPath ?? "");
+            try
+            {
+                AppOpenClose.CloseApp(appid, installPath ?? "");
+            }
+            catch (InvalidOperationException ex)
+            {
+                //遍历进程时有进程退出
+                LogHelper.ErrorLog("关闭应用失败：" + appid, ex);
+            }
 
             string appsRoot = GetAppsRootPath();
             string folder = GetAppFolderName(installPath);
