@@ -99,8 +99,10 @@ namespace Tests
         {
             string user = "bll-user-" + Guid.NewGuid(), id = Guid.NewGuid().ToString();
             NoticeControlBll bll = new NoticeControlBll();
+            LoginSuccessInfo oldLogin = UserAndSoftInfo.loginReturnInfo;
             try
             {
+                UserAndSoftInfo.loginReturnInfo = new LoginSuccessInfo() { USER_ID = user };
                 NoticeModel n = new NoticeModel()
                 {
                     ID = id, TITLE = "通知", CONTENT = "内容", ReadNotice = "0", INFOTYPE = 1, ISSHOW = "0", popupType = "0",
@@ -114,6 +116,7 @@ namespace Tests
             }
             finally
             {
+                UserAndSoftInfo.loginReturnInfo = oldLogin;
                 dal.ExecuteNonQuery("delete from Notice where USERID=@u", new IDataParameter[] { new SQLiteParameter("@u", user) });
             }
         }
