@@ -119,7 +119,7 @@ namespace DALMEVIA.VALMENO.MainApp
             //启动方
             if (args[0].ToLower() == "startapp")
             {
-                MainAppUpdateBLL.instance.Starter = StarterType.TaskMgr;
+                MainAppUpdateBLL.instance.Starter = StarterType.StartApp;
             }
             else if (args[0].ToLower() == "updateapp")
             {
@@ -193,7 +193,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     return false;
                 }
 
-                if (MainAppUpdateBLL.instance.Starter == StarterType.TaskMgr)
+                if (MainAppUpdateBLL.instance.Starter == StarterType.StartApp)
                 {
                     Log.WriteLog("自检不通过，启动器发起的。程序损坏，请卸载重新安装");
                     MessageBoxHelper.Show("程序损坏，请卸载重新安装。", "提示");
@@ -231,7 +231,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 Log.WriteLog("开启后台进程：升级程序升级流程");
 
                 //启动方为启动器，则修复升级程序（升级程序无响应，才会走此步）
-                if (MainAppUpdateBLL.instance.Starter == StarterType.TaskMgr)
+                if (MainAppUpdateBLL.instance.Starter == StarterType.StartApp)
                 {
                     Log.WriteLog("启动方为启动器，则修复升级程序（升级程序无响应，才会走此步）");
                     RepairUpdateApp();

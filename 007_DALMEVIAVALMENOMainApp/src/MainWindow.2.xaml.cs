@@ -951,7 +951,7 @@ namespace DALMEVIA.VALMENO.MainApp
         /// <summary>
         /// 登录后续业务
         /// </summary>
-        public void SuccessLogin()
+        public void SuccessLogin(string from = "")
         {
             Init();
             miSysSet.IsEnabled = true;

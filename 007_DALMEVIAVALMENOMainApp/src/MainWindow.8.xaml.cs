@@ -33,6 +33,62 @@ namespace DALMEVIA.VALMENO.MainApp
 	{
 		public static object obj = new object();
 
+		#region 界面元素（InitializeComponent 中创建）
+		internal MainWindow ZXTEMainWindow;
+		internal Border bd2;
+		internal Grid gdGuide;
+		internal Image imgGuide;
+		internal TextBlock tbGuideSkip;
+		internal Image imgIKnow;
+		internal Image imgGuideShowNext;
+		internal Grid gdMain;
+		internal Grid gridTop;
+		internal ColumnDefinition col_btnLeft;
+		internal ColumnDefinition navWidthCol;
+		internal ColumnDefinition col_btnRight;
+		internal ColumnDefinition col_topRight;
+		internal Image logoImage;
+		internal Image btnleft;
+		internal TabControl tabtopPanl;
+		internal Image btnright;
+		internal Grid rightTopGrid;
+		internal Grid loginGrid;
+		internal Button btnLogin;
+		internal Button btnReg;
+		internal Grid loginedGrid;
+		internal Image userAvatar;
+		internal TextBlock nsrmc;
+		internal Button nsrDropDownButton;
+		internal MenuItem mitems;
+		internal MenuItem miSysSet;
+		internal MenuItem ProxySet;
+		internal MenuItem Operational;
+		internal MenuItem mHelptaxSet;
+		internal MenuItem mabort;
+		internal MenuItem mExt;
+		internal Button min;
+		internal Button max;
+		internal Image maxOrRestoreImage;
+		internal Button x;
+		internal Grid gridCenter;
+		internal Grid gdcenter;
+		internal Grid dpcenter;
+		internal Grid pluginMainUIPanel;
+		internal TextBlock noInternetLabel;
+		internal Grid gridFullRegionContainer;
+		internal TextBlock lblcopyrght;
+		internal TextBlock taxState;
+		internal TextBlock startServer;
+		internal Image stpBG;
+		internal Image logoConver;
+		internal Image navConver;
+		internal Image loginConver;
+		internal Image menuConver;
+		internal Image newMainStpBG;
+		private bool _contentLoaded;
+		#endregion
+
+
 
 		/// <summary>
 		/// Each call builds a new floating window. It is placed before it is shown, so it never
@@ -293,6 +349,12 @@ namespace DALMEVIA.VALMENO.MainApp
 			Grid.SetRow(gridFullRegionContainer, 0);
 			Grid.SetRowSpan(gridFullRegionContainer, 3);
 			gdMain.Children.Add(gridFullRegionContainer);
+			// 插件按名称查找的容器（FindName）：整区容器
+			NameScope.SetNameScope(this, new NameScope());
+			foreach (string containerName in new string[] { "grdRightUIContainer", "MainContent", "Grid_PluginContainer", "frameMain" })
+			{
+				this.RegisterName(containerName, gridFullRegionContainer);
+			}
 
 			// 底部状态栏
 			Grid bottomGrid = new Grid();

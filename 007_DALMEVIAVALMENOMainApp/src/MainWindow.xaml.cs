@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Timers;
 using System.Windows;
@@ -70,8 +71,6 @@ namespace DALMEVIA.VALMENO.MainApp
         private IPlugin _oldMainPage;
         private double navBarWidth;
         private bool _isLoginShown;
-        private DateTime? _lastRunJumpJsTime;
-        private string _lastOpentType;
         private List<IndexButton> _lstconfigButtons;
         private List<IndexButton> _lstnoticeButtons;
         private System.Timers.Timer _timer;
@@ -102,7 +101,7 @@ namespace DALMEVIA.VALMENO.MainApp
         public static extern int WinExec(string exeName, int operType);
 
 
-        private void Init()
+        public void Init()
         {
             if (!SystemHelper.IsConnectedInternet())
             {

@@ -1,0 +1,162 @@
+using System.Windows;
+using DALMEVIA.VALMENO.MainApp.UserRegPage;
+
+namespace DALMEVIA.VALMENO.MainApp
+{
+    /// <summary>
+    /// 其他窗口/插件按名称（含反射）调用的主窗体方法，转到主窗体已有的实现上
+    /// </summary>
+    public partial class MainWindow : Window, IMainForm
+    {
+        /// <summary>
+        /// 本地快捷登录事件
+        /// </summary>
+        public event AutoLogin autoLogin;
+
+        /// <summary>
+        /// 显示本地登录界面（个人/管理用户）
+        /// </summary>
+        public void Login(bool isback)
+        {
+            ShowLoginMain(new LoginMainNew(gdcenter, dpcenter, isback));
+        }
+
+        /// <summary>
+        /// 返回本地登录界面，logintype："1" 个人用户，"0" 管理用户
+        /// </summary>
+        public void LoginTurn(string logintype)
+        {
+            ShowLoginMain(new LoginMainNew(gdcenter, dpcenter, logintype));
+        }
+
+        public void GotoLoginUI(string logintype)
+        {
+            LoginTurn(logintype);
+        }
+
+        public void ReLoadMain(string from)
+        {
+            ShowLoginMain(new LoginMainNew(gdcenter, dpcenter));
+        }
+
+        private void ShowLoginMain(LoginMainNew loginMain)
+        {
+            tabtopPanl.SelectedIndex = -1;
+            gdcenter.Children.Clear();
+            gridFullRegionContainer.Visibility = Visibility.Hidden;
+            dpcenter.Visibility = Visibility.Hidden;
+            gdcenter.Visibility = Visibility.Visible;
+            gdcenter.Children.Add(loginMain);
+        }
+
+        /// <summary>
+        /// 本地登录成功后显示主界面
+        /// </summary>
+        public void ShowMainPanel()
+        {
+            gdcenter.Children.Clear();
+            gdcenter.Visibility = Visibility.Collapsed;
+            dpcenter.Visibility = Visibility.Visible;
+            SuccessLogin();
+            tabtopPanl.SelectedIndex = 0;
+        }
+
+        public void UpdateLogLabel()
+        {
+            ShowMainPanel();
+        }
+
+        public void SwitchUser(bool isback)
+        {
+            Login();
+        }
+
+        public void SetSelectedTab(string title)
+        {
+            JumpToPlugin(title);
+        }
+
+        public void MaskWindow()
+        {
+            ShowMainShade();
+        }
+
+        public void SetMaskWindow()
+        {
+            ShowMainShade();
+        }
+
+        public void CloseWindow()
+        {
+            HiddenMainShade();
+        }
+
+        public void ResetWindow()
+        {
+            HiddenMainShade();
+        }
+
+        public void ShowNetMessage()
+        {
+            NetworkState();
+        }
+
+        /// <summary>
+        /// 刷新消息中心（未读数）
+        /// </summary>
+        public void RefreshMessage()
+        {
+            if (_plugins != null && _plugins.ContainsKey("MessageCenter"))
+            {
+                _plugins["MessageCenter"].PluginMainFormShow(null);
+            }
+        }
+
+        public void GetUnReadCount()
+        {
+            RefreshMessage();
+        }
+
+        public void RefushMsg()
+        {
+            RefreshMessage();
+        }
+
+        /// <summary>
+        /// 取消订阅消息
+        /// </summary>
+        public void StopMq(string[] topics)
+        {
+            MqttClientUtil.GetInstance().Unsubscribe(topics);
+        }
+
+        /// <summary>
+        /// 修改手机号/邮箱前校验验证码，type：1 手机，0 邮箱
+        /// </summary>
+        public bool CheckVerificationCode(string account, int type)
+        {
+            BaseForm form = new BaseForm();
+            form.Width = 461;
+            form.Height = 324;
+            form.lbltitle.Text = type == 1 ? "修改手机号" : "修改邮箱";
+            form.Title = form.lbltitle.Text;
+            form.gdMain.Children.Add(new CheckoutVerificationCode(form, account, type));
+            return form.ShowDialog() == true;
+        }
+
+        /// <summary>
+        /// 登记/关联企业，type 为 "1" 时关联企业；关联成功返回 true
+        /// </summary>
+        public bool TaxCertificateShow(string title, string type)
+        {
+            BaseForm form = new BaseForm();
+            form.Width = 540;
+            form.Height = 460;
+            form.lbltitle.Text = title;
+            form.Title = title;
+            EnterpriseReg er = new EnterpriseReg(form, "", type == "1");
+            form.gdMain.Children.Add(er);
+            return form.ShowDialog() == true;
+        }
+    }
+}
