@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using DALMEVIA.VALMENO.BLL.Common;
 using System.Threading;
 using DALMEVIA.VALMENO.BLL.Update;
+using DALMEVIA.VALMENO.BLL;
 using DALMEVIA.VALMENO.Common.Controls;
 using DALMEVIA.VALMENO.Common.Library.ServiceWnd;
 using DALMEVIA.VALMENO.MainApp.ServiceWnd;

@@ -1,4 +1,6 @@
 using System;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 
 namespace DALMEVIA.VALMENO.BLL.Model
 {
@@ -71,5 +73,42 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// 父级Id
         /// </summary>
         public string pid;
+
+        public string openType;
+
+        public string openUrl;
+
+        private ImageBrush _picBtn;
+        private ImageBrush _pic2Btn;
+
+        /// <summary>
+        /// 按钮图片（picUrl）
+        /// </summary>
+        public ImageBrush picBtn
+        {
+            get
+            {
+                if (_picBtn == null && !string.IsNullOrEmpty(picUrl))
+                {
+                    _picBtn = new ImageBrush(new BitmapImage(new Uri(picUrl, UriKind.Absolute)));
+                }
+                return _picBtn;
+            }
+        }
+
+        /// <summary>
+        /// 鼠标悬停时的按钮图片（pic2Urls）
+        /// </summary>
+        public ImageBrush pic2Btn
+        {
+            get
+            {
+                if (_pic2Btn == null && !string.IsNullOrEmpty(pic2Urls))
+                {
+                    _pic2Btn = new ImageBrush(new BitmapImage(new Uri(pic2Urls, UriKind.Absolute)));
+                }
+                return _pic2Btn;
+            }
+        }
     }
 }

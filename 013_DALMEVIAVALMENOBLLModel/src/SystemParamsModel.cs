@@ -17,6 +17,10 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// 系统参数实体集合
         /// </summary>
         public List<SystemParamInfo> LIST { get; set; }
+        /// <summary>
+        /// 按键查询时的参数值（getPsystemValueByKey）
+        /// </summary>
+        public SysParamObj data { get; set; }
     }
 
     public class SystemParamInfo{
@@ -36,5 +40,14 @@ namespace DALMEVIA.VALMENO.BLL.Model
             public DateTime UpdateDateStr { get; set; }
 
             public DateTime CreateDateStr { get; set; }
+
+            /// <summary>
+            /// 弹窗尺寸参数（PopupWindowSize）：居中、右下角弹窗的高宽，消息中间页地址
+            /// </summary>
+            public string CWindowH { get; set; }
+            public string CWindowWidth { get; set; }
+            public string RDWindowH { get; set; }
+            public string RDWindowWidth { get; set; }
+            public string URL { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace DALMEVIA.VALMENO.BLL.Model
     /// All members are static, so there is one session per process, shared by every caller without
     /// locking. Values persist until overwritten, and reference members stay null until assigned.
     /// </summary>
-    public class UserAndSoftInfo
+    public partial class UserAndSoftInfo
     {
         public static string orgID { get; set; }
         public static string taxpayer_No { get; set; }
