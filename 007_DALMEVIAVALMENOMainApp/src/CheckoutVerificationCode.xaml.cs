@@ -23,6 +23,19 @@ namespace DALMEVIA.VALMENO.MainApp
         private Timer timer = new Timer();
         private int count = 60;//总共60秒
 
+        #region 界面文字
+        private string MobilePhone = "手机号：";
+        private string Mail = "邮箱：";
+        private string Send = "发送验证码";
+        private string Second = "秒";
+        private string Waiting_to60s = "60秒";
+        private string Update_success = "修改成功";
+        private string Please_input_the_mobile_phone_number = "请输入手机号";
+        private string Mobile_phone_number_is_illegal = "手机号不合法";
+        private string Please_type_in_the_mail_address = "请输入邮箱地址";
+        private string The_email_address_is_illegal = "邮箱地址不合法";
+        #endregion
+
         /// <summary>
         /// 构造函数
         /// </summary>

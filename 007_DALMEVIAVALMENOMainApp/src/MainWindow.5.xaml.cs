@@ -310,7 +310,7 @@ namespace DALMEVIA.VALMENO.MainApp
                         UpgradeApp(param, true);
                     }
                     break;
-                case MessageType.WM_CALLBACKAPP:
+                case MessageType.WM_OPENAPPCALLBACK:
                     {
                         string param = getStringFromParam((IntPtr)lParam);
                         OpenAppCallBack(param);
@@ -365,7 +365,7 @@ namespace DALMEVIA.VALMENO.MainApp
                         Login();
                     }
                     break;
-                case MessageType.WM_H5MESSAGEBACK:
+                case MessageType.WM_POSTH5MESSAGE:
                     {
                         string param = getStringFromParam((IntPtr)lParam);
                         String[] pass = param.Split('▓');
@@ -380,7 +380,7 @@ namespace DALMEVIA.VALMENO.MainApp
                         refreshJWT(param);
                     }
                     break;
-                case MessageType.WM_SETCOVER:
+                case MessageType.WM_SETWINDOWCONVER:
                     {
                         string param = getStringFromParam((IntPtr)lParam);
                         String[] pass = param.Split('▓');
@@ -390,7 +390,7 @@ namespace DALMEVIA.VALMENO.MainApp
                         }));
                     }
                     break;
-                case MessageType.WM_CLOSECOVER:
+                case MessageType.WM_UNSETWINDOWCONVER:
                     {
                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
@@ -399,18 +399,18 @@ namespace DALMEVIA.VALMENO.MainApp
                         }));
                     }
                     break;
-                case MessageType.WN_UPDATE_VALUEADDEDSCORE:
+                case MessageType.WM_UPDATESCORES:
                     {
                         string param = getStringFromParam((IntPtr)lParam);
                         updateUserScore(param);
                     }
                     break;
-                case MessageType.WM_REINITJS:
+                case MessageType.WM_REINIT:
                     {
                         Init();
                     }
                     break;
-                case MessageType.WM_CEFLOGINCOMPLETE:
+                case MessageType.WM_CEFLOADCOMPLETE:
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         string page = getStringFromParam((IntPtr)lParam);
@@ -429,7 +429,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     }
                     break;
 
-                case MessageType.WM_OPENPRODUCTIDE:
+                case MessageType.WM_OPENPRODUCT:
                     {
                         string param = getStringFromParam((IntPtr)lParam);
                         OpenProduct(param);
@@ -441,22 +441,22 @@ namespace DALMEVIA.VALMENO.MainApp
                         OpenCmd(param);
                     }
                     break;
-                case (MessageType.WN_OPENFULLSCREENCOVER):
+                case (MessageType.WM_SHOWFULLSCREENCOVER):
                     {
                         OpenFullScreenCover();
                         break;
                     }
-                case (MessageType.WN_CLOSEFULLSCREENCOVER):
+                case (MessageType.WM_HIDEFULLSCREENCOVER):
                     {
                         HideFullScreenCover();
                         break;
                     }
-                case MessageType.WN_USERREGISTER:
+                case MessageType.WM_JUMPTOREGISTER:
                     {
                         UserRegister();
                         break;
                     }
-                case MessageType.WN_JUMPTOPAGE:
+                case MessageType.WM_JUMPTOPAGE:
                     {
                         String param = getStringFromParam((IntPtr)lParam);
                         JumpToPage(param);

@@ -74,7 +74,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 // come back over the popup.
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    SystemHelper.SendCustomMessage(MessageType.Message_UserInfo_Close, "", 0);
+                    SystemHelper.SendCustomMessage(MessageType.WM_GETFOCUSWINDOW, "", 0);
                 }));
             }
         }
