@@ -5,7 +5,6 @@ using System.Windows;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
-using DALMEVIA.VALMENO.Framework.Service;
 using DALMEVIA.VALMENO.Framework;
 using System.Windows.Media;
 using System.Windows.Controls;

@@ -16,20 +16,10 @@ using System.Threading;
 using DALMEVIA.VALMENO.BLL.Update;
 using DALMEVIA.VALMENO.BLL;
 using DALMEVIA.VALMENO.Common.Controls;
-using DALMEVIA.VALMENO.Common.Library.ServiceWnd;
-using DALMEVIA.VALMENO.MainApp.ServiceWnd;
-using DALMEVIA.VALMENO.BLL.Model.ReturnModel;
-using DALMEVIA.VALMENO.MainApp.Send;
 using Newtonsoft.Json;
-using DALMEVIA.VALMENO.BLL.ModuleCommunicationWec;
-using M2Mqtt;
-using M2Mqtt.Messages;
-using DALMEVIA.VALMENO.Framework.Entities;
 using DALMEVIA.VALMENO.Plugin;
-using DALMEVIA.VALMENO.Plugin.DataCollection.Automatic;
 using CefSharp.WinForms;
 using veltelix;
-using DALMEVIA.VALMENO.Plugin.CEFLibrary;
 
 namespace DALMEVIA.VALMENO.MainApp
 {

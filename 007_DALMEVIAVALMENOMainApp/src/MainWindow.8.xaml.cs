@@ -17,13 +17,9 @@ using System.Runtime.Remoting.Contexts;
 using veltelix;
 using System.Net.NetworkInformation;
 using System.Windows.Threading;
-using DALMEVIA.VALMENO.BLL.Model.Common;
-using DALMEVIA.VALMENO.BLL.Control;
-using DALMEVIA.VALMENO.BLL.Control.MainForm;
 using CefSharp;
 using CefSharp.WinForms;
 using DALMEVIA.VALMENO.Plugin.CEFBrowserPlugin;
-using DALMEVIA.VALMENO.BLL.Common.Native.CJKFP;
 using SocketLibrary.Common;
 using SocketLibrary.Command;
 

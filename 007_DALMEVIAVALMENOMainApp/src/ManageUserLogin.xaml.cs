@@ -12,10 +12,7 @@ using DALMEVIA.VALMENO.Common.Controls;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.MainApp.UserRegPage;
 using System.ComponentModel;
-using DALMEVIA.VALMENO.BLL.Controls.Controls;
 using DALMEVIA.VALMENO.BLL.Controls;
-using Common.Util;
-using DALMEVIA.Domin;
 
 namespace DALMEVIA.VALMENO.MainApp
 {

@@ -11,7 +11,6 @@ using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Framework.ClassLib;
 using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.Common.Controls;
-using DALMEVIA.VALMENO.Framework.DBHelper;
 using System.Timers;
 using DALMEVIA.VALMENO.MainApp.UserRegPage;
 
