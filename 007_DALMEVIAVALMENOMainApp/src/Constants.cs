@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
@@ -160,22 +159,6 @@ namespace DALMEVIA.VALMENO.MainApp
     public enum EnumConfigInfo
     {
         MobilePartten
-    }
-
-    /// <summary>
-    /// ini 文件读取
-    /// </summary>
-    public static class OperateIniFile
-    {
-        [DllImport("kernel32")]
-        private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
-
-        public static string Read(string section, string key, string path)
-        {
-            StringBuilder temp = new StringBuilder(1024);
-            GetPrivateProfileString(section, key, "", temp, 1024, path);
-            return temp.ToString();
-        }
     }
 
     /// <summary>
