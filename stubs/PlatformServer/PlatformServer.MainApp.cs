@@ -1,0 +1,108 @@
+// Stand-in for the platform server: the main app's (007) calls. getNavList answers the navigation list
+// (the plug-ins of this build by their dll and class names, given out of pluginIndex order), getPsystemValueByKey
+// a system parameter (PopupWindowSize: the popup window sizes and the message middle page), getPopupWindowCount
+// how many popups to show for an occasion (none until SetPopups says so), logout forgets the caller's tokens.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace PlatformServer
+{
+    public partial class PlatformServer
+    {
+        readonly Dictionary<string, string> _systemParams = new Dictionary<string, string>
+        {
+            { "PopupWindowSize", JsonConvert.SerializeObject(new { CWindowH = "500", CWindowWidth = "700", RDWindowH = "300", RDWindowWidth = "400", URL = "" }) },
+        };
+        readonly Dictionary<string, object> _popups = new Dictionary<string, object>();
+
+        /// <summary>Sets a system parameter's value (a JSON string for PopupWindowSize).</summary>
+        public void SetSystemParam(string key, string value)
+        {
+            lock (_systemParams) _systemParams[key] = value;
+        }
+
+        /// <summary>Sets the popups to show for openType (1 start, 2 individual login, 3 manager login, 4 before a video).</summary>
+        public void SetPopups(string openType, int centerCount, int cornerCount, string url)
+        {
+            lock (_popups) _popups[openType] = new { centerCount, cornerCount, url, openType };
+        }
+
+        /// <summary>The navigation list: the browser pages (type 1) and this build's plug-in dlls (type 3).</summary>
+        public static object[] NavList(string baseUrl)
+        {
+            return new object[]
+            {
+                Nav(5, "My366", "我的366", 3, "DALMEVIA.VALMENO.Plugin.My366", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "1"),
+                Nav(1, "CEFMainPage", "首页", 1, "", "", baseUrl + "h5/index.html", "0"),
+                Nav(3, "AppCenter", "应用中心", 3, "DALMEVIA.VALMENO.Plugin.AppCenter", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "0"),
+                Nav(2, "MainPage", "办税服务", 3, "DALMEVIA.VALMENO", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "0"),
+                Nav(4, "UserCenter", "用户中心", 3, "DALMEVIA.VALMENO.Plugin.UserCenter", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "1"),
+                Nav(6, "loginUser", "登录", 1, "", "", baseUrl + "h5/login.html", "0"),
+                Nav(7, "regUser", "注册", 1, "", "", baseUrl + "h5/register.html", "0"),
+            };
+        }
+
+        static object Nav(int index, string name, string title, int type, string dll, string cls, string url, string needLogin)
+        {
+            return new
+            {
+                pluginID = index,
+                pluginName = name,
+                pluginClass = cls,
+                pluginTitle = title,
+                pluginType = type,
+                pluginUrl = url,
+                pluginDll = dll,
+                pluginIndex = index,
+                isNeedLogin = needLogin,
+                CanCloseMainApp = "1",
+            };
+        }
+
+        [Call("getNavList", Auth = true)]
+        Reply GetNavList(Call call)
+        {
+            if (!CheckSign(call.Json as JObject))
+                return Reply.Status143("400", "签名错误", null);
+            return Reply.Status143("200", "成功", NavList(call.BaseUrl));
+        }
+
+        [Call("getPsystemValueByKey", Auth = true)]
+        Reply GetSystemValueByKey(Call call)
+        {
+            string key = call.Value("key");
+            string value;
+            lock (_systemParams)
+            {
+                if (key == null || !_systemParams.TryGetValue(key, out value))
+                    return Reply.Status143("0", "没有该参数：" + key, null);
+            }
+            return Reply.Status143("200", "成功", new { value });
+        }
+
+        [Call("getPopupWindowCount", Auth = true)]
+        Reply GetPopupWindowCount(Call call)
+        {
+            string openType = call.Value("openType");
+            object data;
+            lock (_popups)
+            {
+                if (openType == null || !_popups.TryGetValue(openType, out data))
+                    data = new { centerCount = 0, cornerCount = 0, url = "", openType };
+            }
+            return Reply.Status143("200", "成功", data);
+        }
+
+        /// <summary>Forgets the caller's token pair: it must get new tokens (getJwt) to go on.</summary>
+        [Call("logout", Auth = true)]
+        Reply Logout(Call call)
+        {
+            string access = call.Header("accessToken");
+            lock (_tokens) _tokens.RemoveAll(t => t.Access == access);
+            return Reply.Status143("200", "退出成功", null);
+        }
+    }
+}
