@@ -102,5 +102,20 @@ namespace DALMEVIA.VALMENO.Framework
         WM_UPDATEUSERINFO = WM_USER + 44,/*更新个人中心的用户信息*/
         WM_SETJWT = WM_USER + 45,/*设置token给h5窗口*/
         WM_SHOWCLOSE= WM_USER + 46,/*显示关闭按钮*/
+        // 主窗体（007）WndProc 处理的消息
+        WM_SETCEFWINDOWHEADER = WM_USER + 47,/*设置cef弹窗的标题栏（窗口ID▓是否显示▓标题）*/
+        WM_UPDATEAPP = WM_USER + 48,/*安装应用*/
+        WM_NOTIFYLOGOUT = WM_USER + 49,/*通知退出登录*/
+        WM_CHANGEMAINPAGE = WM_USER + 50,/*切换主界面标签*/
+        WM_NEWLOGIN = WM_USER + 51,/*打开登录页*/
+        WM_REFLUSHJWT = WM_USER + 52,/*按参数刷新jwt*/
+        WM_GETFOCUSWINDOW = WM_USER + 53,/*隐藏个人信息浮窗*/
+        WM_USERLOGOUT = WM_USER + 54,/*用户退出登录*/
+        // 004、005 发出的同一消息的另一名称
+        MqMain_Refresh_Req = WM_REFLUSHJWT,
+        MSG_SHOWEXBROWSER = WM_OPENLINKWITHSYSTEMBROWSER,
+        MSG_NEWBROWSER = WM_OPENLINKWITHZXTBROWSER,
+        MSG_DESKTOP_SHOW_NOTIFIAL_WINDOW = WM_SHOWNOTIFYWINDOW,
+        MSG_DESKTOP_SHOW_LARGE_NOTIAL_WINDOW = WM_SHOWLARGENOTIFYWINDOW,
     };
 }
