@@ -4,20 +4,16 @@ using System.Reflection;
 namespace DALMEVIA.VALMENO.Framework
 {
     /// <summary>
-    /// 按名称调用对象的方法（插件只需有同名、同参数类型的方法）
+    /// 反射调用：主程序调用插件上不在 IPlugin 中的方法（RunJS、LoadUrl、CloseBrowser 等）
     /// </summary>
-    public class ReflectionService
+    public static class ReflectionService
     {
         /// <summary>
-        /// 调用 obj 的方法 methodName（参数类型 paramTypes），返回其返回值；对象为空或没有该方法时返回 null。
+        /// 调用 obj 上参数类型为 paramTypes 的公共实例方法 methodName，返回其结果；没有这个方法时返回 null
         /// </summary>
         public static object ReflectInvokeMethod(object obj, string methodName, Type[] paramTypes, object[] paramValues)
         {
-            if (obj == null)
-            {
-                return null;
-            }
-            MethodInfo method = obj.GetType().GetMethod(methodName, paramTypes ?? Type.EmptyTypes);
+            MethodInfo method = obj.GetType().GetMethod(methodName, paramTypes);
             if (method == null)
             {
                 return null;
