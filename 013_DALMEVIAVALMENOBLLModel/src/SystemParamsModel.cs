@@ -18,7 +18,7 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// </summary>
         public List<SystemParamInfo> LIST { get; set; }
         /// <summary>
-        /// 按键查询时的参数值（getPsystemValueByKey）
+        /// 按键查询的参数（getPsystemValueByKey 的 data）
         /// </summary>
         public SysParamObj data { get; set; }
     }
