@@ -252,7 +252,7 @@ namespace DALMEVIA.VALMENO.MainApp
             // result and rethrows anything the download threw.
             _downloadResult = task.EndInvoke(r);
 
-            if (_downloadResult == ResultTypeEnum.Success)
+            if (_downloadResult == ResultTypeEnum.OK)
             {
                 UpdateLog.WriteLog(_model.AppID, "下载完成");
 
@@ -279,12 +279,12 @@ namespace DALMEVIA.VALMENO.MainApp
                         tbTishi.Text = "服务器连接异常,请您先检查网络状态！";
                         tbTishi2.Text = "当前应用安装失败";
                     }
-                    else if (_downloadResult == ResultTypeEnum.MD5CheckError)
+                    else if (_downloadResult == ResultTypeEnum.MD5Error)
                     {
                         tbTishi.Text = "应用安装失败！";
                         tbTishi2.Text = "当前应用安装失败,MD5校验不通过";
                     }
-                    else if (_downloadResult == ResultTypeEnum.DownLoadError)
+                    else if (_downloadResult == ResultTypeEnum.Error)
                     {
                         tbTishi.Text = "应用安装失败！";
                         tbTishi2.Text = "当前应用下载失败";

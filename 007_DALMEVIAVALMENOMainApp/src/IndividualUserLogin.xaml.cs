@@ -260,12 +260,13 @@ namespace DALMEVIA.VALMENO.MainApp
 
             //登录验证
             LoginBLL loginBLL = new LoginBLL();
-            string key = "";
+            string token = "";
+            string key = GetTokenOrKey.GetChangeKey(url, out token);
             string returnStr = "";
             if (_autoLogin)
-                returnStr = loginBLL.ChekedLogin(_account, _password, _taxId, url, localIP, out key);
+                returnStr = loginBLL.ChekedLogin(_account, _password, _taxId, "", url, localIP, token, key);
             else
-                returnStr = loginBLL.ChekedLogin(UserAndSoftInfo.userName, UserAndSoftInfo.passWord, UserAndSoftInfo.taxpayer_No, url, localIP, out key);
+                returnStr = loginBLL.ChekedLogin(UserAndSoftInfo.userName, UserAndSoftInfo.passWord, UserAndSoftInfo.taxpayer_No, "", url, localIP, token, key);
 
             if (returnStr == "0") //登录异常 
             {

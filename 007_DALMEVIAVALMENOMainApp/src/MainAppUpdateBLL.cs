@@ -419,7 +419,7 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 Log.WriteLog("备份升级程序");
                 updateResult = UpdateBLL.BakUpdateApp(null);
-                if (updateResult.ResultCode == ResultCode.Failure)
+                if (updateResult.ResultCode == ResultCode.Error)
                 {
                     Log.WriteLog("备份升级程序失败");
                     UpdateFail(upModel, "升级失败，请重试。");
@@ -436,7 +436,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 Log.WriteLog("下载升级包");
                 string upFilePath = UpdateBLL.GetAppUpdateZipFilePath("DALMEVIA_Update");
                 updateResult = UpdateBLL.DownLoadApp(upModel.Url, upFilePath, null, null);
-                if (updateResult.ResultCode == ResultCode.Failure)
+                if (updateResult.ResultCode == ResultCode.Error)
                 {
                     Log.WriteLog("下载升级包失败");
                     UpdateFail(upModel, "下载失败，请重试。");
@@ -463,7 +463,7 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 Log.WriteLog("解压升级包");
                 updateResult = UpdateBLL.UnZipApp("DALMEVIA_Update");
-                if (updateResult.ResultCode == ResultCode.Failure)
+                if (updateResult.ResultCode == ResultCode.Error)
                 {
                     Log.WriteLog("解压升级包失败");
                     UpdateFail(upModel, "文件解压失败，请重试。");
@@ -477,7 +477,7 @@ namespace DALMEVIA.VALMENO.MainApp
             //替换
             Log.WriteLog("替换文件");
             updateResult = UpdateBLL.SetupUpdateAppUpdate();
-            if (updateResult.ResultCode == ResultCode.Failure)
+            if (updateResult.ResultCode == ResultCode.Error)
             {
                 Log.WriteLog(string.Format("替换失败：{0}", updateResult.ExceptMsg));
 

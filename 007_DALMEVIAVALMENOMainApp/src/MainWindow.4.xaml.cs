@@ -354,7 +354,7 @@ namespace DALMEVIA.VALMENO.MainApp
                             // A null result with the message "税盘信息不存在" means the device is not
                             // registered yet. It falls through to the registration dialog below.
                             // Any other error stops the check.
-                            TaxdiscModel mymodel = DALMEVIA.VALMENO.BLL.Common.TaxDiscBLL.Instance().GetTaxDiscByDiscIdNew(taxInfo.discId, taxInfo.TaxpayerId,ref errorMsg);
+                            TaxdiscModel mymodel = DALMEVIA.VALMENO.BLL.Common.TaxDiscBLL.Instance().GetTaxDiscByDiscIdNew(taxInfo.discId, taxInfo.TaxpayerId, out errorMsg);
                             if (mymodel != null)
                             {
                                 if (!string.IsNullOrEmpty(mymodel.certificatePwd))

@@ -26,7 +26,6 @@ using System.Net.NetworkInformation;
 using DALMEVIA.VALMENO.BLL.Update;
 using Microsoft.Practices.Prism.PubSubEvents;
 using DALMEVIA.VALMENO.BLL.Common;
-using FORM_NOTIFY = DALMEVIA.VALMENO.BLL.Common.FORM_NOTIFY;
 using DALMEVIA.VALMENO.MainApp.Notice;
 
 namespace DALMEVIA.VALMENO.MainApp

@@ -219,17 +219,17 @@ namespace DALMEVIA.VALMENO.MainApp
                 }
                 else
                 {
-                    if (rtype == ResultTypeEnum.Exception)
+                    if (rtype == ResultTypeEnum.NetError)
                     {
                         code = "301";
                         msg = "服务器连接异常,请您先检查网络状态！";
                     }
-                    else if (rtype == ResultTypeEnum.DownLoadValidateFailed)
+                    else if (rtype == ResultTypeEnum.MD5Error)
                     {
                         code = "302";
                         msg = "失败,MD5校验不通过";
                     }
-                    else if (rtype == ResultTypeEnum.DownLoadFailed)
+                    else if (rtype == ResultTypeEnum.Error)
                     {
                         code = "303";
                         msg = "下载失败,请检查网络状态！";

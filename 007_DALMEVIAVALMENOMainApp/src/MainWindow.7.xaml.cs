@@ -33,7 +33,6 @@ namespace DALMEVIA.VALMENO.MainApp
     using Point = System.Windows.Point;
     using Timer = System.Timers.Timer;
     using System.Security.Cryptography;
-    using DALMEVIA.VALMENO.Plugin.CEFBrowserPlugin.cefBrowser;
     using veltelix;
     using System.Net.Sockets;
     using System.Windows.Resources;
@@ -41,7 +40,6 @@ namespace DALMEVIA.VALMENO.MainApp
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using CefSharp;
-    using DALMEVIA.VALMENO.Common.CEFLibrary.Common;
     using System.Net.NetworkInformation;
 
     /// <summary>
@@ -188,7 +186,7 @@ namespace DALMEVIA.VALMENO.MainApp
             if (isNeedLogout == "1")
             {
                 _isNeedLogOut = true;
-                object ret = this.Dispatcher.Invoke(new Action(delegate
+                this.Dispatcher.Invoke(new Action(delegate
                 {
                     SetToUnLogin(false);
                 }));
@@ -619,7 +617,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 MessageInfo driveCheck = TaxDiskOperationHelper.DriveCheck(dllname);
                 if (driveCheck.code != 0)
                 {
-                    DriveCheckHelper.DriveInstallation(null);
+                    DriveCheckHelper.DriveInstallation(null, 0);
                 }
                 else
                 {
@@ -647,11 +645,11 @@ namespace DALMEVIA.VALMENO.MainApp
             }
             else if (cryp.code == 187)
             {
-                DriveCheckHelper.DriveInstallation(null);
+                DriveCheckHelper.DriveInstallation(null, 0);
             }
             else if (cryp.code == 185)
             {
-                DriveCheckHelper.DriveInstallation(null);
+                DriveCheckHelper.DriveInstallation(null, 0);
             }
             else
             {

@@ -1,4 +1,5 @@
 using System.Windows;
+using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.MainApp.UserRegPage;
 
 namespace DALMEVIA.VALMENO.MainApp

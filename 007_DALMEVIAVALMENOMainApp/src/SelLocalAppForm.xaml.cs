@@ -79,7 +79,7 @@ namespace DALMEVIA.VALMENO.MainApp
             var mm = this.DataContext as SelLocalAppFormViewModel;
             if (mm != null)
             {
-                if (mm.OnlineServicePanelVisible == false)
+                if (mm.OnlineServicePanelVisible != Visibility.Visible)
                 {
                     this.Visibility = Visibility.Hidden;
                 }

@@ -745,7 +745,7 @@ namespace DALMEVIA.VALMENO.MainApp
                         if (taxDiskInfo.TaxpayerId.Equals(UserAndSoftInfo.taxpayer_No))
                         {
                             string errorNo = "";
-                            TaxdiscModel _taxdiscModel = TaxDiscBLL.Instance().GetTaxDiscByDiscIdNew(taxDiskInfo.discId, taxDiskInfo.TaxpayerId, ref errorNo);
+                            TaxdiscModel _taxdiscModel = TaxDiscBLL.Instance().GetTaxDiscByDiscIdNew(taxDiskInfo.discId, taxDiskInfo.TaxpayerId, out errorNo);
                             if (_taxdiscModel != null)
                             {
                                 // A stored password is verified against the device first. The

@@ -27,6 +27,8 @@ namespace DALMEVIA.VALMENO.MainApp
         public TaxConsultingView()
         {
             InitializeComponent();
+            _customColumnPanel = gdCustomColumn;
+            gdmain = gdTaxNews;
           
             if (UserAndSoftInfo.loginReturnInfo != null)//修复：退出后自定义专栏依然存在
                 this.bdAdd.Visibility = Visibility.Visible;

@@ -213,11 +213,11 @@ namespace DALMEVIA.VALMENO.MainApp
                     TaxdiscModel model = new TaxdiscModel()
                             {
                                 discNo = data.discId,
-                                TaxpayerId = taxpayer_No,
-                                DiscType = data.stype.ToString(),
-                                IP = "",
-                                Port = "",
-                                CertificatePwd = ""
+                                taxpayerId = taxpayer_No,
+                                discType = data.stype.ToString(),
+                                ip = "",
+                                port = "",
+                                certificatePwd = ""
                             };
 
                     //打开密码窗口
@@ -227,9 +227,9 @@ namespace DALMEVIA.VALMENO.MainApp
                     if (result)
                     {
                         model = TaxDiscBLL.Instance().GetTaxDiscByDiscId(data.discId, taxpayer_No);
-                        model.CertificatePwd = pwdcer;
-                        model.IP = NetWorkHelper.GetAddressIP();
-                        model.Port = "26668";
+                        model.certificatePwd = pwdcer;
+                        model.ip = NetWorkHelper.GetAddressIP();
+                        model.port = "26668";
                         //更新注册服务UpdateTaxDiscType
                         string json;
 
@@ -239,7 +239,7 @@ namespace DALMEVIA.VALMENO.MainApp
                         }
 
                         string paras = "taxpayerId={0}&discType={1}&ip={2}&password={3}&discNo={4}&port={5}";
-                        paras = string.Format(paras, model.TaxpayerId, model.DiscType, model.IP, model.CertificatePwd, model.discNo, model.Port);
+                        paras = string.Format(paras, model.taxpayerId, model.discType, model.ip, model.certificatePwd, model.discNo, model.port);
                         json = NetRequestHelper.HttpGet(GlobalManager.instance.GetServerUrl("UpdateTaxDiscType"), paras);
                     }
                 }
@@ -262,11 +262,11 @@ namespace DALMEVIA.VALMENO.MainApp
                 taxdiscModel = new TaxdiscModel()
                     {
                         discNo = data.discId,
-                        TaxpayerId = taxpayer_No,
-                        DiscType = data.stype.ToString(),
-                        IP = "",
-                        Port = "",
-                        CertificatePwd = ""
+                        taxpayerId = taxpayer_No,
+                        discType = data.stype.ToString(),
+                        ip = "",
+                        port = "",
+                        certificatePwd = ""
                     };
                 lblStype.Text = data.type;
                 lblDiskNo.Text = taxdiscModel.discNo;
@@ -275,12 +275,12 @@ namespace DALMEVIA.VALMENO.MainApp
 
                 if (result)
                 {
-                    pwdcer = addcer._taxdiscModel.CertificatePwd;
+                    pwdcer = addcer._taxdiscModel.certificatePwd;
                     txtCertificatePwd.Password = pwdcer;
-                    taxdiscModel.CertificatePwd = pwdcer;
-                    taxdiscModel.IP = NetWorkHelper.GetAddressIP();
-                    taxdiscModel.Port = "26668";
-                    taxdiscModel.TaxpayerId = UserAndSoftInfo.taxpayer_No;
+                    taxdiscModel.certificatePwd = pwdcer;
+                    taxdiscModel.ip = NetWorkHelper.GetAddressIP();
+                    taxdiscModel.port = "26668";
+                    taxdiscModel.taxpayerId = UserAndSoftInfo.taxpayer_No;
                     //更新注册服务UpdateTaxDiscType
                     string json;
 
@@ -290,8 +290,8 @@ namespace DALMEVIA.VALMENO.MainApp
                     }
 
                     string paras = "taxpayerId={0}&discType={1}&ip={2}&password={3}&discNo={4}&port={5}";
-                    paras = string.Format(paras, taxdiscModel.TaxpayerId, taxdiscModel.DiscType, taxdiscModel.IP,
-                        taxdiscModel.CertificatePwd, taxdiscModel.discNo, taxdiscModel.Port);
+                    paras = string.Format(paras, taxdiscModel.taxpayerId, taxdiscModel.discType, taxdiscModel.ip,
+                        taxdiscModel.certificatePwd, taxdiscModel.discNo, taxdiscModel.port);
                     json = NetRequestHelper.HttpGet(GlobalManager.instance.GetServerUrl("UpdateTaxDiscType"), paras);
                     if (json.IndexOf("成功") > -1)
                     {
@@ -478,18 +478,18 @@ namespace DALMEVIA.VALMENO.MainApp
                     TaxdiscModel model = new TaxdiscModel()
                     {
                         discNo = data.discId,
-                        TaxpayerId = data.TaxpayerId,
-                        DiscType = data.stype.ToString(),
-                        IP = NetWorkHelper.GetAddressIP(),
-                        Port = "26668",
-                        CertificatePwd = txtCertificatePwd.Password
+                        taxpayerId = data.TaxpayerId,
+                        discType = data.stype.ToString(),
+                        ip = NetWorkHelper.GetAddressIP(),
+                        port = "26668",
+                        certificatePwd = txtCertificatePwd.Password
                     };
 
 
                     //更新注册服务UpdateTaxDiscType
 
                     string paras = "taxpayerId={0}&discType={1}&ip={2}&password={3}&discNo={4}&port={5}";
-                    paras = string.Format(paras, model.TaxpayerId, model.DiscType, model.IP, model.CertificatePwd, model.discNo, model.Port);
+                    paras = string.Format(paras, model.taxpayerId, model.discType, model.ip, model.certificatePwd, model.discNo, model.port);
                     string json = NetRequestHelper.HttpGet(GlobalManager.instance.GetServerUrl("UpdateTaxDiscType"), paras);
                     if (json.IndexOf("成功") > -1)
                     {

@@ -27,6 +27,20 @@ namespace DALMEVIA.VALMENO.Framework
         {
             public const string UserID_STRING = "userId";
         }
+
+        /// <summary>
+        /// 管理用户登录地址的配置键（GetServerUrl）
+        /// </summary>
+        public const string Config_ManagerServiceKey = "ManagerServiceUrl";
+        /// <summary>
+        /// 最后登录用户的键名（与网页登录写入的键相同）
+        /// </summary>
+        public const string Config_LastLoginUserAreaKey = "AreaCode";
+        public const string Config_LastLoginUserIDKey = "userId";
+        public const string Config_LastLoginUserTaxIDKey = "nsrsbh";
+        public const string Config_LastLoginUserNameKey = "userName";
+        public const string Config_LastLoginOrgIDKey = "orgId";
+        public const string Config_LastLoginTypeKey = "userType";
         private readonly string _connectionString; //发票验证数据库连接
         private readonly string _connectionClientString; //票样数据库连接
         private readonly string _connectionLog4H5 = string.Format("data source={0};password=YOUR_DB_PASSWORD", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DataBase\\log4h5.db"));

@@ -90,5 +90,14 @@ namespace DALMEVIA.VALMENO.BLL.Model
         /// 地区编码
         /// </summary>
         public string AREACODE { get; set; }
+
+        /// <summary>
+        /// 用户类型（0 个人，1 管理用户）、设备、操作系统、单位用户ID、性别（H5登录时填写）
+        /// </summary>
+        public int userType { get; set; }
+        public string deviceId { get; set; }
+        public string operateSystem { get; set; }
+        public string orgUserId { get; set; }
+        public string sex { get; set; }
     }
 }

@@ -147,12 +147,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
                     var drive = TaxDiskOperationHelper.DriveCheck(cipher);
                     if (drive.code != 0)
                     {
-                        DriveCheckHelper.DriveInstallation();
+                        DriveCheckHelper.DriveInstallation(null, 0);
                     }
                     else
                     {
                         var errorMessage = "";
-                        var taxDiskInfo = TaxDiskOperationHelper.GetTaxDiskInfo(out errorMessage, cipher);
+                        var taxDiskInfo = TaxDiskOperationHelper.GetTaxDiskInfo(ref errorMessage, cipher);
                         // A non-empty errorMessage means the read failed, even if an info object
                         // was returned. Fields are filled and locked only when there is no message
                         // and the info is non-null.
@@ -177,11 +177,11 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
                 }
                 else if (openDevice.code == 187)
                 {
-                    DriveCheckHelper.DriveInstallation();
+                    DriveCheckHelper.DriveInstallation(null, 0);
                 }
                 else if (openDevice.code == 185)
                 {
-                    DriveCheckHelper.DriveInstallation();
+                    DriveCheckHelper.DriveInstallation(null, 0);
                 }
                 else
                 {
@@ -368,7 +368,7 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             else
             {
                 var errorMessage = "";
-                var companyModel = enterpriseBLL.NewGetUserOrg(tbNsrsbh.Text, ref errorMessage);
+                var companyModel = enterpriseBLL.NewGetUserOrg(tbNsrsbh.Text, out errorMessage);
                 // An enabled tbNsrsbh means the ID was typed by hand. In that case a failed lookup
                 // stops on step 1. A disabled box (disk read or association mode) lets a null
                 // result fall through to the blank "fill in company info" step.

@@ -706,7 +706,7 @@ namespace DALMEVIA.VALMENO.MainApp.Lianxi.ViewModel
                             LogHelper.ErrorLog(this.GetType() + ".ShowAppSummary", ex);
                             // In this mode a failure shows a message box rather than the
                             // network-fault panel, so the panels stay as they were.
-                            MessageBoxHelper.Show("显示服务商信息失败！", "提示", MessageBoxButton.OK, 347);
+                            MessageBoxHelper.Show("显示服务商信息失败！", "提示", MessageBoxButton.OK, 347, 187);
                         }
                     }
 
@@ -716,11 +716,11 @@ namespace DALMEVIA.VALMENO.MainApp.Lianxi.ViewModel
                     LogHelper.WriteLog("打开应用时传入的命令参数为空或转换为string时失败！");
                     if (_funType == "1")
                     {
-                        MessageBoxHelper.Show("打开在线客服失败！", "提示", MessageBoxButton.OK, 347);
+                        MessageBoxHelper.Show("打开在线客服失败！", "提示", MessageBoxButton.OK, 347, 187);
                     }
                     else
                     {
-                        MessageBoxHelper.Show("显示服务商信息失败！", "提示", MessageBoxButton.OK, 347);
+                        MessageBoxHelper.Show("显示服务商信息失败！", "提示", MessageBoxButton.OK, 347, 187);
                     }
                 }
 
@@ -749,7 +749,7 @@ namespace DALMEVIA.VALMENO.MainApp.Lianxi.ViewModel
             AppSummaryPanelVisible = Visibility.Visible;
             this.Address = fmodel.address;
             this.FacilitatorName = fmodel.facilitatorName;
-            this.Phone = fmodel.telephone;
+            this.Phone = fmodel.phone;
             this.Email = fmodel.email;
         }
         /// <summary>
@@ -850,7 +850,7 @@ namespace DALMEVIA.VALMENO.MainApp.Lianxi.ViewModel
             else
             {
                 LogHelper.WriteLog("关闭窗口传入的参数类型不为Windows类型");
-                MessageBoxHelper.Show("请重新关闭窗口！", "提示", MessageBoxButton.OK, 347);
+                MessageBoxHelper.Show("请重新关闭窗口！", "提示", MessageBoxButton.OK, 347, 187);
             }
         }
         /// <summary>
@@ -867,7 +867,7 @@ namespace DALMEVIA.VALMENO.MainApp.Lianxi.ViewModel
             else
             {
                 LogHelper.WriteLog("关闭窗口传入的参数类型不为Windows类型");
-                MessageBoxHelper.Show("请重新关闭窗口！", "提示", MessageBoxButton.OK, 347);
+                MessageBoxHelper.Show("请重新关闭窗口！", "提示", MessageBoxButton.OK, 347, 187);
             }
         }
 
@@ -898,7 +898,7 @@ namespace DALMEVIA.VALMENO.MainApp.Lianxi.ViewModel
             else
             {
                 LogHelper.WriteLog("关闭窗口传入的参数类型不为Windows类型");
-                MessageBoxHelper.Show("请重新关闭窗口！", "提示", MessageBoxButton.OK, 347);
+                MessageBoxHelper.Show("请重新关闭窗口！", "提示", MessageBoxButton.OK, 347, 187);
             }
         }
 
