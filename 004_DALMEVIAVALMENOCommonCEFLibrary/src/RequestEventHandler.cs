@@ -51,7 +51,7 @@ namespace DALMEVIA.VALMENO.Common.CEFLibrary
         public String RequestData(String business, String strReqContent, int timeout = 5000)
         {
             ReturnDataModel returnDataModel = RequestDataHelper.RequestData(business, strReqContent, timeout);
-            return "{\"returnCode\":\""+returnDataModel.returnCode+ "\",\"returnMsg\":\""+returnDataModel.returnMsg+ "\",\"content\":\""+returnDataModel.content+"\"}";
+            return Newtonsoft.Json.JsonConvert.SerializeObject(new { returnCode = returnDataModel.returnCode ?? "", returnMsg = returnDataModel.returnMsg ?? "", content = returnDataModel.content ?? "" });
         }
     }
 }
