@@ -70,6 +70,8 @@ CREATE TABLE score_rule_config (id TEXT, rule_name TEXT, user_type TEXT, score i
   compute_rule TEXT, create_date TEXT);
 
 CREATE TABLE SYSTEMPARAMETER (ID TEXT, P_KEY TEXT, P_VALUE TEXT, BZ TEXT, CREATEDATE TEXT);
+-- 012 uploads the tax-disk information every 'timer' seconds.
+INSERT INTO SYSTEMPARAMETER (ID, P_KEY, P_VALUE, BZ, CREATEDATE) VALUES ('1', 'timer', '300', '税盘信息定时上传间隔（秒）', '2026-01-01 00:00:00');
 
 CREATE TABLE taxdisc (ID TEXT, TaxpayerId TEXT, DiscType TEXT, DiskType TEXT, discNo TEXT, identifying TEXT, IP TEXT,
   Port TEXT, CertificatePwd TEXT, Status TEXT, pwd TEXT, updatedate TEXT, isuploaded TEXT);

@@ -1,0 +1,54 @@
+using System.Web.Script.Serialization;
+using CertificateDetectionService;
+using CertificateDetectionService.Model;
+using CertificateDetectionService.TaxDiskServiceBLL;
+using DALMEVIA.VALMENO.Framework;
+using Xunit;
+
+namespace Tests
+{
+    // 012 CertificateDetectionService: what runs under Mono beneath its WPF window (MainWindow, which holds the
+    // socket server and the timers, can't load here): the server record of a disk, the timed upload's interval,
+    // the messages it reads. With the device stand-ins answering no device, 009's DriveCheckHelper never sends
+    // on port 1113, so that exchange isn't run here.
+    public class CertificateServiceTests
+    {
+        [Fact]
+        public void DiskReportedToTheServerIsFoundByItsNumberUntilDeleted()
+        {
+            Assert.NotNull(ConfiguredPlatformServer.Instance);
+            // What the device poll sends when a disk comes (MainWindow.UploadTaxInformation).
+            string webUrl = string.Format("willConnect?nsrsbh={0}&type={1}&ip={2}&pwd={3}&sbh={4}&port={5}", "91110000TEST0012", 2, "127.0.0.1", "12345678", "661200000012", "1113");
+            NetRequestHelper.HttpGet(GlobalManager.instance.GetServerUrl("Business/CertificateInformationSBUP.ashx"), webUrl);
+
+            var bll = new TaxDiscBLL();
+            TaxdiscModel disc = bll.GetTaxDiscByDiscId("661200000012", "91110000TEST0012");
+            Assert.NotNull(disc);
+            Assert.Equal("91110000TEST0012", disc.TaxpayerId);
+            Assert.Equal("2", disc.DiscType);
+            Assert.Equal("12345678", disc.CertificatePwd);
+            Assert.Null(bll.GetTaxDiscByDiscId("661200000012", "91110000OTHER"));
+
+            Assert.True(bll.DelTaxDiscByDiscNo("661200000012", "91110000TEST0012"));
+            Assert.Null(bll.GetTaxDiscByDiscId("661200000012", "91110000TEST0012"));
+            Assert.False(bll.DelTaxDiscByDiscNo("661200000012", "91110000TEST0012"));
+        }
+
+        [Fact]
+        public void TimedUploadIntervalIsTheLocalTimerParameter()
+        {
+            SystemParameterModel timer = new SystemParameterBLL().GetSystemParameterByKey("timer");
+            Assert.Equal("300", timer.P_VALUE);
+            Assert.Null(new SystemParameterBLL().GetSystemParameterByKey("no-such-key"));
+        }
+
+        [Fact]
+        public void TaxNumberOfAServiceMessageIsReadUnderBothNames()
+        {
+            var serializer = new JavaScriptSerializer();
+            ReceiveData data = serializer.Deserialize<ReceiveData>("{\"serviceId\":\"11\",\"diskId\":\"661200000012\",\"nsrsbh\":\"91110000TEST0012\"}");
+            Assert.Equal("91110000TEST0012", data.TaxpayerId);
+            Assert.Contains("\"nsrsbh\":\"91110000TEST0012\"", serializer.Serialize(new ReceiveData { serviceId = "11", nsrsbh = data.nsrsbh }));
+        }
+    }
+}
