@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Reflection;
 using System.Data.SQLite;
 using System.IO;
 using System.Threading;
@@ -23,6 +25,20 @@ namespace Tests
 
         static VeltelixTests()
         {
+            // Under Mono, the SOAP proxy's first use (System.Web.Services) switches the process to the web
+            // configuration system, which doesn't read tests/app.config, so later tests lose their server
+            // settings: make that first use here and put the application's configuration back.
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            var factory = typeof(ConfigurationManager).GetField("configFactory", BindingFlags.NonPublic | BindingFlags.Static);
+            string touch = ConfigurationManager.AppSettings["143URL"];
+            object savedSystem = system?.GetValue(null), savedFactory = factory?.GetValue(null);
+            new veltelix.EtimWebService.EtimWebService().Dispose();
+            if (savedSystem != null)
+            {
+                system.SetValue(null, savedSystem);
+                factory?.SetValue(null, savedFactory);
+            }
+
             // Global builds its paths as ApplicationBase + "DataBase\\...": on .NET the base ends with a
             // separator, under Mono's test domain it doesn't, so the tests give the paths it means.
             string appBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
