@@ -592,6 +592,27 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// <param name="taxID"></param>
         /// <param name="url"></param>
         /// <returns></returns>
+        public string ChekedLogin(string userName, string password, string taxID, string url, string ipstr, out string gykey)
+        {
+            //先交换密钥，再以密钥加密登录信息
+            string tokenStr = "";
+            gykey = "";
+            try
+            {
+                gykey = GetTokenOrKey.GetChangeKey(url, out tokenStr);
+                EncryptHelper.AESKey2 = gykey;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.ErrorLog("个人用户登录交换密钥失败", ex);
+                return "0";
+            }
+            return ChekedLogin(userName, password, taxID, "", url, ipstr, tokenStr, gykey.ToLower());
+        }
+
+        /// <summary>
+        /// 进行登录（已交换密钥），返回服务器端的数据
+        /// </summary>
         public string ChekedLogin(string userName, string password, string taxID,string orgId, string url, string ipstr,  string tokenStr,string changeKey)
         {
 
