@@ -17,12 +17,9 @@ using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Common.Controls;
-using DALMEVIA.VALMENO.BLL.Common.ClientAPP;
 using CefSharp.WinForms;
 using Newtonsoft.Json;
 using DALMEVIA.VALMENO.MainApp.Notice;
-using DALMEVIA.VALMENO.MainApp.IndexBtn;
-using DALMEVIA.VALMENO.BLL.Common.Message;
 using System.Windows.Interop;
 using TaxDiskOperationLibrary;
 using System.Security.Cryptography;
@@ -357,7 +354,7 @@ namespace DALMEVIA.VALMENO.MainApp
                             // A null result with the message "税盘信息不存在" means the device is not
                             // registered yet. It falls through to the registration dialog below.
                             // Any other error stops the check.
-                            TaxdiscModel mymodel = DALMEVIA.VALMENO.BLL.Common.TaxDiscBLL.Instance().GetTaxDiscByDiscIdNew(taxInfo.discId, taxInfo.TaxpayerId,ref errorMsg);
+                            TaxdiscModel mymodel = DALMEVIA.VALMENO.BLL.Common.TaxDiscBLL.Instance().GetTaxDiscByDiscIdNew(taxInfo.discId, taxInfo.TaxpayerId, out errorMsg);
                             if (mymodel != null)
                             {
                                 if (!string.IsNullOrEmpty(mymodel.certificatePwd))
