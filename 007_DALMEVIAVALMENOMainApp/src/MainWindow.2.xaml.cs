@@ -14,21 +14,12 @@ using System.Collections.Generic;
 using DALMEVIA.VALMENO.BLL.Common;
 using System.Threading;
 using DALMEVIA.VALMENO.BLL.Update;
+using DALMEVIA.VALMENO.BLL;
 using DALMEVIA.VALMENO.Common.Controls;
-using DALMEVIA.VALMENO.Common.Library.ServiceWnd;
-using DALMEVIA.VALMENO.MainApp.ServiceWnd;
-using DALMEVIA.VALMENO.BLL.Model.ReturnModel;
-using DALMEVIA.VALMENO.MainApp.Send;
 using Newtonsoft.Json;
-using DALMEVIA.VALMENO.BLL.ModuleCommunicationWec;
-using M2Mqtt;
-using M2Mqtt.Messages;
-using DALMEVIA.VALMENO.Framework.Entities;
 using DALMEVIA.VALMENO.Plugin;
-using DALMEVIA.VALMENO.Plugin.DataCollection.Automatic;
 using CefSharp.WinForms;
 using veltelix;
-using DALMEVIA.VALMENO.Plugin.CEFLibrary;
 
 namespace DALMEVIA.VALMENO.MainApp
 {
@@ -951,7 +942,7 @@ namespace DALMEVIA.VALMENO.MainApp
         /// <summary>
         /// 登录后续业务
         /// </summary>
-        public void SuccessLogin()
+        public void SuccessLogin(string from = "")
         {
             Init();
             miSysSet.IsEnabled = true;
