@@ -260,13 +260,12 @@ namespace DALMEVIA.VALMENO.MainApp
 
             //登录验证
             LoginBLL loginBLL = new LoginBLL();
-            string token = "";
-            string key = GetTokenOrKey.GetChangeKey(url, out token);
+            string key = "";
             string returnStr = "";
             if (_autoLogin)
-                returnStr = loginBLL.ChekedLogin(_account, _password, _taxId, "", url, localIP, token, key);
+                returnStr = loginBLL.ChekedLogin(_account, _password, _taxId, url, localIP, out key);
             else
-                returnStr = loginBLL.ChekedLogin(UserAndSoftInfo.userName, UserAndSoftInfo.passWord, UserAndSoftInfo.taxpayer_No, "", url, localIP, token, key);
+                returnStr = loginBLL.ChekedLogin(UserAndSoftInfo.userName, UserAndSoftInfo.passWord, UserAndSoftInfo.taxpayer_No, url, localIP, out key);
 
             if (returnStr == "0") //登录异常 
             {
