@@ -148,16 +148,9 @@ namespace DALMEVIA.VALMENO.BLL
                     return;
                 }
 
-                AppDownloadBLL download = new AppDownloadBLL(appid, model.AppSetupUrl, model.AppSetupMD5);
-                download.DownLoadProgress += (cur, all) =>
-                {
-                    SetProgress(appid, all, cur);
-                    progress?.Invoke("正在下载", all, cur);
-                };
-                ResultTypeEnum res = download.StartDownLoad(false);
+                ResultTypeEnum res = DownLoad(appid, model.AppSetupUrl, model.AppSetupMD5, progress);
                 if (res != ResultTypeEnum.OK)
                 {
-                    ClearAppTask(appid);
                     Fail(setupFail, AppTaskResultCode.Error, "下载安装包失败：" + res);
                     return;
                 }
@@ -180,6 +173,25 @@ namespace DALMEVIA.VALMENO.BLL
                 ClearAppTask(appid);
                 Fail(setupFail, AppTaskResultCode.Error, ex.Message);
             }
+        }
+
+        /// <summary>
+        /// 下载应用包（进度记入任务状态），失败时结束任务
+        /// </summary>
+        private ResultTypeEnum DownLoad(string appid, string url, string md5, Action<string, long, long> progress)
+        {
+            AppDownloadBLL download = new AppDownloadBLL(appid, url, md5);
+            download.DownLoadProgress += (cur, all) =>
+            {
+                SetProgress(appid, all, cur);
+                progress?.Invoke("正在下载", all, cur);
+            };
+            ResultTypeEnum res = download.StartDownLoad(false);
+            if (res != ResultTypeEnum.OK)
+            {
+                ClearAppTask(appid);
+            }
+            return res;
         }
 
         private static void AddOrgApp(AppInfoModel model, AppLocalSetupState state, string localPath)
@@ -221,16 +233,9 @@ namespace DALMEVIA.VALMENO.BLL
                     return;
                 }
 
-                AppDownloadBLL download = new AppDownloadBLL(appid, info.url, info.md5);
-                download.DownLoadProgress += (cur, all) =>
-                {
-                    SetProgress(appid, all, cur);
-                    progress?.Invoke("正在下载", all, cur);
-                };
-                ResultTypeEnum res = download.StartDownLoad(false);
+                ResultTypeEnum res = DownLoad(appid, info.url, info.md5, (msg, max, cur) => progress?.Invoke(msg, max, cur));
                 if (res != ResultTypeEnum.OK)
                 {
-                    ClearAppTask(appid);
                     Fail(fail, AppTaskResultCode.Error, "下载更新包失败：" + res);
                     return;
                 }
