@@ -359,6 +359,19 @@ namespace DALMEVIA.VALMENO.MainApp
                         }
                     }
                     break;
+                case MessageType.WM_SHOWNOTICE:
+                    {
+                        NotificationMessage notification = new NotificationMessage();
+                        notification.Show();
+                    }
+                    break;
+                case MessageType.WM_SETLOGINED:
+                    {
+                        string param = getStringFromParam((IntPtr)lParam);
+                        String[] pass = param.Split('▓');
+                        SetToLogin(pass[0], pass[1]);
+                    }
+                    break;
                 case MessageType.WM_NEWLOGIN:
                     {
                         Login();

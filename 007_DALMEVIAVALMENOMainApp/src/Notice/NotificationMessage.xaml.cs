@@ -73,7 +73,7 @@ namespace DALMEVIA.VALMENO.MainApp.Notice
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            
+            LoadForm(GetUnreadNotice());
         }
 
         /// <summary>
