@@ -45,7 +45,7 @@ namespace DALMEVIA.VALMENO.MainApp
         public const string CHECK_SUCCESS = "true";
         public const string SYS_PROMPT = "提示";
         public const string USER_REGISTER = "USER_REGISTER";
-        public const string SERVICE_CODE_SUCCESS = "0000";
+        public const string SERVICE_CODE_SUCCESS = "00000000";
         public const string SERVICE_MESSAGE_ERROR = "服务器连接异常，请稍后重试！";
         public const string ASSISTANT_SOFT = "DALMEVIA_iManager";
     }
@@ -63,7 +63,7 @@ namespace DALMEVIA.VALMENO.MainApp
     /// </summary>
     public static class ReturnState
     {
-        public const string SUCCESS = "0000";
+        public const string SUCCESS = "00000000";
     }
 
     /// <summary>

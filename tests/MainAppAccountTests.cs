@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.Linq;
+using DALMEVIA.DAL;
+using DALMEVIA.VALMENO.BLL.Common;
+using DALMEVIA.VALMENO.BLL.Model;
+using DALMEVIA.VALMENO.Framework;
+using DALMEVIA.VALMENO.MainApp;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 007 main app's account screens (IndividualUserLogin, RegPage, ModifyPassword, log out) through the BLL calls
+    /// they make, against the platform stand-in tests/app.config points the client at.
+    /// </summary>
+    public class MainAppAccountTests
+    {
+        static PlatformServer.PlatformServer Server
+        {
+            get { return ConfiguredPlatformServer.Instance; }
+        }
+
+        /// <summary>IndividualUserLogin's call; the reply read as it reads it.</summary>
+        static LoginSuccessInfo LogIn(string user, string password, out tiripPackage reply)
+        {
+            LoginBLL bll = new LoginBLL();
+            string key;
+            string ret = bll.ChekedLogin(user, password, "91110000A1", GlobalManager.instance.GetServerUrl(Constants.LoginUrl), "127.0.0.1", out key);
+            reply = XmlHelper.DESerializer<tiripPackage>(ret);
+            return reply.returnState.returnCode == "0000" ? bll.StringConvertXML(ret, Constants.LoginReturnDataType_1, key) : null;
+        }
+
+        /// <summary>RegPage.Register: a new person by mobile number; returns the USER_ID the server gives.</summary>
+        static string Register(string mobile, string password, out tiripPackage reply)
+        {
+            UserRegInfo reg = new UserRegInfo { REGTYPE = "1", MOBILE = mobile, USERPWD = password, REALNAME = "王五", ISPERSONAL = "1" };
+            string aes = "";
+            reply = CommonBLL.PostData(XmlHelper.Serializer(reg), ConstUtil.USER_REGISTER, ref aes);
+            if (reply.returnState.returnCode != ConstUtil.SERVICE_CODE_SUCCESS)
+            {
+                return null;
+            }
+            return XmlHelper.DESerializer<ManageUserRegInfo>(EncryptHelper.AESDecrypt(reply.businessContent, aes.ToLower())).USER_ID;
+        }
+
+        static string NewMobile()
+        {
+            return "139" + (DateTime.Now.Ticks % 100000000).ToString("D8");
+        }
+
+        [Fact]
+        public void LoginGivesTheUserAndAWrongPasswordIsRefused()
+        {
+            string user = "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Server.AddPerson(user, "id-" + user, "abc123", "张三");
+            NetRequestHelper.getJWT();
+
+            tiripPackage reply;
+            LoginSuccessInfo info = LogIn(user, "abc123", out reply);
+            Assert.Equal("id-" + user, info.USER_ID);
+            Assert.Equal(user, info.USER_NAME);
+            Assert.Equal("91110000A1", info.TAXPAYERID);
+
+            Assert.Null(LogIn(user, "nope99", out reply));
+            Assert.False(string.IsNullOrEmpty(reply.returnState.returnMessage));
+        }
+
+        [Fact]
+        public void RegisteredPersonLogsInAndCannotRegisterTwice()
+        {
+            string mobile = NewMobile();
+            NetRequestHelper.getJWT();
+            tiripPackage reply;
+            string id = Register(mobile, "abc123", out reply);
+            Assert.False(string.IsNullOrEmpty(id));
+            Assert.Equal(id, LogIn(mobile, "abc123", out reply).USER_ID);
+
+            Assert.Null(Register(mobile, "xyz789", out reply));
+            Assert.False(string.IsNullOrEmpty(reply.returnState.returnMessage));
+        }
+
+        [Fact]
+        public void ForgottenPasswordIsSetAnewByMobileAndAnEmptyOneIsRefused()
+        {
+            string mobile = NewMobile();
+            NetRequestHelper.getJWT();
+            tiripPackage reply;
+            Register(mobile, "abc123", out reply);
+
+            // ModifyPassword.PostModifyPassword: "1" is success.
+            string err = "";
+            ModifyPwd pwd = new ModifyPwd { NSRSBH = "", MOBILE = mobile, MAIL = "", TYPE = "01", NEWPASSWORD = "" };
+            Assert.NotEqual("1", CommonBLL.PostData(XmlHelper.Serializer(pwd), "ModifyPwd", ref err).returnState.returnCode);
+            pwd.NEWPASSWORD = "xyz789";
+            Assert.Equal("1", CommonBLL.PostData(XmlHelper.Serializer(pwd), "ModifyPwd", ref err).returnState.returnCode);
+
+            Assert.Null(LogIn(mobile, "abc123", out reply));
+            Assert.NotNull(LogIn(mobile, "xyz789", out reply));
+        }
+
+        [Fact]
+        public void LogoutEndsTheTokenTheClientHad()
+        {
+            Assert.NotNull(Server);
+            NetRequestHelper.getJWT();
+            string token = UserAndSoftInfo.currentAccessJWT;
+            Assert.True(Server.CheckAccessToken(token));
+
+            // MainWindow.SetToUnLogin1's call.
+            string ret = NetRequestHelper.SendAutoJsonRequest(GlobalManager.instance.get143APIUrl("logout"), SystemHelper.getSign(""), 10 * 1000);
+            Assert.Equal("200", (string)JObject.Parse(ret)["status"]);
+            Assert.False(Server.CheckAccessToken(token));
+        }
+    }
+
+    /// <summary>007 main app's tax news (TaxConsultingView): the columns of the local Information rows of the user's area.</summary>
+    public class MainAppTaxNewsTests
+    {
+        [Fact]
+        public void ColumnsHoldTheUsersAreasArticles()
+        {
+            string area = "a" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            IDAL dal = GlobalManager.instance.GetLocalDAL();
+            LoginSuccessInfo before = UserAndSoftInfo.loginReturnInfo;
+            string orgBefore = UserAndSoftInfo.orgID;
+            try
+            {
+                UserAndSoftInfo.loginReturnInfo = new LoginSuccessInfo { AREACODE = area };
+                UserAndSoftInfo.orgID = null;
+                string[][] rows = { new[] { "政策解读", "新政一" }, new[] { "政策解读", "新政二" }, new[] { "行业新闻", "新闻一" }, new[] { "行业新闻", "他区" } };
+                for (int i = 0; i < rows.Length; i++)
+                {
+                    dal.ExecuteNonQuery("insert into Information(id, areaCode, title, url, columnName) values(@id, @area, @title, 'http://127.0.0.1/n', @col)",
+                        new IDataParameter[] { new SQLiteParameter("@id", area + i), new SQLiteParameter("@area", i == 3 ? "other" + area : area), new SQLiteParameter("@title", rows[i][1]), new SQLiteParameter("@col", rows[i][0]) });
+                }
+
+                List<TaxColumn> columns = TaxConsultingHandleBLL.GetTaxConsultingColumnList(false);
+                Assert.Equal(new[] { "政策解读", "行业新闻" }, columns.Select(c => c.columnName).OrderBy(c => c));
+                Assert.Equal(new[] { "新政一", "新政二" }, columns.Single(c => c.columnName == "政策解读").information.Select(x => x.title).OrderBy(x => x));
+                Assert.Equal(new[] { "新闻一" }, columns.Single(c => c.columnName == "行业新闻").information.Select(x => x.title));
+            }
+            finally
+            {
+                dal.ExecuteNonQuery("delete from Information where id like @id", new IDataParameter[] { new SQLiteParameter("@id", area + "%") });
+                UserAndSoftInfo.loginReturnInfo = before;
+                UserAndSoftInfo.orgID = orgBefore;
+            }
+        }
+    }
+}
