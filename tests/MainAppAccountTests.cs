@@ -152,3 +152,28 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>007 main app's settings, tax-disk tab (SystemSetNew): the certificate password changed on the server.</summary>
+    public class MainAppTaxDiskSettingTests
+    {
+        [Fact]
+        public void ChangedCertificatePasswordIsWhatTheServerGivesBack()
+        {
+            Assert.NotNull(ConfiguredPlatformServer.Instance);
+            NetRequestHelper.getJWT();
+            string discNo = "66" + (DateTime.Now.Ticks % 10000000000).ToString("D10");
+            TaxdiscModel disc = new TaxdiscModel { discNo = discNo, taxpayerId = "91110000A1", discType = "1", certificatePwd = "88888888", port = "1113" };
+            Assert.Equal("200", TaxDiscBLL.Instance().UpLoadTaxDisc(disc).status);
+
+            disc.certificatePwd = "12345678";
+            Assert.Equal("200", TaxDiscBLL.Instance().UpLoadTaxDisc(disc).status);
+            string msg;
+            TaxdiscModel back = TaxDiscBLL.Instance().GetTaxDiscByDiscIdNew(discNo, "91110000A1", out msg);
+            Assert.Equal("12345678", back.certificatePwd);
+            Assert.Equal("1113", back.port);
+            Assert.Null(TaxDiscBLL.Instance().GetTaxDiscByDiscIdNew(discNo, "91110000ZZ", out msg));
+        }
+    }
+}

@@ -1,7 +1,9 @@
 // Stand-in for the platform server: the main app's (007) calls. getNavList answers the navigation list
 // (the plug-ins of this build by their dll and class names, given out of pluginIndex order), getPsystemValueByKey
 // a system parameter (PopupWindowSize: the popup window sizes and the message middle page), getPopupWindowCount
-// how many popups to show for an occasion (none until SetPopups says so), logout forgets the caller's tokens.
+// how many popups to show for an occasion (none until SetPopups says so), logout forgets the caller's tokens;
+// upLoadTaxDisc keeps a tax disk's record (its certificate password and port) in the records of PlatformServer.TaxDisc.cs,
+// getTaxDiscByDiscNo answers it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,6 +104,38 @@ namespace PlatformServer
             string access = call.Header("accessToken");
             lock (_tokens) _tokens.RemoveAll(t => t.Access == access);
             return Reply.Status143("200", "退出成功", null);
+        }
+
+        /// <summary>TaxDiscBLL.UpLoadTaxDisc: {taxpayerId, discType, userPwd, discNo, discPort}.</summary>
+        [Call("upLoadTaxDisc", Auth = true)]
+        Reply UpLoadTaxDisc(Call call)
+        {
+            string discNo = call.Value("discNo");
+            if (string.IsNullOrEmpty(discNo) || string.IsNullOrEmpty(call.Value("taxpayerId")))
+                return Reply.Status143("0", "税盘编号和纳税人识别号不能为空", null);
+            lock (_taxDiscs)
+            {
+                Dictionary<string, string> disc;
+                if (!_taxDiscs.TryGetValue(discNo, out disc)) _taxDiscs[discNo] = disc = new Dictionary<string, string> { { "discNo", discNo }, { "Status", "1" } };
+                disc["TaxpayerId"] = call.Value("taxpayerId");
+                disc["DiscType"] = call.Value("discType");
+                disc["CertificatePwd"] = call.Value("userPwd");
+                disc["Port"] = call.Value("discPort");
+            }
+            return Reply.Status143("200", "上传成功", null);
+        }
+
+        /// <summary>TaxDiscBLL.GetTaxDiscByDiscIdNew: {taxpayerId, discNo}; data is the list of matching records.</summary>
+        [Call("getTaxDiscByDiscNo", Auth = true)]
+        Reply GetTaxDiscByDiscNoNew(Call call)
+        {
+            string discNo = call.Value("discNo"), taxpayerId = call.Value("taxpayerId");
+            lock (_taxDiscs)
+            {
+                Dictionary<string, string> disc;
+                bool found = discNo != null && _taxDiscs.TryGetValue(discNo, out disc) && (string.IsNullOrEmpty(taxpayerId) || disc["TaxpayerId"] == taxpayerId);
+                return Reply.Status143("200", "成功", found ? new[] { new Dictionary<string, string>(_taxDiscs[discNo]) } : new Dictionary<string, string>[0]);
+            }
         }
     }
 }
