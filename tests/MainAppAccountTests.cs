@@ -102,6 +102,38 @@ namespace Tests
             Assert.NotNull(LogIn(mobile, "xyz789", out reply));
         }
 
+        /// <summary>ManageUserLogin's call; the reply read as it reads it (7000 is a pass).</summary>
+        static RetrunModelManagerLogin ManagerLogIn(string nsrsbh, string orgId, string password, out tiripPackage reply)
+        {
+            string key;
+            string ret = new LoginBLL().ChekedLoginForManager("admin", password, nsrsbh, orgId, GlobalManager.instance.GetServerUrl(GlobalManager.Config_ManagerServiceKey), "127.0.0.1", out key);
+            reply = XmlHelper.DESerializer<tiripPackage>(ret);
+            if (reply.returnState.returnCode != ((int)EnumType.LoginValidateState.CheckPass).ToString())
+            {
+                return null;
+            }
+            return XmlHelper.DESerializer<RetrunModelManagerLogin>(EncryptHelper.AESDecrypt(reply.businessContent, key.ToLower()));
+        }
+
+        [Fact]
+        public void ManagerLogsInWithTheCompanysPasswordAndResetsIt()
+        {
+            string org = "o-" + Guid.NewGuid().ToString("N").Substring(0, 8), nsrsbh = "9111" + org;
+            Server.AddCompany(org, nsrsbh, "丁公司");
+            Server.SetManagerPassword(org, "abc123");
+            tiripPackage reply;
+            Assert.Equal(org, ManagerLogIn(nsrsbh, org, "abc123", out reply).ORGID);
+            Assert.Null(ManagerLogIn(nsrsbh, org, "nope99", out reply));
+            Assert.False(string.IsNullOrEmpty(reply.returnState.returnMessage));
+
+            // ManageForgotPassword: "0000" is success.
+            string tip = "";
+            ManageUpdataPwd pwd = new ManageUpdataPwd { ORGID = org, NEWPASSWORD = "xyz789" };
+            Assert.Equal("0000", CommonBLL.PostData(XmlHelper.Serializer(pwd), "InvoiceManage/updateAdminPass", ref tip).returnState.returnCode);
+            Assert.Null(ManagerLogIn(nsrsbh, org, "abc123", out reply));
+            Assert.NotNull(ManagerLogIn(nsrsbh, org, "xyz789", out reply));
+        }
+
         [Fact]
         public void LogoutEndsTheTokenTheClientHad()
         {
