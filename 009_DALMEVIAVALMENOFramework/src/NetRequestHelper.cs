@@ -721,6 +721,7 @@ namespace DALMEVIA.VALMENO.Framework
                 StreamReader readStream = null;
                 readStream = new StreamReader(res.GetResponseStream(), Encoding.UTF8);
                 string callback = readStream.ReadToEnd();
+                res.Close();
                 return callback;
             }
             catch (Exception ex)
