@@ -89,8 +89,10 @@ namespace Tests
             string user = "pl-user-" + Guid.NewGuid();
             NoticeControlBll bll = new NoticeControlBll();
             Stand server = ConfiguredPlatformServer.Instance;
+            LoginSuccessInfo oldLogin = UserAndSoftInfo.loginReturnInfo;
             try
             {
+                UserAndSoftInfo.loginReturnInfo = new LoginSuccessInfo() { USER_ID = user };
                 RequestDataHelper.ServerUrl = server.Url;
                 List<string> ids = new List<string> { Guid.NewGuid().ToString(), Guid.NewGuid().ToString() };
                 foreach (string id in ids)
@@ -117,6 +119,7 @@ namespace Tests
             }
             finally
             {
+                UserAndSoftInfo.loginReturnInfo = oldLogin;
                 RequestDataHelper.ServerUrl = null;
                 dal.ExecuteNonQuery("delete from Notice where USERID=@u", P("@u", user));
             }
