@@ -32,17 +32,19 @@ namespace PlatformServer
             lock (_popups) _popups[openType] = new { centerCount, cornerCount, url, openType };
         }
 
-        /// <summary>The navigation list: the browser pages (type 1) and this build's plug-in dlls (type 3; the plug-ins 005, 011
-        /// and 017 join it as they join the build).</summary>
+        /// <summary>The navigation list: the browser pages (type 1) and this build's plug-in dlls (type 3: 016, 005, 011, 017).</summary>
         public static object[] NavList(string baseUrl)
         {
             return new object[]
             {
-                Nav(7, "regUser", "注册", 1, "", "", baseUrl + "h5/register.html", "0"),
-                Nav(2, "MainPage", "办税服务", 3, "DALMEVIA.VALMENO", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "0"),
+                Nav(8, "regUser", "注册", 1, "", "", baseUrl + "h5/register.html", "0"),
+                Nav(2, "MyVALMENO", "办税服务", 3, "DALMEVIA.VALMENO", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "0"),
                 Nav(1, "CEFMainPage", "首页", 1, "", "", baseUrl + "h5/index.html", "0"),
-                Nav(6, "loginUser", "登录", 1, "", "", baseUrl + "h5/login.html", "0"),
-                Nav(3, "ERevenue", "电子税务局", 1, "", "", baseUrl + "h5/etax.html", "0"),
+                Nav(5, "UserCenter", "用户中心", 3, "DALMEVIA.VALMENO.Plugin.UserCenter", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "1"),
+                Nav(7, "loginUser", "登录", 1, "", "", baseUrl + "h5/login.html", "0"),
+                Nav(4, "ERevenue", "电子税务局", 1, "", "", baseUrl + "h5/etax.html", "0"),
+                Nav(3, "AppCenter", "应用中心", 3, "DALMEVIA.VALMENO.Plugin.AppCenter", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "0"),
+                Nav(6, "我要反馈", "我要反馈", 3, "DALMEVIA.VALMENO.Plugin.My366", "DALMEVIA.VALMENO.Plugin.PluginEntry", "", "1"),
             };
         }
 
