@@ -61,8 +61,8 @@ namespace DALMEVIA.VALMENO.MainApp
             CheckBox cb = (CheckBox)sender;
             // The cast assumes a two-state box. A null IsChecked would throw here.
             AutoRunHelper.AutoStart((bool)cb.IsChecked);
-            SystemBLL.Instance().AutoStart = (bool)cb.IsChecked;
-            SystemBLL.Instance().SaveSetting();
+            SystemSettingBLL.Instance().AutoStart = (bool)cb.IsChecked;
+            SystemSettingBLL.Instance().SaveSetting();
         }
 
         private void checkBoxAutoLogin_Checked(object sender, RoutedEventArgs e)
@@ -108,8 +108,8 @@ namespace DALMEVIA.VALMENO.MainApp
         {
             CheckBox cb = (CheckBox)sender;
             AutoRunHelper.AutoStart((bool)cb.IsChecked);
-            SystemBLL.Instance().AutoStart = (bool)cb.IsChecked;
-            SystemBLL.Instance().SaveSetting();
+            SystemSettingBLL.Instance().AutoStart = (bool)cb.IsChecked;
+            SystemSettingBLL.Instance().SaveSetting();
         }
 
         private void checkBoxAutoLogin_Unchecked(object sender, RoutedEventArgs e)

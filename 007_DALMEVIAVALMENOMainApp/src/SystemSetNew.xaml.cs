@@ -204,8 +204,8 @@ namespace DALMEVIA.VALMENO.MainApp
             // method body covers both states. These handlers write to SystemBLL, while the others
             // write to SystemSettingBLL.
             AutoRunHelper.AutoStart(cb.IsChecked.Value);
-            SystemBLL.Instance().AutoStart = cb.IsChecked.Value;
-            SystemBLL.Instance().SaveSetting();
+            SystemSettingBLL.Instance().AutoStart = cb.IsChecked.Value;
+            SystemSettingBLL.Instance().SaveSetting();
         }
 
         /// <summary>
@@ -262,8 +262,8 @@ namespace DALMEVIA.VALMENO.MainApp
         {
             CheckBox cb = (CheckBox)sender;
             AutoRunHelper.AutoStart(cb.IsChecked.Value);
-            SystemBLL.Instance().AutoStart = cb.IsChecked.Value;
-            SystemBLL.Instance().SaveSetting();
+            SystemSettingBLL.Instance().AutoStart = cb.IsChecked.Value;
+            SystemSettingBLL.Instance().SaveSetting();
         }
 
         private void checkBoxAutoLogin_Unchecked(object sender, RoutedEventArgs e)
