@@ -119,7 +119,7 @@ namespace DALMEVIA.VALMENO.MainApp
             //启动方
             if (args[0].ToLower() == "startapp")
             {
-                MainAppUpdateBLL.instance.Starter = StarterType.TaskMgr;
+                MainAppUpdateBLL.instance.Starter = StarterType.StartApp;
             }
             else if (args[0].ToLower() == "updateapp")
             {
@@ -193,7 +193,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     return false;
                 }
 
-                if (MainAppUpdateBLL.instance.Starter == StarterType.TaskMgr)
+                if (MainAppUpdateBLL.instance.Starter == StarterType.StartApp)
                 {
                     Log.WriteLog("自检不通过，启动器发起的。程序损坏，请卸载重新安装");
                     MessageBoxHelper.Show("程序损坏，请卸载重新安装。", "提示");
@@ -231,7 +231,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 Log.WriteLog("开启后台进程：升级程序升级流程");
 
                 //启动方为启动器，则修复升级程序（升级程序无响应，才会走此步）
-                if (MainAppUpdateBLL.instance.Starter == StarterType.TaskMgr)
+                if (MainAppUpdateBLL.instance.Starter == StarterType.StartApp)
                 {
                     Log.WriteLog("启动方为启动器，则修复升级程序（升级程序无响应，才会走此步）");
                     RepairUpdateApp();
@@ -419,7 +419,7 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 Log.WriteLog("备份升级程序");
                 updateResult = UpdateBLL.BakUpdateApp(null);
-                if (updateResult.ResultCode == ResultCode.Failure)
+                if (updateResult.ResultCode == ResultCode.Error)
                 {
                     Log.WriteLog("备份升级程序失败");
                     UpdateFail(upModel, "升级失败，请重试。");
@@ -436,7 +436,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 Log.WriteLog("下载升级包");
                 string upFilePath = UpdateBLL.GetAppUpdateZipFilePath("DALMEVIA_Update");
                 updateResult = UpdateBLL.DownLoadApp(upModel.Url, upFilePath, null, null);
-                if (updateResult.ResultCode == ResultCode.Failure)
+                if (updateResult.ResultCode == ResultCode.Error)
                 {
                     Log.WriteLog("下载升级包失败");
                     UpdateFail(upModel, "下载失败，请重试。");
@@ -463,7 +463,7 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 Log.WriteLog("解压升级包");
                 updateResult = UpdateBLL.UnZipApp("DALMEVIA_Update");
-                if (updateResult.ResultCode == ResultCode.Failure)
+                if (updateResult.ResultCode == ResultCode.Error)
                 {
                     Log.WriteLog("解压升级包失败");
                     UpdateFail(upModel, "文件解压失败，请重试。");
@@ -477,7 +477,7 @@ namespace DALMEVIA.VALMENO.MainApp
             //替换
             Log.WriteLog("替换文件");
             updateResult = UpdateBLL.SetupUpdateAppUpdate();
-            if (updateResult.ResultCode == ResultCode.Failure)
+            if (updateResult.ResultCode == ResultCode.Error)
             {
                 Log.WriteLog(string.Format("替换失败：{0}", updateResult.ExceptMsg));
 

@@ -3,17 +3,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using DALMEVIA.VALMENO.Framework;
-using DALMEVIA.VALMENO.Framework.Service;
 using DALMEVIA.VALMENO.Common;
 using DALMEVIA.VALMENO.Common.Controls;
-using DALMEVIA.VALMENO.Common.CookieConfig;
-using DALMEVIA.VALMENO.Common.GlobalCache;
-using DALMEVIA.VALMENO.Common.Interface;
-using DALMEVIA.VALMENO.Common.LogHelper;
-using DALMEVIA.VALMENO.Library;
-using DALMEVIA.VALMENO.MainApp.Business;
-using DALMEVIA.VALMENO.MainApp.Business.Controll;
-using DALMEVIA.VALMENO.MainApp.ListenerService;
 using DALMEVIA.VALMENO.Plugin;
 using System.Windows.Media.Animation;
 using System.Threading;
@@ -74,7 +65,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 // come back over the popup.
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    SystemHelper.SendCustomMessage(MessageType.Message_UserInfo_Close, "", 0);
+                    SystemHelper.SendCustomMessage(MessageType.WM_GETFOCUSWINDOW, "", 0);
                 }));
             }
         }
