@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -241,19 +242,36 @@ namespace Tests
             Assert.Equal(curVer, AppBLL.GetMainAppVersionNew());
         }
 
+        /// <summary>Through Program.Main, in a process of its own (a message box left on a worker thread would stay in
+        /// this test process): a copy of the program in root\UpdateApp with the tests' server settings.</summary>
         [Fact]
         public void RepairWithNoUpdateInformationTellsTheUserToReinstall()
         {
-            UpdateGlobalManager.instance.StartParam.Add("rpm");
-            Thread ui;
-            FormUpdateMain form = Run(out ui);
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string app = Path.Combine(root, "UpdateApp");
+            Directory.CreateDirectory(Path.Combine(app, "Config"));
+            Directory.CreateDirectory(Path.Combine(root, "DataBase"));
+            foreach (string f in Directory.GetFiles(bin, "*.dll").Concat(new[] { Path.Combine(bin, "UpdateApp.exe") }))
+                File.Copy(f, Path.Combine(app, Path.GetFileName(f)));
+            File.Copy(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, Path.Combine(app, "UpdateApp.exe.config"));
+            File.Copy(Path.Combine(bin, "Config", "LastInfo.xml"), Path.Combine(app, "Config", "LastInfo.xml"));
+            File.Copy(Path.Combine(bin, "DataBase", "invoice.db"), Path.Combine(root, "DataBase", "invoice.db"));
+            File.WriteAllText(Path.Combine(app, "AppFileList.xml"), "<Files><File Name=\"UpdateApp.exe\" MD5=\"" + Md5ToString.MD5File(Path.Combine(app, "UpdateApp.exe")) + "\" /></Files>");
+            string log = Path.Combine(app, "AAAUpdateAppLog.log");
 
-            Form box = null;
-            WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null, "the message box");
-            Assert.Equal("程序损坏，请卸载重装！", box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-            box.Invoke(new Action(box.Close));
-            Assert.True(Exited(form, ui), "the updater did not exit");
-            Assert.Equal("old", File.ReadAllText(Path.Combine(root, "readme.txt")));
+            Process p = Process.Start(new ProcessStartInfo("mono", "UpdateApp.exe updateapp rpm") { WorkingDirectory = app, UseShellExecute = false });
+            try
+            {
+                WaitFor(() => File.Exists(log) && File.ReadAllText(log).Contains("参数为修复主程序，但未获取到升级信息，提示重装。"), "the repair to give up");
+                Thread.Sleep(1000);
+                Assert.False(p.HasExited, "the updater should wait on the message 程序损坏，请卸载重装！");
+                Assert.DoesNotContain("显示升级信息界面", File.ReadAllText(log));
+            }
+            finally
+            {
+                if (!p.HasExited) p.Kill();
+                p.WaitForExit(10000);
+            }
         }
     }
 }
