@@ -878,6 +878,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 dpcenter.Visibility = System.Windows.Visibility.Collapsed;
                 gridFullRegionContainer.Visibility = Visibility.Visible;
                 gridFullRegionContainer.Children.Add(plg.PluginMainForm);
+                plg.PluginMainFormShow(param);
 
                 if (_isShowETaxButtons)
                 {

@@ -69,9 +69,11 @@ namespace DALMEVIA.VALMENO.Plugin
             set { _url = value ?? ""; }
         }
 
+        /// <summary>
+        /// 主程序每次显示本插件时调用：页面已在 MainUI 创建时按 Url 打开，换页走 LoadUrl / ReloadLoadUrl，这里不重新加载
+        /// </summary>
         public void PluginMainFormShow(object param = null)
         {
-            LoadUrl(Url);
         }
 
         public bool IsShowMainFormRightPanel
