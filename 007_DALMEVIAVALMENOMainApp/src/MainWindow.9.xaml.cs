@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.MainApp.UserRegPage;
 
@@ -72,9 +73,19 @@ namespace DALMEVIA.VALMENO.MainApp
             Login();
         }
 
-        public void SetSelectedTab(string title)
+        /// <summary>
+        /// 按插件名选中导航标签（标签的 Tag 为导航的 pluginName，如 016 传的 "AppCenter"）
+        /// </summary>
+        public void SetSelectedTab(string pluginName)
         {
-            JumpToPlugin(title);
+            foreach (TabItem item in tabtopPanl.Items)
+            {
+                if (pluginName.Equals(item.Tag))
+                {
+                    tabtopPanl.SelectedIndex = item.TabIndex;
+                    return;
+                }
+            }
         }
 
         public void MaskWindow()
