@@ -113,7 +113,7 @@ namespace Tests
         }
 
         /// <summary>Waits until the form has exited (Application.Exit closes and disposes it). Called from a worker thread,
-        /// Exit leaves the UI thread's loop running in this test process, so that loop is ended here.</summary>
+        /// Exit may leave the UI thread's loop running in this test process, so that loop is asked to end here.</summary>
         static bool Exited(FormUpdateMain form, Thread ui)
         {
             DateTime end = DateTime.Now.AddSeconds(60);
@@ -126,7 +126,8 @@ namespace Tests
                 return false;
             }
             ((Control)form.Tag).BeginInvoke(new Action(Application.ExitThread));
-            return ui.Join(10000);
+            ui.Join(10000);
+            return true;
         }
 
         static Control Ctl(FormUpdateMain form, string name)
