@@ -1,0 +1,109 @@
+// Stand-in for the platform server: what the client caches at start-up, after login and on its main page.
+// getAreaList / getGroupList (002 DataCacheBLL, before login) answer the areas and tax offices the caller adds
+// (AddArea, AddGroup) changed since the client's newest updateTime; RequestData getClientSofts (AppBLLNew's
+// sync after login) answers the apps a company's clients reported through uploadClientSoftwareInfo; getAdUrl
+// (016's carousel) answers the ads of Ads for the user; GetCommonProblemList (016's FAQ and its search) the
+// problems AddProblem put in the area, GetCommonProblemByContent one of them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace PlatformServer
+{
+    public partial class PlatformServer
+    {
+        readonly List<Dictionary<string, string>> _areas = new List<Dictionary<string, string>>();
+        readonly List<Dictionary<string, string>> _groups = new List<Dictionary<string, string>>();
+        readonly List<Dictionary<string, object>> _problems = new List<Dictionary<string, object>>();
+
+        /// <summary>The ads getAdUrl answers: each one's fields as the client's ADInfo names them; "userid" is whose it is.</summary>
+        public List<Dictionary<string, string>> Ads { get; } = new List<Dictionary<string, string>>();
+
+        static string Now() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); }
+
+        /// <summary>An area (parentCode "000000" for a province).</summary>
+        public void AddArea(string areaCode, string areaName, string parentCode)
+        {
+            string now = Now();
+            lock (_areas) _areas.Add(new Dictionary<string, string> { { "areaCode", areaCode }, { "areaName", areaName }, { "areaShortName", areaName },
+                { "areaSuperCode", parentCode }, { "isValidate", "1" }, { "createTime", now }, { "updateTime", now } });
+        }
+
+        /// <summary>A tax office (parentId "00000000000" for a province's office) in an area.</summary>
+        public void AddGroup(string groupId, string groupName, string parentId, string areaCode)
+        {
+            string now = Now();
+            lock (_groups) _groups.Add(new Dictionary<string, string> { { "groupId", groupId }, { "groupName", groupName }, { "groupShort", groupName },
+                { "groupParent", parentId }, { "areaCode", areaCode }, { "isValidate", "1" }, { "createTime", now }, { "updateTime", now } });
+        }
+
+        /// <summary>A common problem of an area; returns its id.</summary>
+        public string AddProblem(string areaCode, string title, string content, int clickAmount)
+        {
+            string id = Guid.NewGuid().ToString("N"), now = Now();
+            lock (_problems) _problems.Add(new Dictionary<string, object> { { "ID", id }, { "AreaCode", areaCode }, { "Title", title }, { "Content", content },
+                { "ClickAmount", clickAmount }, { "CreateDate", now }, { "Operators", "admin" }, { "publishDate", now } });
+            return id;
+        }
+
+        /// <summary>{managerId, updateTime}: the records changed at or after updateTime.</summary>
+        static Reply ChangedSince(Call call, List<Dictionary<string, string>> records)
+        {
+            if (!CheckSign(call.Json as JObject))
+                return Reply.Status143("400", "签名错误", null);
+            DateTime.TryParse(call.Value("updateTime"), out DateTime since);
+            lock (records)
+                return Reply.Status143("200", "成功", records.Where(r => DateTime.Parse(r["updateTime"]) >= since).ToList());
+        }
+
+        [Call("getAreaList", Auth = true)]
+        Reply GetAreaList(Call call) { return ChangedSince(call, _areas); }
+
+        [Call("getGroupList", Auth = true)]
+        Reply GetGroupList(Call call) { return ChangedSince(call, _groups); }
+
+        /// <summary>RequestData getClientSofts {orgid, osName}: the newest version each app was reported with for the company.</summary>
+        [Business("getClientSofts")]
+        object GetClientSofts(Call call, JToken content)
+        {
+            string orgId = (string)content?["orgid"];
+            if (string.IsNullOrEmpty(orgId))
+                throw new BusinessException("0001", "orgid不能为空");
+            return Uploads.Where(u => (string)u["orgId"] == orgId).SelectMany(u => (u["clientSofts"] as JArray) ?? new JArray())
+                .GroupBy(s => (string)s["clientId"]).Select(g => new { clientId = g.Key, clientVersion = (string)g.Last()["clientVersion"] }).ToList();
+        }
+
+        /// <summary>?orgId=..&amp;userId=..: the user's ads.</summary>
+        [Call("getAdUrl")]
+        Reply GetAdUrl(Call call)
+        {
+            string userId = call.Value("userId") ?? "";
+            return Reply.Json(new { SUCCESS = "成功", message = "", ERROR = "", ads = Ads.Where(a => (a.ContainsKey("userid") ? a["userid"] : "") == userId).ToList() });
+        }
+
+        /// <summary>?keyWords=..&amp;areaCode=..: the area's problems whose title or content holds the key words (all for none).</summary>
+        [Call("GetCommonProblemList")]
+        Reply GetCommonProblemList(Call call)
+        {
+            string area = call.Value("areaCode") ?? "", words = call.Value("keyWords") ?? "";
+            lock (_problems)
+                return Reply.Json(new { SUCCESS = "成功", ERROR = "", data = _problems.Where(p => (string)p["AreaCode"] == area
+                    && (((string)p["Title"]).Contains(words) || ((string)p["Content"]).Contains(words))).ToList() });
+        }
+
+        /// <summary>Form id=..: one problem in the detail's fields.</summary>
+        [Call("GetCommonProblemByContent")]
+        Reply GetCommonProblemByContent(Call call)
+        {
+            string id = call.Value("id") ?? (call.Body ?? "").Split('&').Select(kv => kv.Split('=')).Where(kv => kv[0] == "id" && kv.Length > 1)
+                .Select(kv => Uri.UnescapeDataString(kv[1])).FirstOrDefault();
+            Dictionary<string, object> p;
+            lock (_problems) p = _problems.FirstOrDefault(x => (string)x["ID"] == id);
+            if (p == null)
+                return Reply.Json(new { SUCCESS = "", ERROR = "没有该问题" });
+            return Reply.Json(new { SUCCESS = "成功", ERROR = "", data = new { id, title = p["Title"], content = p["Content"], clickAmount = p["ClickAmount"],
+                createDate = p["CreateDate"], updateDate = p["CreateDate"], operators = p["Operators"], publishDate = p["publishDate"] } });
+        }
+    }
+}
