@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.Common.Controls;
 
 namespace DALMEVIA.VALMENO.MainApp
@@ -28,6 +29,8 @@ namespace DALMEVIA.VALMENO.MainApp
             _pipeManager.WaitMessage();
 
             MainWindow mainWindow = new MainWindow();
+            // 登录前启动后台缓存任务（应用信息、地区、税务机关）；窗口已取得游客令牌
+            DataCacheBLL.StartTask_BeforeLogin();
             this.MainWindow = mainWindow;
             mainWindow.Show();
         }

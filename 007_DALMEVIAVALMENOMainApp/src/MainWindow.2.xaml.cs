@@ -945,6 +945,8 @@ namespace DALMEVIA.VALMENO.MainApp
         /// </summary>
         public void SuccessLogin(string from = "")
         {
+            // 登录或切换企业后重新加载当前企业的应用数据（我的应用、升级信息、授权）
+            AppBLLNew.AppDataInit();
             Init();
             miSysSet.IsEnabled = true;
             if (!mitems.Items.Contains(mExt))
