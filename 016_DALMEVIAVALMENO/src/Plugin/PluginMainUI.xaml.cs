@@ -372,6 +372,20 @@ namespace DALMEVIA.VALMENO.Plugin
                 }
             }
 
+            //先从服务器取用户广告存入本地；取不到时沿用本地已有的广告
+            try
+            {
+                List<ADInfo> serverAds = adbll.GetAd(UserAndSoftInfo.loginReturnInfo == null ? "" : UserAndSoftInfo.loginReturnInfo.ORGID, userId);
+                if (serverAds != null)
+                {
+                    adbll.AddAdInfo(userId, serverAds);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.ErrorLog(this.GetType().ToString() + ".LoadAD()", ex);
+            }
+
             //先看用户广告是存在
             ADInfoList = adbll.GetLocalAd(userId);
             // The user's own ads are tried first, and the global ads (empty user id) are used only
