@@ -229,12 +229,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             // call clears the list and shows the "请选择" placeholder.
             var pcode = cbAreaCode.SelectedValue.ToString();
             var result = CommonBLL.GetAreaInfo(pcode);
-            if (result.ERROR.Equals("0"))
+            if (result.ERROR.Equals("1"))
             {
                 var list = result.List;
                 cbAreaCode1.ItemsSource = list;
-                cbAreaCode1.DisplayMemberPath = "city";
-                cbAreaCode1.SelectedValuePath = "code";
+                cbAreaCode1.DisplayMemberPath = "areaName";
+                cbAreaCode1.SelectedValuePath = "areaCode";
             }
             else
             {
@@ -244,12 +244,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             }
 
             var taxinfoResult = CommonBLL.GetProvince("", pcode);
-            if (taxinfoResult.ERROR.Equals("0"))
+            if (taxinfoResult.ERROR.Equals("1"))
             {
                 var list = taxinfoResult.List;
                 cbprovince.ItemsSource = list;
-                cbprovince.DisplayMemberPath = "name";
-                cbprovince.SelectedValuePath = "code";
+                cbprovince.DisplayMemberPath = "groupName";
+                cbprovince.SelectedValuePath = "groupId";
             }
             else
             {
@@ -269,12 +269,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             if (cbAreaCode.SelectedValue == null) return;
             var pcode = cbAreaCode.SelectedValue.ToString();
             var result = CommonBLL.GetAreaInfo(pcode);
-            if (result.ERROR.Equals("0"))
+            if (result.ERROR.Equals("1"))
             {
                 var list = result.List;
                 cbAreaCode1.ItemsSource = list;
-                cbAreaCode1.DisplayMemberPath = "city";
-                cbAreaCode1.SelectedValuePath = "code";
+                cbAreaCode1.DisplayMemberPath = "areaName";
+                cbAreaCode1.SelectedValuePath = "areaCode";
             }
             else
             {
@@ -283,12 +283,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             }
 
             var taxinfoResult = CommonBLL.GetProvince("", pcode);
-            if (taxinfoResult.ERROR.Equals("0"))
+            if (taxinfoResult.ERROR.Equals("1"))
             {
                 var list = taxinfoResult.List;
                 cbprovince.ItemsSource = list;
-                cbprovince.DisplayMemberPath = "name";
-                cbprovince.SelectedValuePath = "code";
+                cbprovince.DisplayMemberPath = "groupName";
+                cbprovince.SelectedValuePath = "groupId";
             }
             else
             {
@@ -315,12 +315,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             // GetProvince(parent, "") returns the child offices of the given office. The province
             // choice fills cbcity, and the city choice fills cbTaxOffice.
             var taxinfoResult = CommonBLL.GetProvince(parentCode, "");
-            if (taxinfoResult.ERROR.Equals("0"))
+            if (taxinfoResult.ERROR.Equals("1"))
             {
                 var list = taxinfoResult.List;
                 cbcity.ItemsSource = list;
-                cbcity.DisplayMemberPath = "name";
-                cbcity.SelectedValuePath = "code";
+                cbcity.DisplayMemberPath = "groupName";
+                cbcity.SelectedValuePath = "groupId";
             }
             else
             {
@@ -340,12 +340,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             if (cbcity.SelectedValue == null) return;
             var parentCode = cbcity.SelectedValue.ToString();
             var taxinfoResult = CommonBLL.GetProvince(parentCode, "");
-            if (taxinfoResult.ERROR.Equals("0"))
+            if (taxinfoResult.ERROR.Equals("1"))
             {
                 var list = taxinfoResult.List;
                 cbTaxOffice.ItemsSource = list;
-                cbTaxOffice.DisplayMemberPath = "name";
-                cbTaxOffice.SelectedValuePath = "code";
+                cbTaxOffice.DisplayMemberPath = "groupName";
+                cbTaxOffice.SelectedValuePath = "groupId";
             }
             else
             {
@@ -535,12 +535,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
                         parentCode = cbprovince.SelectedValue.ToString();
                     }
                     var taxinfoResult = CommonBLL.GetProvince(parentCode, "");
-                    if (taxinfoResult.ERROR.Equals("0"))
+                    if (taxinfoResult.ERROR.Equals("1"))
                     {
                         var list2 = taxinfoResult.List;
                         cbcity.ItemsSource = list2;
-                        cbcity.DisplayMemberPath = "name";
-                        cbcity.SelectedValuePath = "code";
+                        cbcity.DisplayMemberPath = "groupName";
+                        cbcity.SelectedValuePath = "groupId";
                         // Selects the first city office so cbcity is not left empty when grouplist
                         // has only three levels and index 1 does not match.
                         cbcity.SelectedIndex = 0;
@@ -557,12 +557,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
                         parentCode = cbcity.SelectedValue.ToString();
                     }
                     var taxinfoResult2 = CommonBLL.GetProvince(parentCode, "");
-                    if (taxinfoResult2.ERROR.Equals("0"))
+                    if (taxinfoResult2.ERROR.Equals("1"))
                     {
                         var list2 = taxinfoResult2.List;
                         cbTaxOffice.ItemsSource = list2;
-                        cbTaxOffice.DisplayMemberPath = "name";
-                        cbTaxOffice.SelectedValuePath = "code";
+                        cbTaxOffice.DisplayMemberPath = "groupName";
+                        cbTaxOffice.SelectedValuePath = "groupId";
                     }
                     // Index 0 is the lowest level, the tax office itself.
                     cbTaxOffice.SelectedValue = dataInfo.grouplist[0].groupId;
@@ -910,15 +910,15 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             cbtaxType.DisplayMemberPath = "value";
             cbtaxType.SelectedValuePath = "key";
             cbtaxType.SelectedIndex = 0;
-            // An empty parent code asks for the top-level city list. ERROR "0" means success. On
+            // An empty parent code asks for the top-level city list. ERROR "1" means success. On
             // failure cbAreaCode keeps no items and the province list is not loaded.
             var result = CommonBLL.GetAreaInfo("");
-            if (result.ERROR.Equals("0"))
+            if (result.ERROR.Equals("1"))
             {
                 var list = result.List;
                 cbAreaCode.ItemsSource = list;
-                cbAreaCode.DisplayMemberPath = "city";
-                cbAreaCode.SelectedValuePath = "code";
+                cbAreaCode.DisplayMemberPath = "areaName";
+                cbAreaCode.SelectedValuePath = "areaCode";
                 cbAreaCode.SelectedIndex = 0;
             }
             // The province-level tax offices depend on the first city. They are loaded only when
@@ -928,12 +928,12 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
             {
                 parentCode = cbAreaCode.SelectedValue.ToString();
                 var taxinfoResult = CommonBLL.GetProvince("", parentCode);
-                if (taxinfoResult.ERROR.Equals("0"))
+                if (taxinfoResult.ERROR.Equals("1"))
                 {
                     var list = taxinfoResult.List;
                     cbprovince.ItemsSource = list;
-                    cbprovince.DisplayMemberPath = "name";
-                    cbprovince.SelectedValuePath = "code";
+                    cbprovince.DisplayMemberPath = "groupName";
+                    cbprovince.SelectedValuePath = "groupId";
                 }
             }
         }
