@@ -21,6 +21,9 @@ namespace DALMEVIA.VALMENO.Plugin
         private volatile bool _refreshingAppStore;
         private AppRankingViewModel _rankingViewModel;
         private RecentUseViewModel _recentUseViewModel;
+        //应用商店列表首次加载完之前交来的安装请求，加载结束时执行；之后为 null
+        private List<Action> _setupsWhileLoading = new List<Action>();
+        private readonly object _setupLock = new object();
 
         public PluginMainUI()
         {
@@ -34,6 +37,9 @@ namespace DALMEVIA.VALMENO.Plugin
             {
                 RefreshAppStoreList();
                 RefreshRecentUseList();
+                //加载期间 PluginEntry.UpdateCallBack 不刷新我的应用和排行（首次打开时多是如此），加载完后刷新
+                RefreshMyAppList();
+                Dispatcher.Invoke(new Action(RefreshAppRankingList));
             };
             load.BeginInvoke(null, null);
         }
@@ -94,6 +100,16 @@ namespace DALMEVIA.VALMENO.Plugin
             finally
             {
                 _refreshingAppStore = false;
+                List<Action> setups;
+                lock (_setupLock)
+                {
+                    setups = _setupsWhileLoading;
+                    _setupsWhileLoading = null;
+                }
+                if (setups != null)
+                {
+                    setups.ForEach(setup => setup());
+                }
             }
         }
 
@@ -115,6 +131,14 @@ namespace DALMEVIA.VALMENO.Plugin
             if (!isFromOpenApp)
             {
                 ScrollAppStoreListItemIntoView(appid);
+            }
+            lock (_setupLock)
+            {
+                if (_setupsWhileLoading != null)
+                {
+                    _setupsWhileLoading.Add(() => SetupApp(appid, isFromOpenApp));
+                    return true;
+                }
             }
             return SetupAppFromStore(appid);
         }
