@@ -15,8 +15,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 011 app centre: what its list items do (install from the store, update, uninstall, the ranking
-    /// and recent-use lists), through the BLL and AppTaskManager as the items call them, against the
+    /// 011 app centre: what its list items do (install from the store, update, the ranking and recent-use
+    /// lists; uninstall is BllUpdateTests'), through the BLL and AppTaskManager as the items call them, against the
     /// local database and the platform stand-in.
     /// </summary>
     public class AppCenterTests
@@ -145,24 +145,6 @@ namespace Tests
             Assert.Equal("1.1.0", Query("select AppVer from T_OrgApp where OrgID=@p0 and AppID=@p1", org, appid).Rows[0][0]);
             Assert.Equal("v2", File.ReadAllText(InstalledFile(appid)));
             Directory.Delete(Path.GetDirectoryName(InstalledFile(appid)), true);
-        }
-
-        [Fact]
-        public void UninstallRemovesTheAppAndItsRecord()
-        {
-            string appid = NewAppId();
-            AddPackage(appid, "1.0.0", "v1");
-            Assert.Null(Setup(FromStore(appid)));
-
-            bool done = false;
-            AppTaskResult failed = null;
-            AppTaskManager.Instance.AppUnSetup(appid, "1.0.0", () => true, () => done = true, r => failed = r, null);
-
-            Assert.Null(failed);
-
-            Assert.True(done);
-            Assert.Equal(0, Query("select * from T_OrgApp where OrgID=@p0 and AppID=@p1", org, appid).Rows.Count);
-            Assert.False(Directory.Exists(Path.GetDirectoryName(InstalledFile(appid))));
         }
 
         [Fact]

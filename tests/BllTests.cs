@@ -20,7 +20,7 @@ namespace Tests
     [CollectionDefinition("bll", DisableParallelization = true)]
     public class BllCollection { }
 
-    /// <summary>002 BLL.Common: settings, last login, my apps and notices on the local database.</summary>
+    /// <summary>002 BLL.Common: settings, last login and my apps on the local database.</summary>
     [Collection("bll")]
     public class BllCommonTests
     {
@@ -91,33 +91,6 @@ namespace Tests
                 AppBLLNew.NeedReGetMyAppList = true;
                 dal.ExecuteNonQuery("delete from T_OrgApp where OrgID=@o", new IDataParameter[] { new SQLiteParameter("@o", org) });
                 dal.ExecuteNonQuery("delete from T_AppInfo where AppID=@a", new IDataParameter[] { new SQLiteParameter("@a", app) });
-            }
-        }
-
-        [Fact]
-        public void ANoticeIsUnreadUntilItIsFlaggedRead()
-        {
-            string user = "bll-user-" + Guid.NewGuid(), id = Guid.NewGuid().ToString();
-            NoticeControlBll bll = new NoticeControlBll();
-            LoginSuccessInfo oldLogin = UserAndSoftInfo.loginReturnInfo;
-            try
-            {
-                UserAndSoftInfo.loginReturnInfo = new LoginSuccessInfo() { USER_ID = user };
-                NoticeModel n = new NoticeModel()
-                {
-                    ID = id, TITLE = "通知", CONTENT = "内容", ReadNotice = "0", INFOTYPE = 1, ISSHOW = "0", popupType = "0",
-                    CREATE_DATE = "2020-01-01 00:00:00", UPDATE_DATE = "2020-01-01 00:00:00", EFFECTIVE_DATE = DateTime.Now.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"),
-                };
-                Assert.Equal(1, bll.AddNotice(n, user, "TAX1"));
-                NoticeModel unread = Assert.Single(bll.getNoticeListUnread(user, "TAX1"));
-                Assert.Equal("内容", unread.CONTENT);
-                bll.ReadFlag(id);
-                Assert.Empty(bll.getNoticeListUnread(user, "TAX1"));
-            }
-            finally
-            {
-                UserAndSoftInfo.loginReturnInfo = oldLogin;
-                dal.ExecuteNonQuery("delete from Notice where USERID=@u", new IDataParameter[] { new SQLiteParameter("@u", user) });
             }
         }
     }

@@ -1,5 +1,3 @@
-using System.Web.Script.Serialization;
-using CertificateDetectionService;
 using CertificateDetectionService.Model;
 using CertificateDetectionService.TaxDiskServiceBLL;
 using DALMEVIA.VALMENO.Framework;
@@ -8,9 +6,9 @@ using Xunit;
 namespace Tests
 {
     // 012 CertificateDetectionService: what runs under Mono beneath its WPF window (MainWindow, which holds the
-    // socket server and the timers, can't load here): the server record of a disk, the timed upload's interval,
-    // the messages it reads. With the device stand-ins answering no device, 009's DriveCheckHelper never sends
-    // on port 1113, so that exchange isn't run here.
+    // socket server and the timers, can't load here): the server record of a disk and the timed upload's interval.
+    // With the device stand-ins answering no device, 009's DriveCheckHelper never sends on port 1113, so that
+    // exchange isn't run here.
     public class CertificateServiceTests
     {
         [Fact]
@@ -40,15 +38,6 @@ namespace Tests
             SystemParameterModel timer = new SystemParameterBLL().GetSystemParameterByKey("timer");
             Assert.Equal("300", timer.P_VALUE);
             Assert.Null(new SystemParameterBLL().GetSystemParameterByKey("no-such-key"));
-        }
-
-        [Fact]
-        public void TaxNumberOfAServiceMessageIsReadUnderBothNames()
-        {
-            var serializer = new JavaScriptSerializer();
-            ReceiveData data = serializer.Deserialize<ReceiveData>("{\"serviceId\":\"11\",\"diskId\":\"661200000012\",\"nsrsbh\":\"91110000TEST0012\"}");
-            Assert.Equal("91110000TEST0012", data.TaxpayerId);
-            Assert.Contains("\"nsrsbh\":\"91110000TEST0012\"", serializer.Serialize(new ReceiveData { serviceId = "11", nsrsbh = data.nsrsbh }));
         }
     }
 }

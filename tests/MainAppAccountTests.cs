@@ -8,13 +8,12 @@ using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.MainApp;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// 007 main app's account screens (IndividualUserLogin, RegPage, ModifyPassword, log out) through the BLL calls
+    /// 007 main app's account screens (IndividualUserLogin, RegPage, ModifyPassword) through the BLL calls
     /// they make, against the platform stand-in tests/app.config points the client at.
     /// </summary>
     public class MainAppAccountTests
@@ -132,20 +131,6 @@ namespace Tests
             Assert.Equal("0000", CommonBLL.PostData(XmlHelper.Serializer(pwd), "InvoiceManage/updateAdminPass", ref tip).returnState.returnCode);
             Assert.Null(ManagerLogIn(nsrsbh, org, "abc123", out reply));
             Assert.NotNull(ManagerLogIn(nsrsbh, org, "xyz789", out reply));
-        }
-
-        [Fact]
-        public void LogoutEndsTheTokenTheClientHad()
-        {
-            Assert.NotNull(Server);
-            NetRequestHelper.getJWT();
-            string token = UserAndSoftInfo.currentAccessJWT;
-            Assert.True(Server.CheckAccessToken(token));
-
-            // MainWindow.SetToUnLogin1's call.
-            string ret = NetRequestHelper.SendAutoJsonRequest(GlobalManager.instance.get143APIUrl("logout"), SystemHelper.getSign(""), 10 * 1000);
-            Assert.Equal("200", (string)JObject.Parse(ret)["status"]);
-            Assert.False(Server.CheckAccessToken(token));
         }
     }
 

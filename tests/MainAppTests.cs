@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection.Metadata;
-using System.Reflection.PortableExecutable;
+using System.Reflection;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.BLL.Update;
 using DALMEVIA.VALMENO.Framework;
@@ -38,51 +37,15 @@ namespace Tests
             offline.Sort((x, y) => x.pluginIndex - y.pluginIndex);
             Assert.Equal("CEFMainPage", offline[0].pluginName);
             Assert.True(offline.Zip(offline.Skip(1), (a, b) => a.pluginIndex < b.pluginIndex).All(x => x));
-        }
 
-        /// <summary>True when dll (in the build output) defines className implementing an interface named IPlugin.
-        /// Read from the metadata: under Mono no IPlugin class can be loaded (its members name WPF types).</summary>
-        private static bool DefinesPlugin(string dll, string className)
-        {
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll + ".dll");
-            if (!File.Exists(path))
+            // MainWindow.InitPlugins loads an entry of type 3 by its dll and class (AssemblyHelper.GetClassAssembly); Mono
+            // can't create an IPlugin class (its members name WPF types), so the class is looked up as far as the helper does.
+            Assert.Contains(offline, p => p.pluginType == 3);
+            foreach (PluginModel p in offline.Where(p => p.pluginType == 3))
             {
-                return false;
+                Type type = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, p.pluginDll + ".dll")).GetType(p.pluginClass);
+                Assert.True(type != null && type.GetInterface("IPlugin") != null, p.pluginDll + " / " + p.pluginClass);
             }
-            using (PEReader pe = new PEReader(File.OpenRead(path)))
-            {
-                MetadataReader md = pe.GetMetadataReader();
-                foreach (TypeDefinitionHandle h in md.TypeDefinitions)
-                {
-                    TypeDefinition t = md.GetTypeDefinition(h);
-                    if (md.GetString(t.Namespace) + "." + md.GetString(t.Name) != className)
-                    {
-                        continue;
-                    }
-                    foreach (InterfaceImplementationHandle ih in t.GetInterfaceImplementations())
-                    {
-                        EntityHandle itf = md.GetInterfaceImplementation(ih).Interface;
-                        if (itf.Kind == HandleKind.TypeReference && md.GetString(md.GetTypeReference((TypeReferenceHandle)itf).Name) == "IPlugin")
-                        {
-                            return true;
-                        }
-                    }
-                }
-            }
-            return false;
-        }
-
-        [Fact]
-        public void EveryPluginTheNavListNamesIsInTheBuildOutput()
-        {
-            // Entries of type 3 name their own dll and class (MainWindow.InitPlugins); the others use the browser plug-in.
-            Assert.True(DefinesPlugin("DALMEVIA.VALMENO.Plugin.CEFBrowserPlugin", "DALMEVIA.VALMENO.Plugin.PluginEntry"));
-            List<PluginModel> list = JsonConvert.DeserializeObject<List<PluginModel>>(JsonConvert.SerializeObject(PlatformServer.PlatformServer.NavList("http://127.0.0.1/")));
-            foreach (PluginModel p in list.Where(p => p.pluginType == 3))
-            {
-                Assert.True(DefinesPlugin(p.pluginDll, p.pluginClass), p.pluginDll + " / " + p.pluginClass);
-            }
-            Assert.False(DefinesPlugin("DALMEVIA.VALMENO.Plugin.CEFBrowserPlugin", "DALMEVIA.VALMENO.Plugin.NoSuchEntry"));
         }
     }
 

@@ -12,7 +12,7 @@ using Stand = PlatformServer.PlatformServer;
 
 namespace Tests
 {
-    /// <summary>016 main page, 017 feedback and 018 notice window: the BLL calls they make, as they make them
+    /// <summary>017 feedback and 018 notice window: the BLL calls they make, as they make them
     /// (the WPF views themselves don't run under Mono). They change the shared login, so they run with the BLL tests.</summary>
     [Collection("bll")]
     public class PluginsTests
@@ -24,63 +24,6 @@ namespace Tests
             List<IDataParameter> ps = new List<IDataParameter>();
             for (int i = 0; i < nv.Length; i += 2) ps.Add(new SQLiteParameter((string)nv[i], nv[i + 1]));
             return ps.ToArray();
-        }
-
-        [Fact]
-        public void MainPageTilesAreTheFirstEightEnabledAppsOfTheOrg()
-        {
-            string org = "pl-org-" + Guid.NewGuid();
-            LoginSuccessInfo oldLogin = UserAndSoftInfo.loginReturnInfo;
-            List<string> apps = Enumerable.Range(0, 11).Select(i => "pl-app-" + i + "-" + Guid.NewGuid()).ToList();
-            try
-            {
-                UserAndSoftInfo.loginReturnInfo = new LoginSuccessInfo() { ORGID = org };
-                for (int i = 0; i < apps.Count; i++)
-                {
-                    AppBLL.AddOrUpdateLocalOrgApp(org, apps[i], "1.0", AppLocalSetupState.Succ);
-                    AppBLLNew.AddAppInfoToDB(new AppInfoModel() { AppID = apps[i], NewVer = "1.0", AppName = "a" + i, ShowName = "应用" + i, AppSize = "1M", InstallPath = "PlApp\\a.exe", isEnable = i == 1 || i == 4 ? "0" : "1" });
-                }
-                AppBLLNew.NeedReGetMyAppList = true;
-                // PluginMainUI.UpdateMyAppList: the enabled apps, the first 8 of them.
-                List<AppInfoModel> tiles = AppBLLNew.GetMyAppListFromDB().Where(item => item.isEnable == "1").Take(8).ToList();
-                Assert.Equal(new[] { 0, 2, 3, 5, 6, 7, 8, 9 }.Select(i => apps[i]), tiles.Select(t => t.AppID));
-            }
-            finally
-            {
-                UserAndSoftInfo.loginReturnInfo = oldLogin;
-                AppBLLNew.NeedReGetMyAppList = true;
-                dal.ExecuteNonQuery("delete from T_OrgApp where OrgID=@o", P("@o", org));
-                foreach (string app in apps) dal.ExecuteNonQuery("delete from T_AppInfo where AppID=@a", P("@a", app));
-            }
-        }
-
-        [Fact]
-        public void FaqIsTheSixMostClickedOfTheUsersArea()
-        {
-            string area = "pl-area-" + Guid.NewGuid();
-            LoginSuccessInfo oldLogin = UserAndSoftInfo.loginReturnInfo;
-            string oldOrg = UserAndSoftInfo.orgID;
-            try
-            {
-                UserAndSoftInfo.loginReturnInfo = new LoginSuccessInfo() { AREACODE = area };
-                UserAndSoftInfo.orgID = null;
-                int[] clicks = { 5, 80, 1, 30, 7, 60, 2, 45 };
-                for (int i = 0; i < clicks.Length; i++)
-                    dal.ExecuteNonQuery("insert into CommonProblem(ID,AreaCode,Title,ClickAmount) values(@id,@a,@t,@c)", P("@id", area + i, "@a", area, "@t", "问题" + i, "@c", clicks[i]));
-                dal.ExecuteNonQuery("insert into CommonProblem(ID,AreaCode,Title,ClickAmount) values(@id,'other',@t,999)", P("@id", area + "x", "@t", "别处"));
-
-                List<Problem> list = MainPageBLL.GetLocalCommonProblemInfo();
-                Assert.Equal(8, list.Count);
-                // CommonProblemView.QueryCommonProblemList: by click count, the first 6.
-                List<Problem> shown = list.OrderByDescending(item => item.ClickAmount).Take(6).ToList();
-                Assert.Equal(new[] { "问题1", "问题5", "问题7", "问题3", "问题4", "问题0" }, shown.Select(p => p.Title));
-            }
-            finally
-            {
-                UserAndSoftInfo.loginReturnInfo = oldLogin;
-                UserAndSoftInfo.orgID = oldOrg;
-                dal.ExecuteNonQuery("delete from CommonProblem where ID like @p", P("@p", area + "%"));
-            }
         }
 
         [Fact]

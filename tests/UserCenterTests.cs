@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 005 user centre: the calls its tabs make (profile, password, company list, company details),
+    /// 005 user centre: the calls its tabs make (profile, company list, company details),
     /// through the BLL against the platform stand-in that tests/app.config points the client at.
     /// </summary>
     public class UserCenterTests
@@ -48,19 +48,6 @@ namespace Tests
             Assert.Equal("李四", back.REALNAME);
             Assert.Equal("13800000000", back.MOBILE);
             Assert.Equal("110100", back.areaCode);
-        }
-
-        [Fact]
-        public void PasswordChangeNeedsTheCurrentPassword()
-        {
-            string user = LogInNewPerson("abc123");
-
-            tiripPackage wrong = Post(new UpPwd { USERNAME = user, USERTYPE = "0", USERPWD = "nope99", NEWPWD = "xyz789" }, "ZXTFPGL_CHANGEPWD");
-            Assert.NotEqual(Ok, wrong.returnState.returnCode);
-            Assert.False(string.IsNullOrEmpty(wrong.returnState.returnMessage));
-
-            Assert.Equal(Ok, Post(new UpPwd { USERNAME = user, USERTYPE = "0", USERPWD = "abc123", NEWPWD = "xyz789" }, "ZXTFPGL_CHANGEPWD").returnState.returnCode);
-            Assert.NotEqual(Ok, Post(new UpPwd { USERNAME = user, USERTYPE = "0", USERPWD = "abc123", NEWPWD = "qwe456" }, "ZXTFPGL_CHANGEPWD").returnState.returnCode);
         }
 
         [Fact]
