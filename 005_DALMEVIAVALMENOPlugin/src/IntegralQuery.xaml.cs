@@ -24,7 +24,7 @@ namespace DALMEVIA.VALMENO.Plugin
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             UserIntegralReturnModel m = UserBLL.GetScoreRecordList();
-            if (m != null && m.data != null && "success".Equals(m.type))
+            if (m != null && m.data != null && "SUCCESS".Equals(m.type))
             {
                 lblTitle.Text = _type == 0 ? "当前积分：" : "当前经验值：";
                 lblValue.Text = _type == 0 ? m.data.personalIntegral : m.data.experience;

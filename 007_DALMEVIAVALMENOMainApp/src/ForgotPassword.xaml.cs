@@ -68,7 +68,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 else
                 {
                     gd.Children.Clear();
-                    ModifyPassword modify = new ModifyPassword("btnNext", "", txtTell.Text);
+                    ModifyPassword modify = new ModifyPassword(ModifyPassword.ByMobile, "", txtTell.Text);
                     gd.Children.Add(modify);
                 }
                 

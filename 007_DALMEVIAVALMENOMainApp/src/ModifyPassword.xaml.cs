@@ -21,6 +21,8 @@ namespace DALMEVIA.VALMENO.MainApp
 	    private string _type;
 	    private string _mail;
 	    private string _mobile;
+	    /// <summary>按手机号找回密码（ForgotPassword 传入的类型）</summary>
+	    public const string ByMobile = "01";
 
         public ModifyPassword(string type, string mail, string mobile)
 		{
@@ -89,7 +91,7 @@ namespace DALMEVIA.VALMENO.MainApp
             // Type "01" means the account is keyed by mobile. Every other type, including null,
             // falls back to the mail address. UserAndSoftInfo.userName is set before the post, so
             // it stays changed even if the server rejects the request.
-            if (_type == "01")
+            if (_type == ByMobile)
             {
                 UserAndSoftInfo.userName = _mobile;
             }

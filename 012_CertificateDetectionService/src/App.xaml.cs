@@ -55,7 +55,7 @@ namespace CertificateDetectionService
             IntPtr id = new IntPtr(0);
             // The running copy is found by its exact window title, not through the process handle.
             // If the title changes, nothing is raised.
-            id = FindWindow(null, "蓝孚电子发票终端设备应用程序");
+            id = FindWindow(null, "证书检测服务");
             if (id != IntPtr.Zero)
             {
                 // Command 1 shows the window at its normal size and place, restoring it if

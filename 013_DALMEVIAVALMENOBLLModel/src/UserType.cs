@@ -1,12 +1,12 @@
 namespace DALMEVIA.VALMENO.BLL
 {
     /// <summary>
-    /// 用户类型
+    /// 用户类型（UserAndSoftInfo.userType 存其数值：ZZYH.ToString() 与 ((int)Assessor).ToString() 都是该数值）
     /// </summary>
-    public enum UserType
+    public static class UserType
     {
-        ZZYH = 0,
-        ZHYRCK = 1,
-        Assessor = 2
+        public const int ZZYH = 0;
+        public const int ZHYRCK = 1;
+        public const int Assessor = 2;
     }
 }
