@@ -25,7 +25,7 @@ namespace Tests
         }
 
         /// <summary>IndividualUserLogin's call; the reply read as it reads it.</summary>
-        static LoginSuccessInfo LogIn(string user, string password, out tiripPackage reply)
+        internal static LoginSuccessInfo LogIn(string user, string password, out tiripPackage reply)
         {
             LoginBLL bll = new LoginBLL();
             string key;
@@ -35,7 +35,7 @@ namespace Tests
         }
 
         /// <summary>RegPage.Register: a new person by mobile number; returns the USER_ID the server gives.</summary>
-        static string Register(string mobile, string password, out tiripPackage reply)
+        internal static string Register(string mobile, string password, out tiripPackage reply)
         {
             UserRegInfo reg = new UserRegInfo { REGTYPE = "1", MOBILE = mobile, USERPWD = password, REALNAME = "王五", ISPERSONAL = "1" };
             string aes = "";
@@ -47,7 +47,7 @@ namespace Tests
             return XmlHelper.DESerializer<ManageUserRegInfo>(EncryptHelper.AESDecrypt(reply.businessContent, aes.ToLower())).USER_ID;
         }
 
-        static string NewMobile()
+        internal static string NewMobile()
         {
             return "139" + (DateTime.Now.Ticks % 100000000).ToString("D8");
         }
@@ -91,9 +91,14 @@ namespace Tests
             tiripPackage reply;
             Register(mobile, "abc123", out reply);
 
-            // ModifyPassword.PostModifyPassword: "1" is success.
+            // ForgotPassword: the code sent to the number, then checked ("1" passes).
+            CommonBLL.GetVerificationCode(mobile, 1);
+            Assert.NotEqual("1", CommonBLL.CheckVerificationCode(mobile, 1, "x"));
+            Assert.Equal("1", CommonBLL.CheckVerificationCode(mobile, 1, Server.SentCode(mobile)));
+
+            // ModifyPassword.PostModifyPassword with the type ForgotPassword passes for a mobile: "1" is success.
             string err = "";
-            ModifyPwd pwd = new ModifyPwd { NSRSBH = "", MOBILE = mobile, MAIL = "", TYPE = "01", NEWPASSWORD = "" };
+            ModifyPwd pwd = new ModifyPwd { NSRSBH = "", MOBILE = mobile, MAIL = "", TYPE = ModifyPassword.ByMobile, NEWPASSWORD = "" };
             Assert.NotEqual("1", CommonBLL.PostData(XmlHelper.Serializer(pwd), "ModifyPwd", ref err).returnState.returnCode);
             pwd.NEWPASSWORD = "xyz789";
             Assert.Equal("1", CommonBLL.PostData(XmlHelper.Serializer(pwd), "ModifyPwd", ref err).returnState.returnCode);
@@ -103,7 +108,7 @@ namespace Tests
         }
 
         /// <summary>ManageUserLogin's call; the reply read as it reads it (7000 is a pass).</summary>
-        static RetrunModelManagerLogin ManagerLogIn(string nsrsbh, string orgId, string password, out tiripPackage reply)
+        internal static RetrunModelManagerLogin ManagerLogIn(string nsrsbh, string orgId, string password, out tiripPackage reply)
         {
             string key;
             string ret = new LoginBLL().ChekedLoginForManager("admin", password, nsrsbh, orgId, GlobalManager.instance.GetServerUrl(GlobalManager.Config_ManagerServiceKey), "127.0.0.1", out key);

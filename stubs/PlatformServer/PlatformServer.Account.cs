@@ -35,6 +35,7 @@ namespace PlatformServer
                 Person p = PersonOf((string)login["userName"]);
                 if (p == null || p.Password != (string)login["password"])
                     return TiripReply("LoginUrl", userName, token, "10000102", "用户名或密码错误", null);
+                LoggedIn(call, p);
                 XElement info = new XElement("MSGROOT",
                     new XElement("USERYZ_BZ", "Y"),
                     new XElement("TAXPAYERID", (string)login["nsrsbh"]),

@@ -80,7 +80,7 @@ namespace PlatformServer
             string value;
             lock (_systemParams)
             {
-                if (key == null || !_systemParams.TryGetValue(key, out value))
+                if (key == null || !_systemParams.TryGetValue(key, out value) && (value = DefaultSystemParam(key, call)) == null)
                     return Reply.Status143("0", "没有该参数：" + key, null);
             }
             return Reply.Status143("200", "成功", new { value });

@@ -91,7 +91,10 @@ namespace PlatformServer
             {
                 Dictionary<string, string> c = _companies.Values.FirstOrDefault(x => string.IsNullOrEmpty(orgId) ? x["nsrsbh"] == nsrsbh : x["orgId"] == orgId);
                 if (c == null) return Reply.Json(new { SUCCESS = "失败", ERROR = "企业不存在" });
-                return Reply.Json(new { SUCCESS = "成功", list = new[] { c } });
+                // yxbz: a company held here is valid; userName: its administrator, once it has a password.
+                Dictionary<string, string> org = new Dictionary<string, string>(c) { ["yxbz"] = "1" };
+                if (_managerPasswords.ContainsKey(c["orgId"])) org["userName"] = "admin";
+                return Reply.Json(new { SUCCESS = "成功", list = new[] { org } });
             }
         }
 

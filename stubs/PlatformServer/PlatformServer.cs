@@ -4,7 +4,7 @@
 // (tokens it issued, uploads). Each area's calls live in a partial file PlatformServer.<Area>.cs:
 // a method marked [Call("name")] answers the request whose last path segment is "name";
 // a method marked [Business("name")] answers a RequestDataHelper envelope whose head.business is
-// "name" (any path). Run: mono PlatformServer.exe <port> <package folder>
+// "name" (any path). Run: mono PlatformServer.exe <port> <package folder> [EtimWebService port]
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -295,7 +295,7 @@ namespace PlatformServer
             }
         }
 
-        /// <summary>mono PlatformServer.exe [port] [package folder]</summary>
+        /// <summary>mono PlatformServer.exe [port] [package folder] [EtimWebService port]</summary>
         public static int Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8143;
@@ -303,6 +303,7 @@ namespace PlatformServer
             using (PlatformServer server = new PlatformServer("http://127.0.0.1:" + port + "/", folder))
             {
                 server.Log = Console.Out;
+                if (args.Length > 2) server.EtimPort = int.Parse(args[2]);
                 server.Start();
                 Console.WriteLine("Platform stand-in on {0}, packages from {1}", server.Url, server.PackageFolder);
                 foreach (Package p in server.Packages())
