@@ -92,7 +92,7 @@ namespace Tests
             Register(mobile, "abc123", out reply);
 
             // ForgotPassword: the code sent to the number, then checked ("1" passes).
-            CommonBLL.GetVerificationCode(mobile, 1);
+            Assert.Equal("2", CommonBLL.GetVerificationCode(mobile, 1));
             Assert.NotEqual("1", CommonBLL.CheckVerificationCode(mobile, 1, "x"));
             Assert.Equal("1", CommonBLL.CheckVerificationCode(mobile, 1, Server.SentCode(mobile)));
 

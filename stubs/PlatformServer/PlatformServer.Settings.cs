@@ -2,7 +2,8 @@
 // updateExp: the experience of the person whose access token logged in (LoginUrl) grows by one a call (the points
 // call getScoreRecordListUrl answers it). The change of a mobile or e-mail (CheckoutVerificationCode) and the
 // forgotten password (ForgotPassword): findIsPersonalUrl ("true" when no person holds the number or address),
-// VerificationCodeUrl (a new code for it, kept here: SentCode is what the user would read), checkoutVerificationCodeUrl
+// VerificationCodeUrl (a new code for it, kept here: SentCode is what the user would read; "2" when a person holds
+// the number or address, "true" when it is free), checkoutVerificationCodeUrl
 // ("1" when the code is the one sent) and UpdateMobileAndEmaileUrl (the person's number or address set anew with the code).
 // The company registration (EnterpriseReg) on the tirip channel: REGISTER (a company and its administrator's password,
 // answered with its ORGID) and ZXTFPGL_PERSONAL_RELATION_ENTERPRISE (a person linked to a company). The settings' tax-disk
@@ -99,7 +100,9 @@ namespace PlatformServer
             string field, contact = Contact(call, out field);
             if (string.IsNullOrEmpty(contact)) return Reply.Json(new { ERROR = "手机号或邮箱不能为空" });
             lock (_sentCodes) _sentCodes[contact] = _codeRandom.Next(100000, 1000000).ToString();
-            return Reply.Json(new { message = "true" });
+            // ForgotPassword reads "2" for a code sent to a person's own number or address, CheckoutVerificationCode
+            // "true" for one sent to a free one (the new number).
+            lock (_people) return Reply.Json(new { message = HolderOf(field, contact) != null ? "2" : "true" });
         }
 
         [Call("checkoutVerificationCodeUrl")]
