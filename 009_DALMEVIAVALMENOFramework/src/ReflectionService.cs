@@ -9,10 +9,14 @@ namespace DALMEVIA.VALMENO.Framework
     public static class ReflectionService
     {
         /// <summary>
-        /// 调用 obj 上参数类型为 paramTypes 的公共实例方法 methodName，返回其结果；没有这个方法时返回 null
+        /// 调用 obj 上参数类型为 paramTypes 的公共实例方法 methodName，返回其结果；obj 为 null（导航没有的插件）或没有这个方法时返回 null
         /// </summary>
         public static object ReflectInvokeMethod(object obj, string methodName, Type[] paramTypes, object[] paramValues)
         {
+            if (obj == null)
+            {
+                return null;
+            }
             MethodInfo method = obj.GetType().GetMethod(methodName, paramTypes);
             if (method == null)
             {
