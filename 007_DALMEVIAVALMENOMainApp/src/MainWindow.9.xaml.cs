@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.MainApp.UserRegPage;
 
@@ -52,10 +53,11 @@ namespace DALMEVIA.VALMENO.MainApp
         }
 
         /// <summary>
-        /// 本地登录成功后显示主界面
+        /// 本地登录成功后显示主界面；先换成该用户的JWT（游客的JWT留在本地，退出登录时恢复）
         /// </summary>
         public void ShowMainPanel()
         {
+            getJWT(UserAndSoftInfo.loginReturnInfo.USER_ID);
             gdcenter.Children.Clear();
             gdcenter.Visibility = Visibility.Collapsed;
             dpcenter.Visibility = Visibility.Visible;
@@ -68,9 +70,12 @@ namespace DALMEVIA.VALMENO.MainApp
             ShowMainPanel();
         }
 
+        /// <summary>
+        /// 切换用户（如未登录时点击广告）：显示本地登录界面
+        /// </summary>
         public void SwitchUser(bool isback)
         {
-            Login();
+            Login(isback);
         }
 
         /// <summary>

@@ -520,7 +520,7 @@ namespace DALMEVIA.VALMENO.Framework
         /// <summary>
         /// 公共获取JWT接口，获取成功后保存JWT并更新当前token
         /// </summary>
-        /// <param name="userID"></param>
+        /// <param name="userID">为空时取游客的JWT；本地登录后传用户ID，取该用户的JWT（按用户ID另存，不覆盖游客的）</param>
         /// <returns></returns>
         public static string getJWT(string userID="")
         {
@@ -531,7 +531,7 @@ namespace DALMEVIA.VALMENO.Framework
             string deviceId = SystemHelper.GetDeviceID();
             string resolution = SystemHelper.getResolution();
 
-            string body = SystemHelper.getSign("{\"clientVersion\":\"" + clientVersion + "\",\"operatingSystem\":\"" + operatingSystem + "\",\"ip\":\"" + ip + "\",\"deviceId\":\"" + deviceId + "\",\"resolution\":\"" + resolution + "\"}");
+            string body = SystemHelper.getSign("{\"userId\":\"" + userID + "\",\"clientVersion\":\"" + clientVersion + "\",\"operatingSystem\":\"" + operatingSystem + "\",\"ip\":\"" + ip + "\",\"deviceId\":\"" + deviceId + "\",\"resolution\":\"" + resolution + "\"}");
             string res = NetRequestHelper.SendJsonPostRequest(Url, body);
             // "网络连接异常" is the only sentinel SendJsonPostRequest returns, so comparing against it
             // catches every transport failure.
@@ -549,7 +549,7 @@ namespace DALMEVIA.VALMENO.Framework
                     // untouched and returns "网络连接异常".
                     if (jsonEntity.status == "200")
                     {
-                        SystemHelper.saveJWT(jsonEntity.data);
+                        SystemHelper.saveJWT(jsonEntity.data, userID);
                         UserAndSoftInfo.currentAccessJWT = jsonEntity.data.accessToken;
                         UserAndSoftInfo.currentRefreshJWT = jsonEntity.data.refreshToken;
                         return res;

@@ -298,11 +298,11 @@ namespace DALMEVIA.VALMENO.Framework
         /// <summary>
         /// 保存JWT
         /// </summary>
-        public static void saveJWT(JWTDataModel model)
+        public static void saveJWT(JWTDataModel model, string userID = "")
         {
             if (model != null)
             {
-                Stream fStream = new FileStream(".\\DataBase\\libj.dll", FileMode.Create);
+                Stream fStream = new FileStream(".\\DataBase\\libj" + userID + ".dll", FileMode.Create);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 binaryFormatter.Serialize(fStream, model);
                 fStream.Close();
