@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.MainApp.UserRegPage;
@@ -119,13 +120,19 @@ namespace DALMEVIA.VALMENO.MainApp
         }
 
         /// <summary>
-        /// 刷新消息中心（未读数）
+        /// 刷新消息中心（未读数）：按 messageApp 的取法数本地未读的重要通知(0)、待办(1)、消息(2)，设到个人信息浮窗的角标上
         /// </summary>
         public void RefreshMessage()
         {
             if (_plugins != null && _plugins.ContainsKey("MessageCenter"))
             {
                 _plugins["MessageCenter"].PluginMainFormShow(null);
+            }
+            if (UserAndSoftInfo.loginReturnInfo != null)
+            {
+                NoticeControlBll ncbl = new NoticeControlBll();
+                string userId = UserAndSoftInfo.loginReturnInfo.USER_ID, tax = UserAndSoftInfo.loginReturnInfo.TAXPAYERID;
+                SetUnReadMessageCout(ncbl.UnreadNotice(0, userId, tax).Count.ToString(), ncbl.UnreadNotice(1, userId, tax).Count.ToString(), ncbl.UnreadNotice(2, userId, tax).Count.ToString());
             }
         }
 
