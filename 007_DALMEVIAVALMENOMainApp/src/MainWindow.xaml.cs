@@ -414,7 +414,6 @@ namespace DALMEVIA.VALMENO.MainApp
             UserAndSoftInfo.clientversion = appver;
             DALMEVIA.VALMENO.Framework.ServiceManager.Instance.AddService(typeof(IMainForm), this);
             SetCurrentUserToGest();
-            GetPopupWindow("1");
         }
 
         private int _refreshCount = 10;
@@ -852,6 +851,8 @@ namespace DALMEVIA.VALMENO.MainApp
             userinfoFloatingWindow.Top = this.Top + 50;
             userinfoFloatingWindow.Owner = this;
             setEventHandler();
+            // 启动时的弹窗：令牌被拒（402）时会转为未登录状态，用到上面创建的浮窗和 browserList
+            GetPopupWindow("1");
 
             BackgroundWorker bw = new BackgroundWorker();
             // define the event handlers
