@@ -873,6 +873,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 pluginMainUIPanel.Children.Clear();
                 gdcenter.Children.Clear();
                 gridFullRegionContainer.Children.Clear();
+                grdRightUIContainer.Children.Clear();
 
                 gdcenter.Visibility = System.Windows.Visibility.Collapsed;
                 dpcenter.Visibility = System.Windows.Visibility.Collapsed;

@@ -72,6 +72,7 @@ namespace DALMEVIA.VALMENO.MainApp
 		internal Grid pluginMainUIPanel;
 		internal TextBlock noInternetLabel;
 		internal Grid gridFullRegionContainer;
+		internal Grid grdRightUIContainer;
 		internal TextBlock lblcopyrght;
 		internal TextBlock taxState;
 		internal TextBlock startServer;
@@ -345,12 +346,20 @@ namespace DALMEVIA.VALMENO.MainApp
 			Grid.SetRow(gridFullRegionContainer, 0);
 			Grid.SetRowSpan(gridFullRegionContainer, 3);
 			gdMain.Children.Add(gridFullRegionContainer);
-			// 插件按名称查找的容器（FindName）：整区容器
+			// 插件区之上的覆盖层：016 的常见问题查询页开在这里，关闭时收起，下面的页面仍在
+			grdRightUIContainer = new Grid();
+			Grid.SetRow(grdRightUIContainer, 0);
+			Grid.SetRowSpan(grdRightUIContainer, 3);
+			grdRightUIContainer.Visibility = System.Windows.Visibility.Collapsed;
+			gdMain.Children.Add(grdRightUIContainer);
+			// 插件按名称查找的容器（FindName）：整区容器，覆盖层
 			NameScope.SetNameScope(this, new NameScope());
-			foreach (string containerName in new string[] { "grdRightUIContainer", "MainContent", "Grid_PluginContainer", "frameMain" })
+			foreach (string containerName in new string[] { "Grid_PluginContainer", "frameMain" })
 			{
 				this.RegisterName(containerName, gridFullRegionContainer);
 			}
+			this.RegisterName("grdRightUIContainer", grdRightUIContainer);
+			this.RegisterName("MainContent", grdRightUIContainer);
 
 			// 底部状态栏
 			Grid bottomGrid = new Grid();
