@@ -365,6 +365,18 @@ namespace DALMEVIA.VALMENO.MainApp
                         notification.Show();
                     }
                     break;
+                case MessageType.WM_SHOWNOTIFYWINDOW:
+                    {
+                        string param = getStringFromParam((IntPtr)lParam);
+                        ShowNotifyWindow(param, null);
+                    }
+                    break;
+                case MessageType.WM_SHOWLARGENOTIFYWINDOW:
+                    {
+                        string param = getStringFromParam((IntPtr)lParam);
+                        ShowNotifyWindow(null, JsonConvert.DeserializeObject<LargeNotifyModel>(param));
+                    }
+                    break;
                 case MessageType.WM_SETLOGINED:
                     {
                         string param = getStringFromParam((IntPtr)lParam);
@@ -493,6 +505,40 @@ namespace DALMEVIA.VALMENO.MainApp
                     break;
             }
             return IntPtr.Zero;
+        }
+        #endregion
+
+        #region 通知弹窗
+        /// <summary>
+        /// 通知弹窗（uiApp.ShowNotifyWindow / ShowLargeNotifyWindow 及其他进程发来）：address 在右下角窗口打开；
+        /// large 在遮罩之上的居中窗口按它的大小打开，isHTML 时 url 是页面内容
+        /// </summary>
+        private void ShowNotifyWindow(string address, LargeNotifyModel large)
+        {
+            popupWindowModel pm = new popupWindowModel();
+            pm.openLocation = large == null ? "0" : "1";
+            pm.openUrl = large == null ? address : (large.isHTML ? "data:text/html;charset=utf-8," + Uri.EscapeDataString(large.url) : large.url);
+            pm.popJson = new popJson();
+            pm.popJson.openLocation = pm.openLocation;
+            CEFWindow win = new CEFWindow();
+            win.SetWindowData(pm);
+            browserList.Add(win._windowID, win);
+            if (large == null)
+            {
+                win.Topmost = true;
+                win.Owner = this;
+            }
+            else
+            {
+                if (large.Width > 0 && large.Height > 0)
+                {
+                    win.Width = large.Width;
+                    win.Height = large.Height;
+                }
+                OpenFullScreenCover();
+                win.Owner = _coverWindow;
+            }
+            win.Show();
         }
         #endregion
 
