@@ -27,7 +27,8 @@ namespace DALMEVIA.VALMENO.MainApp
             vm.ChangeWinSize += vm_ChangeWinSize;
             vm.NetFaultPanel += vm_NetFaultPanel;
             this.DataContext = vm;
-           
+            //窗口打开时加载：应用列表，或服务商的在线客服/联系方式
+            vm.LoadLocalAppInfoCommand.Execute(null);
         }
         void vm_NetFaultPanel()
         {
