@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using DALMEVIA.VALMENO.BLL.Common;
+using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.MainApp.UserRegPage;
 
@@ -52,10 +54,11 @@ namespace DALMEVIA.VALMENO.MainApp
         }
 
         /// <summary>
-        /// 本地登录成功后显示主界面
+        /// 本地登录成功后显示主界面；先换成该用户的JWT（游客的JWT留在本地，退出登录时恢复）
         /// </summary>
         public void ShowMainPanel()
         {
+            getJWT(UserAndSoftInfo.loginReturnInfo.USER_ID);
             gdcenter.Children.Clear();
             gdcenter.Visibility = Visibility.Collapsed;
             dpcenter.Visibility = Visibility.Visible;
@@ -68,9 +71,12 @@ namespace DALMEVIA.VALMENO.MainApp
             ShowMainPanel();
         }
 
+        /// <summary>
+        /// 切换用户（如未登录时点击广告）：显示本地登录界面
+        /// </summary>
         public void SwitchUser(bool isback)
         {
-            Login();
+            Login(isback);
         }
 
         /// <summary>
@@ -114,13 +120,19 @@ namespace DALMEVIA.VALMENO.MainApp
         }
 
         /// <summary>
-        /// 刷新消息中心（未读数）
+        /// 刷新消息中心（未读数）：按 messageApp 的取法数本地未读的重要通知(0)、待办(1)、消息(2)，设到个人信息浮窗的角标上
         /// </summary>
         public void RefreshMessage()
         {
             if (_plugins != null && _plugins.ContainsKey("MessageCenter"))
             {
                 _plugins["MessageCenter"].PluginMainFormShow(null);
+            }
+            if (UserAndSoftInfo.loginReturnInfo != null)
+            {
+                NoticeControlBll ncbl = new NoticeControlBll();
+                string userId = UserAndSoftInfo.loginReturnInfo.USER_ID, tax = UserAndSoftInfo.loginReturnInfo.TAXPAYERID;
+                SetUnReadMessageCout(ncbl.UnreadNotice(0, userId, tax).Count.ToString(), ncbl.UnreadNotice(1, userId, tax).Count.ToString(), ncbl.UnreadNotice(2, userId, tax).Count.ToString());
             }
         }
 
