@@ -67,9 +67,14 @@ namespace Tests
                 UserAndSoftInfo.userType = 0.ToString();
                 Assert.NotEqual(DALMEVIA.VALMENO.BLL.UserType.ZHYRCK.ToString(), UserAndSoftInfo.userType);
                 Assert.Equal(DALMEVIA.VALMENO.BLL.UserType.ZZYH.ToString(), UserAndSoftInfo.userType);
+                // A manager ("1", as ManageUserLogin sets it) reads and writes ManagerAutoLogin.
+                UserAndSoftInfo.userType = "1";
+                Assert.NotEqual(DALMEVIA.VALMENO.BLL.UserType.ZHYRCK.ToString(), UserAndSoftInfo.userType);
+                Assert.NotEqual(DALMEVIA.VALMENO.BLL.UserType.ZZYH.ToString(), UserAndSoftInfo.userType);
                 // MainWindow.2: a guest ("2", as MainWindow.7 sets it) takes the last login's area.
                 UserAndSoftInfo.userType = "2";
                 Assert.Equal(((int)DALMEVIA.VALMENO.BLL.UserType.Assessor).ToString(), UserAndSoftInfo.userType);
+                Assert.Equal(DALMEVIA.VALMENO.BLL.UserType.ZHYRCK.ToString(), UserAndSoftInfo.userType);
             }
             finally
             {

@@ -23,6 +23,12 @@ namespace Tests
             get { return ConfiguredPlatformServer.Instance; }
         }
 
+        public MainAppAccountTests()
+        {
+            // The stand-in runs before a test's first call.
+            Assert.NotNull(Server);
+        }
+
         /// <summary>IndividualUserLogin's call; the reply read as it reads it.</summary>
         internal static LoginSuccessInfo LogIn(string user, string password, out tiripPackage reply)
         {

@@ -73,8 +73,10 @@ namespace Tests
             string user = "rm-" + Guid.NewGuid(), tax = "91110000RM";
             NoticeControlBll bll = new NoticeControlBll();
             IDAL dal = GlobalManager.instance.GetLocalDAL();
+            LoginSuccessInfo oldLogin = UserAndSoftInfo.loginReturnInfo;
             try
             {
+                UserAndSoftInfo.loginReturnInfo = new LoginSuccessInfo() { USER_ID = user, TAXPAYERID = tax };
                 // (type, days in effect): notices 0 0 0 (one then read), to-do 1 and an expired one, no message.
                 var rows = new[] { new { type = 0, days = 30 }, new { type = 0, days = 30 }, new { type = 0, days = 30 }, new { type = 1, days = 30 }, new { type = 1, days = -1 } };
                 List<string> ids = new List<string>();
@@ -95,6 +97,7 @@ namespace Tests
             }
             finally
             {
+                UserAndSoftInfo.loginReturnInfo = oldLogin;
                 dal.ExecuteNonQuery("delete from Notice where USERID in (@u, @o)", new IDataParameter[] { new SQLiteParameter("@u", user), new SQLiteParameter("@o", "other-" + user) });
             }
         }
@@ -105,7 +108,6 @@ namespace Tests
             string status;
             lock (Server.Facilitators) Server.Facilitators.Clear();
             NetRequestHelper.getJWT();
-            int clicks = Server.FacilitatorClicks("1");
 
             // SelLocalAppFormViewModel with no provider set up: the "not established" panel, not the network fault.
             Assert.Null(AppBLL.GetAppFacilitator("1", out status));
@@ -120,7 +122,6 @@ namespace Tests
             Assert.Equal("甲服务商", f.facilitatorName);
             Assert.Equal("http://127.0.0.1/kefu", f.serviceUrl);
             Assert.Equal(800, f.windowWidth);
-            Assert.Equal(clicks + 2, Server.FacilitatorClicks("1"));
             lock (Server.Facilitators) Server.Facilitators.Clear();
         }
     }

@@ -19,7 +19,7 @@ namespace Tests
     {
         private readonly IDAL dal = GlobalManager.instance.GetLocalDAL();
 
-        private static IDataParameter[] P(params object[] nv)
+        internal static IDataParameter[] P(params object[] nv)
         {
             List<IDataParameter> ps = new List<IDataParameter>();
             for (int i = 0; i < nv.Length; i += 2) ps.Add(new SQLiteParameter((string)nv[i], nv[i + 1]));

@@ -22,13 +22,6 @@ namespace Tests
     {
         private readonly IDAL dal = GlobalManager.instance.GetLocalDAL();
 
-        private static IDataParameter[] P(params object[] nv)
-        {
-            List<IDataParameter> ps = new List<IDataParameter>();
-            for (int i = 0; i < nv.Length; i += 2) ps.Add(new SQLiteParameter((string)nv[i], nv[i + 1]));
-            return ps.ToArray();
-        }
-
         /// <summary>Waits up to 30 s for the background work the call started.</summary>
         private static void WaitFor(Func<bool> done)
         {
@@ -58,8 +51,8 @@ namespace Tests
             }
             finally
             {
-                dal.ExecuteNonQuery("delete from T_Area where AreaCode in (@p,@c)", P("@p", province, "@c", city));
-                dal.ExecuteNonQuery("delete from T_Group where GroupID in (@o,@b)", P("@o", office, "@b", branch));
+                dal.ExecuteNonQuery("delete from T_Area where AreaCode in (@p,@c)", PluginsTests.P("@p", province, "@c", city));
+                dal.ExecuteNonQuery("delete from T_Group where GroupID in (@o,@b)", PluginsTests.P("@o", office, "@b", branch));
             }
         }
 
@@ -106,9 +99,9 @@ namespace Tests
                 RequestDataHelper.ServerUrl = null;
                 AppBLLNew.NeedReGetMyAppList = true;
                 foreach (string zip in packages) File.Delete(zip);
-                dal.ExecuteNonQuery("delete from T_OrgApp where OrgID in (@b,@o)", P("@b", before, "@o", org));
-                dal.ExecuteNonQuery("delete from T_OrgAppAuthorize where OrgID=@o", P("@o", org));
-                dal.ExecuteNonQuery("delete from T_AppInfo where AppID in (@y,@x,@z)", P("@y", old, "@x", app, "@z", elsewhere));
+                dal.ExecuteNonQuery("delete from T_OrgApp where OrgID in (@b,@o)", PluginsTests.P("@b", before, "@o", org));
+                dal.ExecuteNonQuery("delete from T_OrgAppAuthorize where OrgID=@o", PluginsTests.P("@o", org));
+                dal.ExecuteNonQuery("delete from T_AppInfo where AppID in (@y,@x,@z)", PluginsTests.P("@y", old, "@x", app, "@z", elsewhere));
             }
         }
 
@@ -139,7 +132,7 @@ namespace Tests
             {
                 UserAndSoftInfo.loginReturnInfo = oldLogin;
                 UserAndSoftInfo.orgID = oldOrg;
-                dal.ExecuteNonQuery("delete from CommonProblem where AreaCode=@a", P("@a", area));
+                dal.ExecuteNonQuery("delete from CommonProblem where AreaCode=@a", PluginsTests.P("@a", area));
             }
         }
     }

@@ -6,7 +6,8 @@ namespace DALMEVIA.VALMENO.BLL
     public static class UserType
     {
         public const int ZZYH = 0;
-        public const int ZHYRCK = 1;
+        // 游客（"2"）：SystemSetNew 不为其读写自动登录，管理员（"1"）读写 ManagerAutoLogin
+        public const int ZHYRCK = 2;
         public const int Assessor = 2;
     }
 }
