@@ -16,7 +16,7 @@ namespace Tests
     public class MainAppNavListTests
     {
         /// <summary>The request MainWindow.LoadPlugins makes.</summary>
-        private static string GetNavList(string url)
+        internal static string GetNavList(string url)
         {
             return NetRequestHelper.SendAutoJsonRequest(url, SystemHelper.getSign("{\"areaCode\":\"\",\"clientVersion\":\"1.0\"}"), 10000);
         }

@@ -47,9 +47,8 @@ namespace Tests
             string guest = UserAndSoftInfo.currentAccessJWT;
 
             // IndividualUserLogin.login, then MainWindow.ShowMainPanel's getJWT(USER_ID).
-            string key;
-            string ret = new LoginBLL().ChekedLogin(user, "abc123", "91110000A1", GlobalManager.instance.GetServerUrl(Constants.LoginUrl), "127.0.0.1", out key);
-            LoginSuccessInfo info = new LoginBLL().StringConvertXML(ret, Constants.LoginReturnDataType_1, key);
+            tiripPackage reply;
+            LoginSuccessInfo info = MainAppAccountTests.LogIn(user, "abc123", out reply);
             NetRequestHelper.getJWT(info.USER_ID);
             string mine = UserAndSoftInfo.currentAccessJWT;
             Assert.NotEqual(guest, mine);
@@ -63,7 +62,7 @@ namespace Tests
             Assert.Equal(guest, saved.accessToken);
             UserAndSoftInfo.currentAccessJWT = saved.accessToken;
             UserAndSoftInfo.currentRefreshJWT = saved.refreshToken;
-            string nav = NetRequestHelper.SendAutoJsonRequest(GlobalManager.instance.get143APIUrl("getNavList"), SystemHelper.getSign("{\"areaCode\":\"\",\"clientVersion\":\"1.0\"}"), 10000);
+            string nav = MainAppNavListTests.GetNavList(GlobalManager.instance.get143APIUrl("getNavList"));
             Assert.Equal("200", (string)JObject.Parse(nav)["status"]);
         }
 

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using DALMEVIA.DAL;
 using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.BLL.Model;
@@ -22,13 +21,6 @@ namespace Tests
     {
         private readonly IDAL dal = GlobalManager.instance.GetLocalDAL();
 
-        /// <summary>Waits up to 30 s for the background work the call started.</summary>
-        private static void WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 300 && !done(); i++) Thread.Sleep(100);
-            Assert.True(done());
-        }
-
         [Fact]
         public void StartUpCachesTheAreasAndTaxOfficesTheCompanyFormsList()
         {
@@ -45,7 +37,7 @@ namespace Tests
                 DataCacheBLL.StartTask_BeforeLogin();
 
                 // 005 EnterpriseDetails / 007 EnterpriseReg: provinces, a province's cities, a city's offices, an office's branches.
-                WaitFor(() => CommonBLL.GetAreaInfo(province).List.Any(a => a.areaCode == city) && CommonBLL.GetProvince(office, "").List.Any(g => g.groupId == branch));
+                UpdateAppTests.WaitFor(() => CommonBLL.GetAreaInfo(province).List.Any(a => a.areaCode == city) && CommonBLL.GetProvince(office, "").List.Any(g => g.groupId == branch), "the areas and tax offices");
                 Assert.Contains(CommonBLL.GetAreaInfo("").List, a => a.areaCode == province && a.areaName == "省" + id);
                 Assert.Equal(new[] { "省税务局" + id }, CommonBLL.GetProvince("", city).List.Select(g => g.groupName));
             }
@@ -86,7 +78,7 @@ namespace Tests
                 Assert.Equal(new[] { app }, AppBLLNew.GetMyAppListFromDB().Select(a => a.AppID));
 
                 // In the background: the update info, then the company's apps from the server and their authorization.
-                WaitFor(() => AppBLLNew.GetAppUpdateInfo_Memory(app) != null && AppBLLNew.GetAppAuthorizeFromDB(elsewhere) != null);
+                UpdateAppTests.WaitFor(() => AppBLLNew.GetAppUpdateInfo_Memory(app) != null && AppBLLNew.GetAppAuthorizeFromDB(elsewhere) != null, "the update info and the authorization");
                 Assert.Equal("1.1.0", AppBLLNew.GetAppUpdateInfo_Memory(app).clientVersion);
                 List<AppInfoModel> list = AppBLLNew.GetMyAppListFromDB();
                 Assert.Equal(new[] { app, elsewhere }, list.Select(a => a.AppID).OrderBy(a => a, StringComparer.Ordinal));

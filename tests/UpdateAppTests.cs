@@ -145,7 +145,7 @@ namespace Tests
             form.BeginInvoke(new Action(() => ((Button)Ctl(form, button)).PerformClick()));
         }
 
-        static void WaitFor(Func<bool> done, string what)
+        internal static void WaitFor(Func<bool> done, string what)
         {
             DateTime end = DateTime.Now.AddSeconds(30);
             while (!done())

@@ -64,6 +64,20 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// </summary>
         public static List<Problem> GetLocalCommonProblemInfo()
         {
+            string areaCode = GetLocalAreaCode();
+
+            // Quotes are doubled so an area code containing ' stays inside the SQL literal, for
+            // example O'X becomes 'O''X'.
+            string cmdText = "select * from CommonProblem where AreaCode='" + EscapeSqlText(areaCode) + "'";
+            return GlobalManager.instance.GetLocalDAL().Query(cmdText).PutAll<Problem>().ToList();
+
+        }
+
+        /// <summary>
+        /// 本地常见问题所属的地区：企业的、登录用户的，未登录时上次登录的
+        /// </summary>
+        public static string GetLocalAreaCode()
+        {
             string areaCode = string.Empty;
             if (UserAndSoftInfo.loginReturnInfo != null)
             {
@@ -84,12 +98,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     areaCode = "";
                 }
             }
-
-            // Quotes are doubled so an area code containing ' stays inside the SQL literal, for
-            // example O'X becomes 'O''X'.
-            string cmdText = "select * from CommonProblem where AreaCode='" + EscapeSqlText(areaCode) + "'";
-            return GlobalManager.instance.GetLocalDAL().Query(cmdText).PutAll<Problem>().ToList();
-
+            return areaCode;
         }
 
         /// <summary>

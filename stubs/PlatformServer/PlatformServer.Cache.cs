@@ -96,8 +96,7 @@ namespace PlatformServer
         [Call("GetCommonProblemByContent")]
         Reply GetCommonProblemByContent(Call call)
         {
-            string id = call.Value("id") ?? (call.Body ?? "").Split('&').Select(kv => kv.Split('=')).Where(kv => kv[0] == "id" && kv.Length > 1)
-                .Select(kv => Uri.UnescapeDataString(kv[1])).FirstOrDefault();
+            string id = call.Value("id");
             Dictionary<string, object> p;
             lock (_problems) p = _problems.FirstOrDefault(x => (string)x["ID"] == id);
             if (p == null)

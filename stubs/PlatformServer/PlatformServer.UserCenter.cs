@@ -89,7 +89,7 @@ namespace PlatformServer
             string orgId = call.Value("orgID"), nsrsbh = call.Value("nsrsbh");
             lock (_people)
             {
-                Dictionary<string, string> c = _companies.Values.FirstOrDefault(x => string.IsNullOrEmpty(orgId) ? x["nsrsbh"] == nsrsbh : x["orgId"] == orgId);
+                Dictionary<string, string> c = CompanyOf(orgId, nsrsbh);
                 if (c == null) return Reply.Json(new { SUCCESS = "失败", ERROR = "企业不存在" });
                 // yxbz: a company held here is valid; userName: its administrator, once it has a password.
                 Dictionary<string, string> org = new Dictionary<string, string>(c) { ["yxbz"] = "1" };

@@ -69,11 +69,14 @@ namespace PlatformServer
             }
         }
         public string Header(string name) { return Headers[name]; }
-        /// <summary>A value from the query string, else from the JSON body.</summary>
+        /// <summary>A value from the query string, else from the JSON body, else from a form (a=1&amp;b=2) body.</summary>
         public string Value(string name)
         {
             string v = Query[name];
             if (v == null && Json is JObject o && o[name] != null) v = (string)o[name];
+            if (v == null && Json == null)
+                v = (Body ?? "").Split('&').Select(kv => kv.Split('=')).Where(kv => kv.Length > 1 && kv[0] == name)
+                    .Select(kv => Uri.UnescapeDataString(kv[1])).FirstOrDefault();
             return v;
         }
     }

@@ -46,8 +46,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 else//否则
                 {
                     //先从服务器取本地区的常见问题存入本地（地区同 GetLocalCommonProblemInfo）
-                    MainPageBLL.AddLocalCommonProblemInfo(UserAndSoftInfo.loginReturnInfo == null ? (GlobalManager.instance.GetLastUserInfoConfig("AreaCode") ?? "")
-                        : !string.IsNullOrEmpty(UserAndSoftInfo.orgID) ? UserAndSoftInfo.companyInfo.areaCode : UserAndSoftInfo.loginReturnInfo.AREACODE);
+                    MainPageBLL.AddLocalCommonProblemInfo(MainPageBLL.GetLocalAreaCode());
                     list = MainPageBLL.GetLocalCommonProblemInfo();
                 }
 
