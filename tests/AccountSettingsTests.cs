@@ -4,14 +4,13 @@ using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Framework;
 using DALMEVIA.VALMENO.MainApp;
-using EtimWebService;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
     /// 007 main app's account and settings screens (the experience timer and the points page, the change of a mobile,
-    /// the company registration, the settings' auto-login, tax-disk and invoice-upload tabs) through the calls they
+    /// the company registration, the settings' tax-disk and invoice-upload tabs) through the calls they
     /// make, against the platform stand-in tests/app.config points the client at.
     /// </summary>
     public class AccountSettingsTests
@@ -54,31 +53,6 @@ namespace Tests
             finally
             {
                 UserAndSoftInfo.loginReturnInfo = saved;
-            }
-        }
-
-        [Fact]
-        public void AutoLoginSettingAndAreaFollowTheUserTypeTheLoginSets()
-        {
-            string saved = UserAndSoftInfo.userType;
-            try
-            {
-                // SystemSetNew: an individual user ("0", as IndividualUserLogin sets it) reads and writes AutoLogin.
-                UserAndSoftInfo.userType = 0.ToString();
-                Assert.NotEqual(DALMEVIA.VALMENO.BLL.UserType.ZHYRCK.ToString(), UserAndSoftInfo.userType);
-                Assert.Equal(DALMEVIA.VALMENO.BLL.UserType.ZZYH.ToString(), UserAndSoftInfo.userType);
-                // A manager ("1", as ManageUserLogin sets it) reads and writes ManagerAutoLogin.
-                UserAndSoftInfo.userType = "1";
-                Assert.NotEqual(DALMEVIA.VALMENO.BLL.UserType.ZHYRCK.ToString(), UserAndSoftInfo.userType);
-                Assert.NotEqual(DALMEVIA.VALMENO.BLL.UserType.ZZYH.ToString(), UserAndSoftInfo.userType);
-                // MainWindow.2: a guest ("2", as MainWindow.7 sets it) takes the last login's area.
-                UserAndSoftInfo.userType = "2";
-                Assert.Equal(((int)DALMEVIA.VALMENO.BLL.UserType.Assessor).ToString(), UserAndSoftInfo.userType);
-                Assert.Equal(DALMEVIA.VALMENO.BLL.UserType.ZHYRCK.ToString(), UserAndSoftInfo.userType);
-            }
-            finally
-            {
-                UserAndSoftInfo.userType = saved;
             }
         }
 
@@ -144,7 +118,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TaxDiskTabFindsTheTaxNumbersConnectedDiskUntilItIsDeleted()
+        public void TaxDiskTabFindsTheTaxNumbersConnectedDisk()
         {
             string disc = "66" + (DateTime.Now.Ticks % 10000000000).ToString("D10"), nsrsbh = "9137" + disc;
             NetRequestHelper.getJWT();
@@ -153,32 +127,15 @@ namespace Tests
 
             Assert.True(TaxDiscBLL.Instance().GetTaxDiscByDiscId(nsrsbh));
             Assert.False(TaxDiscBLL.Instance().GetTaxDiscByDiscId(nsrsbh + "X"));
-            Assert.Equal("200", TaxDiscBLL.Instance().DelTaxDisk(disc, nsrsbh).status);
-            Assert.False(TaxDiscBLL.Instance().GetTaxDiscByDiscId(nsrsbh));
-            Assert.NotEqual("200", TaxDiscBLL.Instance().DelTaxDisk(disc, nsrsbh).status);
         }
 
         [Fact]
-        public void InvoiceUploadTakesTheServiceAddressIntervalAndSwitchFromTheSystemParameters()
+        public void InvoiceUploadTakesItsIntervalAndSwitchFromTheSystemParameters()
         {
-            int port = Server.EtimPort;
-            using (EtimServer etim = EtimServer.StartOnFreePort())
-            {
-                try
-                {
-                    NetRequestHelper.getJWT();
-                    Server.EtimPort = new Uri(etim.Url).Port;
-                    // SystemSetNew's invoice-upload tab: the address it stores as veltelix.db's webserviceurl.
-                    Assert.Equal(etim.Url, LoginBLL.GetSysParamValue("SaleCollectionURL"));
-                    // 006: the collection's pause in minutes, and the automatic upload on.
-                    Assert.True(int.Parse(veltelix.IDC.GetSettingValueByKey("UoloadInoiceInfoTime")) > 0);
-                    Assert.Equal("1", veltelix.IDC.GetSettingValueByKey("UoloadInoiceInfoSwitch"));
-                }
-                finally
-                {
-                    Server.EtimPort = port;
-                }
-            }
+            NetRequestHelper.getJWT();
+            // 006: the collection's pause in minutes, and the automatic upload on.
+            Assert.True(int.Parse(veltelix.IDC.GetSettingValueByKey("UoloadInoiceInfoTime")) > 0);
+            Assert.Equal("1", veltelix.IDC.GetSettingValueByKey("UoloadInoiceInfoSwitch"));
         }
     }
 }

@@ -162,14 +162,14 @@ namespace Tests
             Assert.True(downloads.list.First(i => i.product.productId == other).downloadCount == 0);
             Assert.Contains(other, AppRankingBLL.GetAppRecommendRankingInfo().list.Select(i => i.product.productId));
 
-            // AppOpenClose counts each opening of an app; AppRecentUseBLL lists these counts (it names
-            // MessageBoxHelper, whose WPF types Mono can't load, so the test reads what it reads).
+            // AppOpenClose counts each opening of an app (AppRecentUseBLL, which orders these counts for the
+            // recent-use list, names MessageBoxHelper, whose WPF types Mono can't load).
             AppBLL.UpdateUserActionToLocalDB(other, 1);
             AppBLL.UpdateUserActionToLocalDB(used, 1);
             AppBLL.UpdateUserActionToLocalDB(used, 1);
-            var recent = AppBLL.GetUserActionFromLocalDB(1).OrderByDescending(r => r.Num).ToList();
-            Assert.Equal(new[] { used, other }, recent.Select(r => r.ClientID).ToArray());
-            Assert.Equal(new[] { 2, 1 }, recent.Select(r => r.Num).ToArray());
+            var counts = AppBLL.GetUserActionFromLocalDB(1).ToDictionary(r => r.ClientID, r => r.Num);
+            Assert.Equal(2, counts[used]);
+            Assert.Equal(1, counts[other]);
             Directory.Delete(Path.GetDirectoryName(InstalledFile(used)), true);
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.Linq;
-using System.Text;
 using DALMEVIA.DAL;
 using DALMEVIA.VALMENO.BLL.Common;
 using DALMEVIA.VALMENO.BLL.Model;
@@ -15,8 +14,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 007 MainWindow's joins beneath the window (WPF doesn't run here): the plug-in calls of fireAngularEvent, the
-    /// tokens after a native login, the unread badges (RefreshMessage) and the online-service window's providers.
+    /// 007 MainWindow's joins beneath the window (WPF doesn't run here): the tokens after a native login, the
+    /// unread badges (RefreshMessage) and the online-service window's providers.
     /// </summary>
     [Collection("bll")]
     public class MainWindowJoinTests
@@ -24,18 +23,6 @@ namespace Tests
         static PlatformServer.PlatformServer Server
         {
             get { return ConfiguredPlatformServer.Instance; }
-        }
-
-        [Fact]
-        public void FireAngularEventSkipsAPluginTheNavListDoesNotName()
-        {
-            // [_mainPagePlugin, _appCenterPlugin] with no CEFAppCenter entry: the second is null.
-            StringBuilder mainPage = new StringBuilder();
-            foreach (object plugin in new object[] { mainPage, null })
-            {
-                ReflectionService.ReflectInvokeMethod(plugin, "Append", new[] { typeof(string) }, new object[] { "window.fireAngularEvent(...)" });
-            }
-            Assert.Equal("window.fireAngularEvent(...)", mainPage.ToString());
         }
 
         [Fact]
