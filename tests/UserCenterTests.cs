@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 005 user centre: the calls its tabs make (profile, company list, company details),
+    /// 005 user centre: the calls its tabs make (profile, password, company list, company details),
     /// through the BLL against the platform stand-in that tests/app.config points the client at.
     /// </summary>
     public class UserCenterTests
@@ -48,6 +48,22 @@ namespace Tests
             Assert.Equal("李四", back.REALNAME);
             Assert.Equal("13800000000", back.MOBILE);
             Assert.Equal("110100", back.areaCode);
+        }
+
+        [Fact]
+        public void PasswordTabChangeLetsTheNewPasswordLogInAndNotTheOld()
+        {
+            string user = LogInNewPerson("abc123");
+            NetRequestHelper.getJWT();
+            tiripPackage reply;
+            UserAndSoftInfo.loginReturnInfo = MainAppAccountTests.LogIn(user, "abc123", out reply);
+            // ModifyPassword.btnOK_Click: "00000000" is success.
+            LoginSuccessInfo me = UserAndSoftInfo.loginReturnInfo;
+            UpPwd pwd = new UpPwd { TAXPAYERID = me.TAXPAYERID, ORGID = me.ORGID, USERNAME = me.USER_NAME, USERTYPE = 0.ToString(), USERPWD = "abc123", NEWPWD = "xyz789", IP = NetWorkHelper.GetAddressIP() };
+            Assert.Equal(Ok, Post(pwd, "ZXTFPGL_CHANGEPWD").returnState.returnCode);
+
+            Assert.Null(MainAppAccountTests.LogIn(user, "abc123", out reply));
+            Assert.NotNull(MainAppAccountTests.LogIn(user, "xyz789", out reply));
         }
 
         [Fact]
