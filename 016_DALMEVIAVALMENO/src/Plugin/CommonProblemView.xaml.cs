@@ -45,8 +45,15 @@ namespace DALMEVIA.VALMENO.Plugin
                 }
                 else//否则
                 {
-                    //先从服务器取本地区的常见问题存入本地（地区同 GetLocalCommonProblemInfo）
-                    MainPageBLL.AddLocalCommonProblemInfo(MainPageBLL.GetLocalAreaCode());
+                    //先从服务器取本地区的常见问题存入本地（地区同 GetLocalCommonProblemInfo）；取不到时沿用本地已有的
+                    try
+                    {
+                        MainPageBLL.AddLocalCommonProblemInfo(MainPageBLL.GetLocalAreaCode());
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.ErrorLog(this.GetType().ToString() + ".QueryCommonProblemList()", ex);
+                    }
                     list = MainPageBLL.GetLocalCommonProblemInfo();
                 }
 

@@ -372,7 +372,8 @@ namespace DALMEVIA.VALMENO.Plugin
                 }
             }
 
-            //先从服务器取用户广告存入本地；取不到时沿用本地已有的广告
+            //先从服务器取用户广告存入本地；取不到时沿用本地已有的广告（全局广告沿用程序自带的）
+            if (!string.IsNullOrEmpty(userId))
             try
             {
                 List<ADInfo> serverAds = adbll.GetAd(UserAndSoftInfo.loginReturnInfo == null ? "" : UserAndSoftInfo.loginReturnInfo.ORGID, userId);
