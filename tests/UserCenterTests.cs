@@ -72,25 +72,32 @@ namespace Tests
         }
 
         [Fact]
-        public void CompanySaveIsReadBack()
+        public void CompanySaveIsReadBackWithItsIndustries()
         {
             string user = LogInNewPerson("abc123");
             string org = "o-" + user;
+            int industry = new Random().Next(100000, 1000000), sub = industry + 1;
             Server.AddCompany(org, "91110000C3", "丙公司");
             Server.Relate(user, org);
+            Server.AddIndustry(industry, "信息技术" + industry, "000000");
+            Server.AddIndustry(sub, "软件开发" + industry, industry.ToString());
+            NetRequestHelper.getJWT();
             EnterpriseBLL bll = new EnterpriseBLL();
             PostCompanyInfoModel edited = new PostCompanyInfoModel
             {
                 TAXPAYERID = "91110000C3", ORGID = org, NSRMC = "丙科技有限公司", LAWPERSONNAME = "王五",
-                INDUSTRYCODEFIRST = "I", INDUSTRYCODESECOND = "I65", BUSINESSADDRESS = "北京市", CONTACTMOBILE = "13900000000",
+                INDUSTRYCODEFIRST = industry.ToString(), INDUSTRYCODESECOND = sub.ToString(), BUSINESSADDRESS = "北京市", CONTACTMOBILE = "13900000000",
             };
 
             Assert.Equal(Ok, bll.AddCompanyInfoModel(edited).returnState.returnCode);
 
+            // EnterpriseDetails.Refresh after the save: the top-level industries, the profile, its industry's sub-industries.
+            Assert.Contains(bll.GetIndustryCategories("000000"), i => i.industryCategoryID == industry && i.industryCategoryName == "信息技术" + industry);
             CompanyInfoModel back = bll.GetUserOrg("91110000C3", org);
             Assert.Equal("丙科技有限公司", back.orgName);
-            Assert.Equal("I65", back.industryCodeSecond);
             Assert.Equal("13900000000", back.mobile);
+            Assert.Equal(sub.ToString(), back.industryCodeSecond);
+            Assert.Equal(new[] { sub }, bll.GetIndustryCategories(back.industryCodeFirst).Select(i => i.industryCategoryID));
         }
     }
 }
