@@ -10,7 +10,8 @@
 // tab: getTaxDiscByNsrsbh (the disks connected for a tax number) and delTaxDisk, on the records of PlatformServer.TaxDisc.cs.
 // System parameters getPsystemValueByKey answers when no SetSystemParam gave them: the upload address SaleCollectionURL
 // (the invoice web service stand-in, EtimWebService, on the machine the client reached, port EtimPort), 006's upload
-// interval in minutes and switch, the experience interval and the mobile number pattern.
+// interval in minutes and switch, the experience interval, the mobile number pattern, and 017's feedback pages
+// servicesName and myworldurl (the stand-in's page, PlatformServer.Feedback.cs, on that machine).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,11 +31,16 @@ namespace PlatformServer
             { "mobile", @"^1\d{10}$" }, { "MobilePartten", @"^1\d{10}$" },
         };
 
-        /// <summary>A system parameter nobody set: SaleCollectionURL points at this machine as the client reached it.</summary>
+        /// <summary>A system parameter nobody set: SaleCollectionURL, servicesName and myworldurl point at this machine as
+        /// the client reached it (myworldurl's {0}..{5}: user name, tax number, user kind, version, search text, state).</summary>
         string DefaultSystemParam(string key, Call call)
         {
             if (key == "SaleCollectionURL")
                 return "http://" + new Uri(call.BaseUrl).Host + ":" + EtimPort + "/etim/webservice/EtimWebService";
+            if (key == "servicesName")
+                return call.BaseUrl;
+            if (key == "myworldurl")
+                return call.BaseUrl + "myworld/index.aspx?username={0}&nsrsbh={1}&usertype={2}&version={3}&question={4}&state={5}";
             string value;
             return DefaultSystemParams.TryGetValue(key, out value) ? value : null;
         }
