@@ -38,6 +38,8 @@ namespace Tests
             try
             {
                 UserAndSoftInfo.loginReturnInfo = MainAppAccountTests.LogIn(mobile, "abc123", out reply);
+                // MainWindow.ShowMainPanel takes the user's own token pair.
+                NetRequestHelper.getJWT(UserAndSoftInfo.loginReturnInfo.USER_ID);
                 // MainWindow's experience timer: the server adds and answers the experience.
                 Assert.Equal(1, LoginBLL.AddUserExpToServer(1));
                 Assert.Equal(2, LoginBLL.AddUserExpToServer(1));

@@ -85,6 +85,9 @@ namespace PlatformServer
 
         readonly Dictionary<string, string> _managerPasswords = new Dictionary<string, string>();
 
+        /// <summary>The USER_ID a company's manager login gives.</summary>
+        static string ManagerId(string orgId) { return "admin-" + orgId; }
+
         /// <summary>The administrator password of a company (AddCompany).</summary>
         public void SetManagerPassword(string orgId, string password)
         {
@@ -113,7 +116,7 @@ namespace PlatformServer
                 if (company == null || !_managerPasswords.TryGetValue(company["orgId"], out saved) || saved != (string)login.Element("USERPWD"))
                     return TiripReply(serviceId, userName, token, "7001", "纳税人识别号或密码错误", null);
                 XElement ret = new XElement("MSGROOT",
-                    new XElement("USERID", "admin-" + company["orgId"]), new XElement("USERYZ_BZ", "Y"), new XElement("TAXPAYERID", nsrsbh),
+                    new XElement("USERID", ManagerId(company["orgId"])), new XElement("USERYZ_BZ", "Y"), new XElement("TAXPAYERID", nsrsbh),
                     new XElement("ORGID", company["orgId"]), new XElement("USER_NAME", userName), new XElement("EXPERIENCE", "0"));
                 return TiripReply(serviceId, userName, token, "7000", "验证通过", AesEncrypt(ret.ToString(), key.ToLower()));
             }

@@ -1,7 +1,8 @@
 // Stand-in for the platform server: the token calls (getJwt, refreshJwt) and the check of the
 // signature that SystemHelper.getSign puts on a body. Tokens are random strings this server issues
 // and remembers with their expiry; getJwt issues a new pair each time (a guest's, or with userId a
-// user's after a native login); refreshJwt renews an access token's life (the client keeps using
+// user's after a native login: calls that find the user by token, such as updateExp, find that person or
+// manager); refreshJwt renews an access token's life (the client keeps using
 // the access token it has after NetRequestHelper.refreshJWT).
 using System;
 using System.Collections.Generic;
@@ -81,7 +82,12 @@ namespace PlatformServer
             if (!CheckSign(body))
                 return Reply.Status143("400", "签名错误", null);
             string[] t = IssueTokens((string)body["deviceId"]);
-            return Reply.Status143("200", "成功", new { userType = "", userId = (string)body["userId"] ?? "", accessToken = t[0], refreshToken = t[1] });
+            string userId = (string)body["userId"];
+            // A user's pair (MainWindow.ShowMainPanel after a native login) belongs to that person or company manager.
+            lock (_people)
+                if (_people.Values.Any(p => p.Id == userId) || _companies.Keys.Any(org => ManagerId(org) == userId))
+                    lock (_tokenPeople) _tokenPeople[t[0]] = userId;
+            return Reply.Status143("200", "成功", new { userType = "", userId = userId ?? "", accessToken = t[0], refreshToken = t[1] });
         }
 
         /// <summary>The refresh token comes in the refreshToken header (RequestPost) or, alone, in accessToken

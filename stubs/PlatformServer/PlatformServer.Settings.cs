@@ -1,5 +1,6 @@
 // Stand-in for the platform server: the main app's (007) account and settings calls.
-// updateExp: the experience of the person whose access token logged in (LoginUrl) grows by one a call (the points
+// updateExp: the experience of the person whose access token logged in (LoginUrl), or of the person or manager getJwt
+// issued it for, grows by one a call (the points
 // call getScoreRecordListUrl answers it). The change of a mobile or e-mail (CheckoutVerificationCode) and the
 // forgotten password (ForgotPassword): findIsPersonalUrl ("true" when no person holds the number or address),
 // VerificationCodeUrl (a new code for it, kept here: SentCode is what the user would read; "2" when a person holds
@@ -39,7 +40,7 @@ namespace PlatformServer
             return DefaultSystemParams.TryGetValue(key, out value) ? value : null;
         }
 
-        /// <summary>Access token -> the id of the person who logged in with it (LoginUrl).</summary>
+        /// <summary>Access token -> the id of the person who logged in with it (LoginUrl) or whose pair it is (getJwt).</summary>
         readonly Dictionary<string, string> _tokenPeople = new Dictionary<string, string>();
 
         void LoggedIn(Call call, Person p)
