@@ -98,6 +98,40 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUninstalledAppStaysOutOfTheNextLoginsList()
+        {
+            Stand server = ConfiguredPlatformServer.Instance;
+            string id = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            string org = "sc-org-u-" + id, kept = "SCK" + id, removed = "SCR" + id;
+            LoginSuccessInfo oldLogin = UserAndSoftInfo.loginReturnInfo;
+            string zip = Path.Combine(server.PackageFolder, kept + "_1.0.0.zip");
+            try
+            {
+                RequestDataHelper.ServerUrl = server.Url;
+                File.WriteAllText(zip, zip);
+                AppBLL.UploadOrgidAppToServer(kept, kept, kept, "1.0.0", org);
+                AppBLL.UploadOrgidAppToServer(removed, removed, removed, "1.0.0", org);
+                UserAndSoftInfo.loginReturnInfo = new LoginSuccessInfo() { ORGID = org, USER_ID = "sc-user-" + id };
+
+                // AppUnInstallBLL.UnInstallApp tells the server, then the next login syncs the company's apps.
+                AppBLL.DelOrgIDAppFromServer(removed);
+                AppBLLNew.AppDataInit();
+                UpdateAppTests.WaitFor(() => AppBLLNew.GetAppAuthorizeFromDB(kept) != null, "the company's apps and their authorization");
+                Assert.Equal(new[] { kept }, AppBLLNew.GetMyAppListFromDB().Select(a => a.AppID));
+            }
+            finally
+            {
+                UserAndSoftInfo.loginReturnInfo = oldLogin;
+                RequestDataHelper.ServerUrl = null;
+                AppBLLNew.NeedReGetMyAppList = true;
+                File.Delete(zip);
+                dal.ExecuteNonQuery("delete from T_OrgApp where OrgID=@o", PluginsTests.P("@o", org));
+                dal.ExecuteNonQuery("delete from T_OrgAppAuthorize where OrgID=@o", PluginsTests.P("@o", org));
+                dal.ExecuteNonQuery("delete from T_AppInfo where AppID in (@k,@r)", PluginsTests.P("@k", kept, "@r", removed));
+            }
+        }
+
+        [Fact]
         public void TheFaqOfTheUsersAreaIsCachedOnceAndRead()
         {
             Stand server = ConfiguredPlatformServer.Instance;

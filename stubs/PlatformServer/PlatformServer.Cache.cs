@@ -1,7 +1,8 @@
 // Stand-in for the platform server: what the client caches at start-up, after login and on its main page.
 // getAreaList / getGroupList (002 DataCacheBLL, before login) answer the areas and tax offices the caller adds
 // (AddArea, AddGroup) changed since the client's newest updateTime; RequestData getClientSofts (AppBLLNew's
-// sync after login) answers the apps a company's clients reported through uploadClientSoftwareInfo; getAdUrl
+// sync after login) answers the apps a company's clients reported through uploadClientSoftwareInfo (less those
+// an uninstall took away, deleteClientSoftwareInfo); getAdUrl
 // (016's carousel) answers the ads of Ads for the user; GetCommonProblemList (016's FAQ and its search) the
 // problems AddProblem put in the area, GetCommonProblemByContent one of them.
 using System;

@@ -179,5 +179,19 @@ namespace PlatformServer
             lock (_uploads) _uploads.Add(body);
             return Reply.Status143("200", "成功");
         }
+
+        /// <summary>AppBLL.DelOrgIDAppFromServer (an uninstall) ?orgId=..&amp;clientId=..: the app leaves what the company's clients reported.</summary>
+        [Call("deleteClientSoftwareInfo")]
+        Reply DeleteClientSoftwareInfo(Call call)
+        {
+            string orgId = call.Value("orgId"), clientId = call.Value("clientId");
+            if (string.IsNullOrEmpty(orgId) || string.IsNullOrEmpty(clientId))
+                return Reply.Status143("400", "orgId和clientId不能为空");
+            lock (_uploads)
+                foreach (JObject u in _uploads.Where(u => (string)u["orgId"] == orgId))
+                    foreach (JToken s in ((u["clientSofts"] as JArray) ?? new JArray()).Where(s => (string)s["clientId"] == clientId).ToList())
+                        s.Remove();
+            return Reply.Status143("200", "成功");
+        }
     }
 }
