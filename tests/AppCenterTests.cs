@@ -148,6 +148,38 @@ namespace Tests
         }
 
         [Fact]
+        public void OpeningAnInstalledAppGivesItsRoleAndStartParametersAndOneTrial()
+        {
+            string appid = NewAppId();
+            AddPackage(appid, "1.0.0", "v1");
+            Assert.Null(Setup(FromStore(appid)));
+            AddPackage(appid, "1.1.0", "v2");
+            NetRequestHelper.getJWT();
+
+            // AppOpenClose.OpenAppFullNew: the role, offering the newer version.
+            string msg;
+            AppServerInfoModel role = AppBLL.GetOpenAppRole(appid, out msg);
+            Assert.Equal(new[] { "1", "1.1.0", appid + "\\" + appid + ".exe", "1", "0" },
+                new[] { role.productUpgrade, role.productVersion, role.productInstallPath, role.isTry, role.isPay });
+            Assert.Equal("1.1.0", AppBLLNew.GetAppUpdateInfo_Memory(appid).clientVersion);
+
+            // BeginRunApp's GetStartParameter for the installed version: the old parameter form.
+            AppStartParameterModel start = AppBLL.GetAppStartParameter(appid, "1.0.0", out msg);
+            Assert.Equal("SUCCESS", start.type);
+            Assert.Equal(new[] { "0", "0", "user-" + org + " " + org }, new[] { start.data.isNewVersion, start.data.isTaxDisc, start.data.parameter });
+
+            // AppOpenForm's trial: one for the company; a second is refused with the server's message.
+            Assert.Equal("00000000", AppBLL.AppTry(appid).returnState.returnCode);
+            tiripPackage again = AppBLL.AppTry(appid);
+            Assert.NotEqual("00000000", again.returnState.returnCode);
+            Assert.False(string.IsNullOrEmpty(again.returnState.returnMessage));
+            // The trial changed the power: the role is read anew, with no trial left.
+            AppBLLNew.RemoveAppOpenRoleFromCache(appid);
+            Assert.Equal("0", AppBLL.GetOpenAppRole(appid, out msg).isTry);
+            Directory.Delete(Path.GetDirectoryName(InstalledFile(appid)), true);
+        }
+
+        [Fact]
         public void RankingAndRecentUseLists()
         {
             string used = NewAppId(), other = NewAppId();

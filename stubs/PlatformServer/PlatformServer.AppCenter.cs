@@ -4,9 +4,15 @@
 // ranks the offered apps by those downloads; ProductRecommendUrl lists the apps the caller recommends
 // (RecommendedProducts), in that order. An optional "<package>.json" beside a package sets more of its
 // fields, e.g. {"productInstallPath": "AppX\\AppX.exe", "platformVersion": "1.6.0", "productShowName": "..."}.
+// Opening an app (AppOpenClose.OpenAppFullNew): openProductUpgradeBusiness answers the app's role for the company
+// (the installed version's package, or the newer one with productUpgrade "1"; the same trial, unpaid; the json may
+// set isAdventRemind, isStartSoftware, productReminder, productTryReminderMessage), GetAppStartParameter its start
+// parameters (isNewVersion "1" for the newest version, isTaxDisc "0" unless the json says "1"), and the tirip
+// service ZXTFPGL_SQRJSYJC (AppOpenForm's trial) grants a company one trial of an app and refuses a second.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace PlatformServer
@@ -14,6 +20,13 @@ namespace PlatformServer
     public partial class PlatformServer
     {
         readonly Dictionary<string, int> _appDownloads = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        readonly HashSet<string> _appTrials = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>"1" while the company has not had its trial of the app.</summary>
+        string CanTry(string orgId, string appId)
+        {
+            lock (_appTrials) return _appTrials.Contains(orgId + "/" + appId) ? "0" : "1";
+        }
 
         /// <summary>The product ids ProductRecommendUrl answers, in order.</summary>
         public List<string> RecommendedProducts { get; } = new List<string>();
@@ -41,12 +54,57 @@ namespace PlatformServer
                 lock (_appDownloads) _appDownloads[appId] = (_appDownloads.TryGetValue(appId, out int n) ? n : 0) + 1;
                 list.Add(new
                 {
-                    OrgID = orgId, AppID = appId, IsCanTry = "1", IsShowPayButton = "0", PayButtonText = "", PayUrl = "",
+                    OrgID = orgId, AppID = appId, IsCanTry = CanTry(orgId, appId), IsShowPayButton = "0", PayButtonText = "", PayUrl = "",
                     IsShowPayHistoryButton = "0", PayHistoryButtonText = "", PayHistoryUrl = "", AppAuthorizeText = "试用",
                     IsAdventRemind = "0", IsStartSoftware = "1", ProductReminder = "",
                 });
             }
             return list;
+        }
+
+        /// <summary>AppBLL.GetOpenAppRole posts {ClientID, Ver, orgID, userId, ...}: the app's AppServerInfoModel for the company.</summary>
+        [Call("openProductUpgradeBusiness")]
+        Reply OpenProductUpgrade(Call call)
+        {
+            string appId = call.Value("ClientID"), ver = call.Value("Ver"), orgId = call.Value("orgID");
+            List<Package> versions = NewerThan(appId, null), newer = NewerThan(appId, ver);
+            if (versions.Count == 0 || string.IsNullOrEmpty(orgId))
+                return Reply.Json(new { SUCCESS = "", ERROR = "1", MESSAGE = "应用不存在", list = new object[0] });
+            Dictionary<string, object> info = ProductInfo(newer.Count > 0 ? newer.Last() : versions.LastOrDefault(p => p.Version.ToString() == ver) ?? versions.Last(), call.BaseUrl);
+            foreach (KeyValuePair<string, string> f in new Dictionary<string, string> { { "isAdventRemind", "0" }, { "isStartSoftware", "1" }, { "productReminder", "" }, { "productTryReminderMessage", "" } })
+                if (!info.ContainsKey(f.Key)) info[f.Key] = f.Value;
+            info["productUpgrade"] = newer.Count > 0 ? "1" : "0";
+            info["isTry"] = CanTry(orgId, appId);
+            info["isPay"] = info["isPurchase"] = info["isPayHistory"] = "0";
+            return Reply.Json(new { SUCCESS = "成功", ERROR = "", MESSAGE = "", list = new[] { info } });
+        }
+
+        /// <summary>AppBLL.GetAppStartParameter ?userId=..&amp;userType=..&amp;productId=..&amp;productVersion=..&amp;orgId=..</summary>
+        [Call("GetAppStartParameter", Auth = true)]
+        Reply GetAppStartParameter(Call call)
+        {
+            string appId = call.Value("productId"), ver = call.Value("productVersion");
+            Package p = NewerThan(appId, null).LastOrDefault(x => x.Version.ToString() == ver);
+            if (p == null)
+                return Reply.Json(new { type = "ERROR", message = "应用版本不存在" });
+            string isNewVersion = NewerThan(appId, ver).Count == 0 ? "1" : "0";
+            object isTaxDisc;
+            ProductInfo(p, call.BaseUrl).TryGetValue("isTaxDisc", out isTaxDisc);
+            string parameter = string.Format(isNewVersion == "1" ? "u:{0},o:{1}" : "{0} {1}", call.Value("userId"), call.Value("orgId"));
+            return Reply.Json(new { type = "SUCCESS", message = "成功", data = new { parameter, isNewVersion, isTaxDisc = (string)isTaxDisc == "1" ? "1" : "0" } });
+        }
+
+        /// <summary>AppBLL.AppTry (MSGROOT: TAXPAYERID, ORGID, PRODUCTID, ...): a company's one trial of an app.</summary>
+        [Tirip("ZXTFPGL_SQRJSYJC")]
+        string AppTry(Call call, XElement content)
+        {
+            string orgId = (string)content.Element("ORGID"), appId = (string)content.Element("PRODUCTID");
+            if (string.IsNullOrEmpty(orgId) || NewerThan(appId, null).Count == 0)
+                throw new BusinessException("10000401", "应用或企业不存在");
+            lock (_appTrials)
+                if (!_appTrials.Add(orgId + "/" + appId))
+                    throw new BusinessException("10000402", "该企业已试用过此应用，请购买后使用");
+            return null;
         }
 
         /// <summary>The newest version of each offered app (not the main app or the updater).</summary>
