@@ -3,8 +3,6 @@
 // service, "0" contact details}. It answers the providers a test adds (Facilitators) and, for a run, those of
 // facilitators.json (a JSON array) in the package folder, in that order.
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace PlatformServer
@@ -20,12 +18,7 @@ namespace PlatformServer
         {
             if (!CheckSign(call.Json as JObject) || call.Value("clickType") == null)
                 return Reply.Status143("400", "签名错误或缺少clickType", null);
-            List<JToken> list;
-            lock (Facilitators) list = Facilitators.Select(f => JToken.FromObject(f)).ToList();
-            string file = Path.Combine(PackageFolder, "facilitators.json");
-            if (File.Exists(file))
-                list.AddRange(JArray.Parse(File.ReadAllText(file)));
-            return Reply.Status143("200", "成功", list);
+            return Reply.Status143("200", "成功", WithFile(Facilitators, "facilitators.json"));
         }
     }
 }
