@@ -907,8 +907,8 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
         {
             //填充税号类型
             cbtaxType.ItemsSource = TaxType.GetTaxType();
-            cbtaxType.DisplayMemberPath = "value";
-            cbtaxType.SelectedValuePath = "key";
+            cbtaxType.DisplayMemberPath = "TaxTypeName";
+            cbtaxType.SelectedValuePath = "TypeID";
             cbtaxType.SelectedIndex = 0;
             // An empty parent code asks for the top-level city list. ERROR "1" means success. On
             // failure cbAreaCode keeps no items and the province list is not loaded.

@@ -372,19 +372,21 @@ namespace DALMEVIA.VALMENO.Plugin
                 }
             }
 
-            //先从服务器取用户广告存入本地；取不到时沿用本地已有的广告（全局广告沿用程序自带的）
+            //有用户时先从服务器取用户广告存入本地；取不到时沿用本地已有的广告（程序不带全局广告，只用本地库里已有的）
             if (!string.IsNullOrEmpty(userId))
-            try
             {
-                List<ADInfo> serverAds = adbll.GetAd(UserAndSoftInfo.loginReturnInfo == null ? "" : UserAndSoftInfo.loginReturnInfo.ORGID, userId);
-                if (serverAds != null)
+                try
                 {
-                    adbll.AddAdInfo(userId, serverAds);
+                    List<ADInfo> serverAds = adbll.GetAd(UserAndSoftInfo.loginReturnInfo == null ? "" : UserAndSoftInfo.loginReturnInfo.ORGID, userId);
+                    if (serverAds != null)
+                    {
+                        adbll.AddAdInfo(userId, serverAds);
+                    }
                 }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.ErrorLog(this.GetType().ToString() + ".LoadAD()", ex);
+                catch (Exception ex)
+                {
+                    LogHelper.ErrorLog(this.GetType().ToString() + ".LoadAD()", ex);
+                }
             }
 
             //先看用户广告是存在

@@ -743,14 +743,14 @@ namespace DALMEVIA.VALMENO.MainApp.Lianxi.ViewModel
         /// </summary>
         private void ShowFacilitatorPanel(FacilitatorModel fmodel)
         {
-            // Fields that are null in the model clear the bound text; the Contact property is not
-            // set here.
+            // Fields that are null in the model clear the bound text.
             CollapsedAllPanel();
             AppSummaryPanelVisible = Visibility.Visible;
             this.Address = fmodel.address;
             this.FacilitatorName = fmodel.facilitatorName;
             this.Phone = fmodel.phone;
             this.Email = fmodel.email;
+            this.Contact = fmodel.contact;
         }
         /// <summary>
         ///显示应用列表面板，收起其它所有面板
