@@ -156,11 +156,12 @@ namespace Tests
             AddPackage(appid, "1.1.0", "v2");
             NetRequestHelper.getJWT();
 
-            // AppOpenClose.OpenAppFullNew: the role, offering the newer version.
+            // AppOpenClose.OpenAppFullNew: the role, offering the newer version; untried and unpaid, AppOpenForm
+            // offers the trial and no start.
             string msg;
             AppServerInfoModel role = AppBLL.GetOpenAppRole(appid, out msg);
-            Assert.Equal(new[] { "1", "1.1.0", appid + "\\" + appid + ".exe", "1", "0" },
-                new[] { role.productUpgrade, role.productVersion, role.productInstallPath, role.isTry, role.isPay });
+            Assert.Equal(new[] { "1", "1.1.0", appid + "\\" + appid + ".exe", "1", "1", "0", "0" },
+                new[] { role.productUpgrade, role.productVersion, role.productInstallPath, role.isAdventRemind, role.isTry, role.isStartSoftware, role.isPay });
             Assert.Equal("1.1.0", AppBLLNew.GetAppUpdateInfo_Memory(appid).clientVersion);
 
             // BeginRunApp's GetStartParameter for the installed version: the old parameter form.
@@ -173,9 +174,10 @@ namespace Tests
             tiripPackage again = AppBLL.AppTry(appid);
             Assert.NotEqual("00000000", again.returnState.returnCode);
             Assert.False(string.IsNullOrEmpty(again.returnState.returnMessage));
-            // The trial changed the power: the role is read anew, with no trial left.
+            // The trial changed the power: the role is read anew; the app starts, with no trial left.
             AppBLLNew.RemoveAppOpenRoleFromCache(appid);
-            Assert.Equal("0", AppBLL.GetOpenAppRole(appid, out msg).isTry);
+            role = AppBLL.GetOpenAppRole(appid, out msg);
+            Assert.Equal(new[] { "0", "1" }, new[] { role.isTry, role.isStartSoftware });
             Directory.Delete(Path.GetDirectoryName(InstalledFile(appid)), true);
         }
 

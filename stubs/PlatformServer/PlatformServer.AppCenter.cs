@@ -1,12 +1,14 @@
 // Stand-in for the platform server: the app-centre calls (011). RequestData getUpdateInfoAndAuth
-// {orgid, clientVersions[{clientId, clientVersion}]} authorizes each app the package folder offers
-// for the company (a trial, no purchase) and counts it as one download of that app; ProductRankingUrl
+// {orgid, clientVersions[{clientId, clientVersion}]} gives the company's power over each app the package folder
+// offers (as openProductUpgradeBusiness does) and counts it as one download of that app; ProductRankingUrl
 // ranks the offered apps by those downloads; ProductRecommendUrl lists the apps the caller recommends
 // (RecommendedProducts), in that order. An optional "<package>.json" beside a package sets more of its
 // fields, e.g. {"productInstallPath": "AppX\\AppX.exe", "platformVersion": "1.6.0", "productShowName": "..."}.
 // Opening an app (AppOpenClose.OpenAppFullNew): openProductUpgradeBusiness answers the app's role for the company
-// (the installed version's package, or the newer one with productUpgrade "1"; the same trial, unpaid; the json may
-// set isAdventRemind, isStartSoftware, productReminder, productTryReminderMessage), GetAppStartParameter its start
+// (the installed version's package, or the newer one with productUpgrade "1"; the json may set productReminder and
+// productTryReminderMessage) and its power: unpaid, a company that has neither tried nor bought the app is reminded
+// and may not start it but may try it (AppOpenForm); in the trial ZXTFPGL_SQRJSYJC granted, or bought (only a test's
+// AddPurchase says so), it starts. GetAppStartParameter its start
 // parameters (isNewVersion "1" for the newest version, isTaxDisc "0" unless the json says "1"), and the tirip
 // service ZXTFPGL_SQRJSYJC (AppOpenForm's trial) grants a company one trial of an app and refuses a second.
 using System;
@@ -21,22 +23,33 @@ namespace PlatformServer
     {
         readonly Dictionary<string, int> _appDownloads = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         readonly HashSet<string> _appTrials = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        readonly HashSet<string> _appPurchases = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>"1" while the company has not had its trial of the app.</summary>
-        string CanTry(string orgId, string appId)
+        /// <summary>Marks the company as having bought the app (for tests; nothing else does).</summary>
+        public void AddPurchase(string orgId, string appId)
         {
-            lock (_appTrials) return _appTrials.Contains(orgId + "/" + appId) ? "0" : "1";
+            lock (_appTrials) _appPurchases.Add(orgId + "/" + appId);
         }
+
+        /// <summary>The company's power over the app: "bought", "trial" (the one ZXTFPGL_SQRJSYJC granted) or "" (neither).</summary>
+        string Power(string orgId, string appId)
+        {
+            lock (_appTrials) return _appPurchases.Contains(orgId + "/" + appId) ? "bought" : _appTrials.Contains(orgId + "/" + appId) ? "trial" : "";
+        }
+
+        const string UnpaidReminder = "该应用需要试用或购买后才能使用。";
 
         /// <summary>The product ids ProductRecommendUrl answers, in order.</summary>
         public List<string> RecommendedProducts { get; } = new List<string>();
 
-        /// <summary>Fields from "&lt;package&gt;.json" (when there is one) over those read from the package file.</summary>
+        /// <summary>Fields from "&lt;package&gt;.json" (when there is one) over those read from the package file; not the
+        /// company's power over the app, which only the trial and purchase records give.</summary>
         void AddProductSettings(Package p, Dictionary<string, object> info)
         {
             string json = p.FullPath + ".json";
             if (!System.IO.File.Exists(json)) return;
-            foreach (JProperty f in JObject.Parse(System.IO.File.ReadAllText(json)).Properties())
+            string[] power = { "isAdventRemind", "isStartSoftware", "isTry", "isPay", "isPurchase" };
+            foreach (JProperty f in JObject.Parse(System.IO.File.ReadAllText(json)).Properties().Where(f => !power.Contains(f.Name)))
                 info[f.Name] = (string)f.Value;
         }
 
@@ -52,11 +65,13 @@ namespace PlatformServer
                 string appId = (string)cv["clientId"];
                 if (NewerThan(appId, null).Count == 0) continue;
                 lock (_appDownloads) _appDownloads[appId] = (_appDownloads.TryGetValue(appId, out int n) ? n : 0) + 1;
+                string power = Power(orgId, appId);
                 list.Add(new
                 {
-                    OrgID = orgId, AppID = appId, IsCanTry = CanTry(orgId, appId), IsShowPayButton = "0", PayButtonText = "", PayUrl = "",
-                    IsShowPayHistoryButton = "0", PayHistoryButtonText = "", PayHistoryUrl = "", AppAuthorizeText = "试用",
-                    IsAdventRemind = "0", IsStartSoftware = "1", ProductReminder = "",
+                    OrgID = orgId, AppID = appId, IsCanTry = power == "" ? "1" : "0", IsShowPayButton = "0", PayButtonText = "", PayUrl = "",
+                    IsShowPayHistoryButton = "0", PayHistoryButtonText = "", PayHistoryUrl = "",
+                    AppAuthorizeText = power == "bought" ? "已购买" : power == "trial" ? "试用中" : "未购买",
+                    IsAdventRemind = power == "" ? "1" : "0", IsStartSoftware = power == "" ? "0" : "1", ProductReminder = power == "" ? UnpaidReminder : "",
                 });
             }
             return list;
@@ -71,11 +86,14 @@ namespace PlatformServer
             if (versions.Count == 0 || string.IsNullOrEmpty(orgId))
                 return Reply.Json(new { SUCCESS = "", ERROR = "1", MESSAGE = "应用不存在", list = new object[0] });
             Dictionary<string, object> info = ProductInfo(newer.Count > 0 ? newer.Last() : versions.LastOrDefault(p => p.Version.ToString() == ver) ?? versions.Last(), call.BaseUrl);
-            foreach (KeyValuePair<string, string> f in new Dictionary<string, string> { { "isAdventRemind", "0" }, { "isStartSoftware", "1" }, { "productReminder", "" }, { "productTryReminderMessage", "" } })
+            string power = Power(orgId, appId);
+            foreach (KeyValuePair<string, string> f in new Dictionary<string, string> { { "productReminder", power == "" ? UnpaidReminder : "" }, { "productTryReminderMessage", "" } })
                 if (!info.ContainsKey(f.Key)) info[f.Key] = f.Value;
             info["productUpgrade"] = newer.Count > 0 ? "1" : "0";
-            info["isTry"] = CanTry(orgId, appId);
-            info["isPay"] = info["isPurchase"] = info["isPayHistory"] = "0";
+            info["isAdventRemind"] = info["isTry"] = power == "" ? "1" : "0";
+            info["isStartSoftware"] = power == "" ? "0" : "1";
+            info["isPurchase"] = power == "bought" ? "1" : "0";
+            info["isPay"] = info["isPayHistory"] = "0";
             return Reply.Json(new { SUCCESS = "成功", ERROR = "", MESSAGE = "", list = new[] { info } });
         }
 

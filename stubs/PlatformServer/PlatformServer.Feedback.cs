@@ -1,7 +1,8 @@
 // Stand-in for the platform server's feedback pages, which can't be had here: 017's 意见反馈 form (PanelAdvise,
 // "{servicesName}feedback/index.aspx?username=..&nsrsbh=..&nsrlx=..&version=..") and 反馈列表 (MySuggestion, the
 // "myworldurl" format: myworld/index.aspx). It is not those pages: a plain HTML page showing the values it was given.
-// The system parameters servicesName and myworldurl point at it by default (PlatformServer.Settings.cs).
+// The system parameters servicesName and myworldurl point at it by default (PlatformServer.Settings.cs), and so does
+// PopupWindowSize's URL, the page 007's MQTT notice popups open (notice/middle.html).
 using System.Linq;
 using System.Net;
 
@@ -10,6 +11,7 @@ namespace PlatformServer
     public partial class PlatformServer
     {
         [Call("index.aspx")]
+        [Call("middle.html")]
         Reply FeedbackPage(Call call)
         {
             string rows = string.Concat(call.Query.AllKeys.Where(k => k != null).Select(k =>

@@ -1,23 +1,20 @@
 // Stand-in for the platform server: the main app's (007) calls. getNavList answers the navigation list
 // (the plug-ins of this build by their dll and class names, given out of pluginIndex order), getPsystemValueByKey
-// a system parameter (PopupWindowSize: the popup window sizes and the message middle page), getPopupWindowCount
+// a system parameter (PopupWindowSize: the popup window sizes and the message middle page, by default the plain
+// page of PlatformServer.Feedback.cs on the host the client reached), getPopupWindowCount
 // how many popups to show for an occasion (none until SetPopups says so), logout forgets the caller's tokens;
 // upLoadTaxDisc keeps a tax disk's record (its certificate password and port) in the records of PlatformServer.TaxDisc.cs,
 // getTaxDiscByDiscNo answers it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace PlatformServer
 {
     public partial class PlatformServer
     {
-        readonly Dictionary<string, string> _systemParams = new Dictionary<string, string>
-        {
-            { "PopupWindowSize", JsonConvert.SerializeObject(new { CWindowH = "500", CWindowWidth = "700", RDWindowH = "300", RDWindowWidth = "400", URL = "" }) },
-        };
+        readonly Dictionary<string, string> _systemParams = new Dictionary<string, string>();
         readonly Dictionary<string, object> _popups = new Dictionary<string, object>();
 
         /// <summary>Sets a system parameter's value (a JSON string for PopupWindowSize).</summary>

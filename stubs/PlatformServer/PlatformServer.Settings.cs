@@ -12,12 +12,14 @@
 // System parameters getPsystemValueByKey answers when no SetSystemParam gave them: the upload address SaleCollectionURL
 // (the invoice web service stand-in, EtimWebService, on the machine the client reached, port EtimPort), 006's upload
 // interval in minutes and switch, the experience interval, the mobile number pattern, and 017's feedback pages
-// servicesName and myworldurl (the stand-in's page, PlatformServer.Feedback.cs, on that machine).
+// servicesName and myworldurl and 007's popup sizes PopupWindowSize with its notice page URL (the stand-in's page,
+// PlatformServer.Feedback.cs, on that machine).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security;
 using System.Xml.Linq;
+using Newtonsoft.Json;
 
 namespace PlatformServer
 {
@@ -32,8 +34,8 @@ namespace PlatformServer
             { "mobile", @"^1\d{10}$" }, { "MobilePartten", @"^1\d{10}$" },
         };
 
-        /// <summary>A system parameter nobody set: SaleCollectionURL, servicesName and myworldurl point at this machine as
-        /// the client reached it (myworldurl's {0}..{5}: user name, tax number, user kind, version, search text, state).</summary>
+        /// <summary>A system parameter nobody set: SaleCollectionURL, servicesName, myworldurl and PopupWindowSize's URL point
+        /// at this machine as the client reached it (myworldurl's {0}..{5}: user name, tax number, user kind, version, search text, state).</summary>
         string DefaultSystemParam(string key, Call call)
         {
             if (key == "SaleCollectionURL")
@@ -42,6 +44,8 @@ namespace PlatformServer
                 return call.BaseUrl;
             if (key == "myworldurl")
                 return call.BaseUrl + "myworld/index.aspx?username={0}&nsrsbh={1}&usertype={2}&version={3}&question={4}&state={5}";
+            if (key == "PopupWindowSize")
+                return JsonConvert.SerializeObject(new { CWindowH = "500", CWindowWidth = "700", RDWindowH = "300", RDWindowWidth = "400", URL = call.BaseUrl + "notice/middle.html" });
             string value;
             return DefaultSystemParams.TryGetValue(key, out value) ? value : null;
         }
