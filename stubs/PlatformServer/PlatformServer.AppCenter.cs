@@ -8,9 +8,9 @@
 // (the installed version's package, or the newer one with productUpgrade "1"; the json may set productReminder and
 // productTryReminderMessage) and its power: unpaid, a company that has neither tried nor bought the app is reminded
 // and may not start it but may try it (AppOpenForm); in the trial ZXTFPGL_SQRJSYJC granted, or bought (only a test's
-// AddPurchase says so), it starts. GetAppStartParameter its start
-// parameters (isNewVersion "1" for the newest version, isTaxDisc "0" unless the json says "1"), and the tirip
-// service ZXTFPGL_SQRJSYJC (AppOpenForm's trial) grants a company one trial of an app and refuses a second.
+// AddPurchase says so), it starts. GetAppStartParameter its start parameters (isNewVersion "1" for the newest
+// version, isTaxDisc "0" unless the json says "1"), and the tirip service ZXTFPGL_SQRJSYJC (AppOpenForm's trial)
+// grants a company one trial of an app and refuses a second.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,10 +31,22 @@ namespace PlatformServer
             lock (_appTrials) _appPurchases.Add(orgId + "/" + appId);
         }
 
-        /// <summary>The company's power over the app: "bought", "trial" (the one ZXTFPGL_SQRJSYJC granted) or "" (neither).</summary>
-        string Power(string orgId, string appId)
+        /// <summary>The company's power over the app, as the role's fields, from the trial (ZXTFPGL_SQRJSYJC) and purchase
+        /// (AddPurchase) records: unpaid, a company with neither is reminded and may try the app but not start it.</summary>
+        Dictionary<string, string> Power(string orgId, string appId)
         {
-            lock (_appTrials) return _appPurchases.Contains(orgId + "/" + appId) ? "bought" : _appTrials.Contains(orgId + "/" + appId) ? "trial" : "";
+            bool bought, tried;
+            lock (_appTrials)
+            {
+                bought = _appPurchases.Contains(orgId + "/" + appId);
+                tried = _appTrials.Contains(orgId + "/" + appId);
+            }
+            string neither = bought || tried ? "0" : "1";
+            return new Dictionary<string, string>
+            {
+                ["isAdventRemind"] = neither, ["isTry"] = neither, ["isStartSoftware"] = neither == "1" ? "0" : "1",
+                ["isPurchase"] = bought ? "1" : "0", ["isPay"] = "0", ["isPayHistory"] = "0",
+            };
         }
 
         const string UnpaidReminder = "该应用需要试用或购买后才能使用。";
@@ -65,13 +77,13 @@ namespace PlatformServer
                 string appId = (string)cv["clientId"];
                 if (NewerThan(appId, null).Count == 0) continue;
                 lock (_appDownloads) _appDownloads[appId] = (_appDownloads.TryGetValue(appId, out int n) ? n : 0) + 1;
-                string power = Power(orgId, appId);
+                Dictionary<string, string> power = Power(orgId, appId);
                 list.Add(new
                 {
-                    OrgID = orgId, AppID = appId, IsCanTry = power == "" ? "1" : "0", IsShowPayButton = "0", PayButtonText = "", PayUrl = "",
+                    OrgID = orgId, AppID = appId, IsCanTry = power["isTry"], IsShowPayButton = "0", PayButtonText = "", PayUrl = "",
                     IsShowPayHistoryButton = "0", PayHistoryButtonText = "", PayHistoryUrl = "",
-                    AppAuthorizeText = power == "bought" ? "已购买" : power == "trial" ? "试用中" : "未购买",
-                    IsAdventRemind = power == "" ? "1" : "0", IsStartSoftware = power == "" ? "0" : "1", ProductReminder = power == "" ? UnpaidReminder : "",
+                    AppAuthorizeText = power["isPurchase"] == "1" ? "已购买" : power["isStartSoftware"] == "1" ? "试用中" : "未购买",
+                    IsAdventRemind = power["isAdventRemind"], IsStartSoftware = power["isStartSoftware"], ProductReminder = power["isTry"] == "1" ? UnpaidReminder : "",
                 });
             }
             return list;
@@ -86,14 +98,12 @@ namespace PlatformServer
             if (versions.Count == 0 || string.IsNullOrEmpty(orgId))
                 return Reply.Json(new { SUCCESS = "", ERROR = "1", MESSAGE = "应用不存在", list = new object[0] });
             Dictionary<string, object> info = ProductInfo(newer.Count > 0 ? newer.Last() : versions.LastOrDefault(p => p.Version.ToString() == ver) ?? versions.Last(), call.BaseUrl);
-            string power = Power(orgId, appId);
-            foreach (KeyValuePair<string, string> f in new Dictionary<string, string> { { "productReminder", power == "" ? UnpaidReminder : "" }, { "productTryReminderMessage", "" } })
+            Dictionary<string, string> power = Power(orgId, appId);
+            foreach (KeyValuePair<string, string> f in new Dictionary<string, string> { { "productReminder", power["isTry"] == "1" ? UnpaidReminder : "" }, { "productTryReminderMessage", "" } })
                 if (!info.ContainsKey(f.Key)) info[f.Key] = f.Value;
             info["productUpgrade"] = newer.Count > 0 ? "1" : "0";
-            info["isAdventRemind"] = info["isTry"] = power == "" ? "1" : "0";
-            info["isStartSoftware"] = power == "" ? "0" : "1";
-            info["isPurchase"] = power == "bought" ? "1" : "0";
-            info["isPay"] = info["isPayHistory"] = "0";
+            foreach (KeyValuePair<string, string> f in power)
+                info[f.Key] = f.Value;
             return Reply.Json(new { SUCCESS = "成功", ERROR = "", MESSAGE = "", list = new[] { info } });
         }
 
