@@ -5,6 +5,8 @@ namespace DALMEVIA.VALMENO.UpdateApp
 {
     public class Log
     {
+        private static readonly object _logLock = new object();
+
         /// <summary>
         /// 写文件日志
         /// </summary>
@@ -14,9 +16,12 @@ namespace DALMEVIA.VALMENO.UpdateApp
             string log = string.Format("ID：{0}  [{1}]   {2}", UpdateGlobalManager.instance.MyProcessID, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"), msg);
             // A relative path, so the log lands in the current working directory. The file is
             // opened, appended and closed on every call.
-            using (StreamWriter sw = new StreamWriter("AAAUpdateAppLog.log", true))
+            lock (_logLock)
             {
-                sw.WriteLine(log);
+                using (StreamWriter sw = new StreamWriter("AAAUpdateAppLog.log", true))
+                {
+                    sw.WriteLine(log);
+                }
             }
         }
 
