@@ -40,11 +40,11 @@ namespace DALMEVIA.VALMENO.BLL.Common
         {
             string paramData = "orgId=" + orgID + "&userId=" + uid;
             string json = NetRequestHelper.HttpGet(GlobalManager.instance.GetServerUrl("getAdUrl"), paramData);
-            // A null or empty response deserialises to null, so the next line would throw.
-            ADInfoResult adInfoResult = JsonConvert.DeserializeObject<ADInfoResult>(json);
+            // A null or empty response gives a null result, which is treated as a failure below.
+            ADInfoResult adInfoResult = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ADInfoResult>(json);
             // Success is recognised only by this exact text in SUCCESS; any other value, including
             // null, makes the method return null.
-            if (adInfoResult.SUCCESS != null && adInfoResult.SUCCESS.Equals("成功"))
+            if (adInfoResult != null && adInfoResult.SUCCESS != null && adInfoResult.SUCCESS.Equals("成功"))
             {
                 return adInfoResult.ads;
             }
