@@ -282,7 +282,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             }
             else
             {
-                sql = string.Format("update SubSoftInfo set subVersion='{0}' where AppID='DALMEVIA_iManager'", SqlText(ver));
+                sql = string.Format("update SubSoftInfo set subVersion='{0}' where clientid='DALMEVIA_iManager'", SqlText(ver));
                 sysdal.ExecuteNonQuery(sql);
             }
         }
@@ -756,14 +756,14 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     if (ds1 != null && ds1.Tables.Count > 0 && ds1.Tables[0].Rows.Count > 0)
                     {
                         string localsubVersion = ds1.Tables[0].Rows[0]["subversion"].ToString();
-                        // new Version throws on an empty or non-numeric string, so one bad version
-                        // aborts the whole sync before the transaction below runs.
-                        Version vservice = new Version(ainfoVersion);
-                        Version vlocal = new Version(localsubVersion);
+                        // A version that cannot be parsed as a Version is compared as plain text
+                        // instead, so one bad version does not abort the whole sync.
+                        Version vservice, vlocal;
+                        bool versionDiffers = Version.TryParse(ainfoVersion, out vservice) && Version.TryParse(localsubVersion, out vlocal) ? vservice != vlocal : ainfoVersion != localsubVersion;
                         // When the versions differ, the local version is pushed to the server and
                         // is also the one stored in the new row, for example server 2.1.0 and
                         // local 2.0.3 gives 2.0.3.
-                        if (vservice != vlocal)
+                        if (versionDiffers)
                         {
                             //更新版本号到数据库
                             UploadOrgidAppToServer(ainfo.clientId, ainfo.clientName, ainfo.clientShowName, localsubVersion);
