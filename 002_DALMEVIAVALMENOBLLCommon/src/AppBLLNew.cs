@@ -13,7 +13,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
     /// <summary>
     /// Holds the static in-memory caches and the server sync for the current organisation's apps.
     /// The lists below are read and written both by callers and by the thread-pool work started in
-    /// AppDataInit, and nothing in this class takes a lock around them.
+    /// AppDataInit; within this class only access to MyAppUpdateInfoList is taken under a lock.
     /// </summary>
     public class AppBLLNew
     {
@@ -23,6 +23,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         private static List<AppAuthorizeModel> _myAppAuthorizeList = new List<AppAuthorizeModel>();
         //保存缓存我的应用升级信息数据
         public static List<AppUpdateInfoModel> MyAppUpdateInfoList = new List<AppUpdateInfoModel>();
+        private static readonly object _updateInfoLock = new object();
         //保存缓存应用市场信息
         public static List<AppInfoModel> AppStoreInfoList = new List<AppInfoModel>();
 
@@ -65,7 +66,10 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
             _myAppFullInfoList.Clear();
             _myAppAuthorizeList.Clear();
-            MyAppUpdateInfoList.Clear();
+            lock (_updateInfoLock)
+            {
+                MyAppUpdateInfoList.Clear();
+            }
             AppStoreInfoList.Clear();
             AppOpenRoleCache.Clear();
 
@@ -180,8 +184,12 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     #region 计算版本显示信息
                     // When an update entry exists, the list shows the newest version from the
                     // server. When there is none, it shows the locally recorded version.
-                    AppUpdateInfoModel updateModel = AppBLLNew.MyAppUpdateInfoList.Find(a => 
-                        a.clientId == model.AppID);
+                    AppUpdateInfoModel updateModel;
+                    lock (_updateInfoLock)
+                    {
+                        updateModel = AppBLLNew.MyAppUpdateInfoList.Find(a => 
+                            a.clientId == model.AppID);
+                    }
                     if (updateModel == null)
                     {
                         model.ShowVer = "当前版本："+model.LocalVer;
@@ -365,15 +373,18 @@ namespace DALMEVIA.VALMENO.BLL.Common
                             sLog += uModel.clientId;
                             // An existing entry for the same app is replaced rather than
                             // duplicated. The replaced entry moves to the end of the list.
-                            int pos = MyAppUpdateInfoList.FindIndex(a => a.clientId == uModel.clientId);
-                            if (pos >= 0)
+                            lock (_updateInfoLock)
                             {
-                                MyAppUpdateInfoList.RemoveAt(pos);
-                                MyAppUpdateInfoList.Add(uModel);
-                            }
-                            else
-                            {
-                                MyAppUpdateInfoList.Add(uModel);
+                                int pos = MyAppUpdateInfoList.FindIndex(a => a.clientId == uModel.clientId);
+                                if (pos >= 0)
+                                {
+                                    MyAppUpdateInfoList.RemoveAt(pos);
+                                    MyAppUpdateInfoList.Add(uModel);
+                                }
+                                else
+                                {
+                                    MyAppUpdateInfoList.Add(uModel);
+                                }
                             }
                         }
                         DataLog.WriteLog("获取应用升级信息：" + sLog);
@@ -399,7 +410,10 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// <returns></returns>
         public static AppUpdateInfoModel GetAppUpdateInfo_Memory(string appid)
         {
-            return MyAppUpdateInfoList.Find(m => m.clientId == appid);
+            lock (_updateInfoLock)
+            {
+                return MyAppUpdateInfoList.Find(m => m.clientId == appid);
+            }
         }
 
         /// <summary>
@@ -420,16 +434,22 @@ namespace DALMEVIA.VALMENO.BLL.Common
             model.createDate = "";
             model.md5 = md5;
 
-            MyAppUpdateInfoList.Add(model);
+            lock (_updateInfoLock)
+            {
+                MyAppUpdateInfoList.Add(model);
+            }
 
         }
 
         public static void RemoveUpdateInfoFromMemory(string appid)
         {
-            AppUpdateInfoModel model = MyAppUpdateInfoList.Find(m => m.clientId == appid);
-            if (model != null)
+            lock (_updateInfoLock)
             {
-                MyAppUpdateInfoList.Remove(model);
+                AppUpdateInfoModel model = MyAppUpdateInfoList.Find(m => m.clientId == appid);
+                if (model != null)
+                {
+                    MyAppUpdateInfoList.Remove(model);
+                }
             }
         }
 
