@@ -13,6 +13,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         private string _appid;
         private readonly int _readBufferSize = 10240;
         private string _appName;
+        private bool _isExe;
         private string _url;
         private string _md5;
 
@@ -44,6 +45,8 @@ namespace DALMEVIA.VALMENO.BLL.Common
         public AppDownloadBLL(string appName, string url, string md5, bool isExe = true)
         {
             this._appName = appName;
+            this._appid = appName;
+            this._isExe = isExe;
             this._url = url;
             this._md5 = md5;
         }
@@ -57,7 +60,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         /// <returns></returns>
         public ResultTypeEnum StartDownLoad(bool isExe = false)
         {
-            string ext = isExe ? ".exe" : ".dl";
+            string ext = (isExe || _isExe) ? ".exe" : ".dl";
             string filename = Path.Combine(PathModel.ProductDownloadPath, _appid + ext);
             long totalDownloadedByte = 0; //已下载字节大小 
             long allByte = 0; //总字节大小           
