@@ -134,7 +134,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
             foreach (Process process in processes)
             {
-                if (procName.Contains(process.ProcessName))
+                if (string.Equals(Path.GetFileNameWithoutExtension(procName), process.ProcessName, StringComparison.OrdinalIgnoreCase))
                 {
                     process.Kill();
                 }
@@ -159,7 +159,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
             foreach (Process process in processes)
             {
-                if (procName.Contains(process.ProcessName))
+                if (string.Equals(Path.GetFileNameWithoutExtension(procName), process.ProcessName, StringComparison.OrdinalIgnoreCase))
                 {
                     process.Kill();
                 }
@@ -624,7 +624,10 @@ namespace DALMEVIA.VALMENO.BLL.Common
             {
                 LogHelper.ErrorLog(typeof(AppOpenClose).ToString() + ".GetStartParamCallback方法中，发生网络或服务端故障", webex);
 
-                MessageBoxHelper.Show("运行程序出错！", "提示", MessageBoxButton.OK, 347, 187);
+                Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    MessageBoxHelper.Show("运行程序出错！", "提示", MessageBoxButton.OK, 347, 187);
+                }));
             }
             //给出客户端专用的提示信息
             catch (Exception ex)
@@ -1212,7 +1215,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     }
                 }
                 #region 判断是否只是一个链接，有的时候应用的网址配置到了可执行文件中
-                if (roleModel.productInstallPath.StartsWith("http") || roleModel.productInstallPath.StartsWith("www"))
+                if (!string.IsNullOrEmpty(roleModel.productInstallPath) && (roleModel.productInstallPath.StartsWith("http") || roleModel.productInstallPath.StartsWith("www")))
                 {
                     MessageBoxHelper.Show("应用信息配置有误，请联系服务商！", "提示", MessageBoxButton.OK, 347, 187);
                     LogHelper.WriteLog(string.Format("AppOpenClose.OpenAppFullNew：{0}应用类型疑似为exe，但安装路径是网址。productType={1}, productInstallPath={2}", appid, appLocalModel.productType, roleModel.productInstallPath));
@@ -1378,9 +1381,9 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     local.StartInfo = newInfo;
                     var bb = local.Start();
                     LogHelper.WriteLog("启动进程，结果：" + bb.ToString());
-                    if (!_dicApp.ContainsKey(appLocalModel.AppName))
+                    if (!_dicApp.ContainsKey(appLocalModel.AppID))
                     {
-                        _dicApp.Add(appLocalModel.AppName, local.ProcessName);
+                        _dicApp.Add(appLocalModel.AppID, local.ProcessName);
                     }
                     return 0;
                 }
