@@ -57,6 +57,10 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     if (xmd5 != _md5)
                     {
                         _lastPos = 0;
+                        xml.DocumentElement["md5"].InnerText = _md5;
+                        xml.DocumentElement["curpos"].InnerText = "0";
+                        xml.DocumentElement["complete"].InnerText = "0";
+                        xml.Save(cfgfile);
                         return;
                     }
 
@@ -131,12 +135,17 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     // exactly at the saved offset.
                     fs.Seek(count, SeekOrigin.Current);
                 }
+                else
+                {
+                    fs.SetLength(0);
+                }
             }
             else
             {
                 Directory.CreateDirectory(PathModel.ProductDownloadPath);
                 fs = new FileStream(filepath, FileMode.Create);
                 count = 0;
+                _lastPos = 0;
             }
 
 
