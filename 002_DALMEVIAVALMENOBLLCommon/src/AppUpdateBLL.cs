@@ -118,6 +118,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             catch (Exception ex)
             {
                 LogHelper.ErrorLog("解压缩文件失败", ex);
+                throw;
             }
         }
 
@@ -278,8 +279,9 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     break;
 
                 }
-                DataRow[] dr = ds.Tables[0].Select("LENGTH(NSRMC)>0");
-                tp = dr[0][0].ToString();
+                DataRow[] dr = ds.Tables[0].Select("LEN(NSRMC)>0");
+                if (dr.Length > 0)
+                    tp = dr[0][0].ToString();
                 break;
             }
 
