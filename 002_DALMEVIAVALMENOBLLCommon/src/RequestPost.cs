@@ -264,6 +264,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                         return PostJsonWithJWT(urlStr, json, accessToken, refreshToken);
                     }
                 }
+                retryCount = 3;
                 return result;
             }
             catch (Exception ex)
