@@ -73,9 +73,8 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
 
             msgStr = "";
-            // ret.data is dereferenced with ToString, so a success reply whose data is null throws
-            // here instead of returning null.
-            if (ret.status == "200" && !string.IsNullOrEmpty(ret.data.ToString()))
+            // A success reply whose data is null or empty falls through and returns null.
+            if (ret.status == "200" && !string.IsNullOrEmpty(Convert.ToString(ret.data)))
             {
                 List<TaxdiscModel> lstTaxdisc = Newtonsoft.Json.JsonConvert.DeserializeObject<List<TaxdiscModel>>(ret.data.ToString());
                 if (lstTaxdisc != null && lstTaxdisc.Count > 0)
@@ -126,7 +125,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
         {
             var dic = new { nsrsbh = nsrsbh };
             ReturnDataModelNew ret = NetRequestHelper.SendRequest("getTaxDiscByNsrsbh", SystemHelper.getSign(Newtonsoft.Json.JsonConvert.SerializeObject(dic)), 10000);
-            if (ret.status == "200" && !string.IsNullOrEmpty(ret.data.ToString()))
+            if (ret.status == "200" && !string.IsNullOrEmpty(Convert.ToString(ret.data)))
             {
                 List<TaxdiscModel> lstTaxdisc = Newtonsoft.Json.JsonConvert.DeserializeObject<List<TaxdiscModel>>(ret.data.ToString());
                 if (lstTaxdisc != null && lstTaxdisc.Count > 0)
@@ -160,7 +159,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             TaxdiscModelInfoResult data = Newtonsoft.Json.JsonConvert.DeserializeObject< TaxdiscModelInfoResult>(responseStr);
             // Null SUCCESS means failure. Any non-empty SUCCESS text counts as success, not just
             // "成功", because of the "||".
-            if (data.SUCCESS == null)
+            if (data == null || data.SUCCESS == null)
             {
                 return null;
             }
