@@ -114,7 +114,7 @@ namespace DALMEVIA.CALibrary
                         md._llqmc = "IE";
                         md.authencationHandler = "CaAuthencationHandler";
 
-                        md.passWord = caPassword;
+                        md.passWord = UrlEncode(caPassword);
                         md.execution = UrlEncode(execution); //第一步中返回的值
                         md.lt = lt; //第一步中返回的值
                         md.signAlgo = "";
