@@ -275,6 +275,7 @@ namespace DALMEVIA.VALMENO.Common.CEFLibrary
             if (browser.IsDisposed)
             {
                 host.Child = null;
+                this._address = address;
                 InitBrowser();
                 return;
             }
