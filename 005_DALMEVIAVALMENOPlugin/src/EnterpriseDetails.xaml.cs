@@ -226,7 +226,7 @@ namespace DALMEVIA.VALMENO.Plugin
                     cbAreaCode.SelectedValuePath = "areaCode";
                     // The parent area is found from the saved area code. When nothing matches, the
                     // first top-level area is selected instead.
-                    var areaInfos = data.areaList.Where(o => o.areaCode.Equals(data.areaCode)).ToList();
+                    var areaInfos = data == null ? new List<AreaInfo>() : data.areaList.Where(o => o.areaCode.Equals(data.areaCode)).ToList();
                     if (areaInfos.Count > 0)
                     {
                         cbAreaCode.SelectedIndex = 0;
@@ -269,7 +269,7 @@ namespace DALMEVIA.VALMENO.Plugin
                         cbAreaCode1.ItemsSource = null;
                     }
                     // The saved city is restored only after the city list has been bound.
-                    cbAreaCode1.SelectedValue = data.areaCode;
+                    cbAreaCode1.SelectedValue = data == null ? null : data.areaCode;
                     TaxInfoResult provinceList = CommonBLL.GetProvince("", code);
                     if (provinceList.ERROR.Equals("1"))
                     {
@@ -283,7 +283,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 #endregion
                 // The saved tax offices are reapplied after the area handler has cleared the
                 // office lists.
-                loadGrouplist(data);
+                if (data != null) loadGrouplist(data);
                 lblorgName.Visibility = Visibility.Hidden;
                 cbtaxType.Visibility = Visibility.Visible;
                 if (data != null)
@@ -555,7 +555,7 @@ namespace DALMEVIA.VALMENO.Plugin
         /// Restores the saved area and tax-office selections. grouplist is read as [2] province
         /// bureau, [1] city bureau, [0] tax office. The office list is loaded only when at least
         /// two levels exist, and the city list only when three exist. Calling this with a profile
-        /// whose areaList or grouplist is null throws, and Refresh logs the exception.
+        /// whose areaList is null throws, and Refresh logs the exception.
         /// </summary>
         public void LoadEnterprise(CompanyInfoModel dataInfo)
         {
@@ -581,7 +581,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 cbAreaCode1.SelectedValue = dataInfo.areaCode;
 
 
-                if (dataInfo.grouplist.Count > 2)
+                if (dataInfo.grouplist != null && dataInfo.grouplist.Count > 2)
                 {
                     cbprovince.SelectedValue = dataInfo.grouplist[2].groupId;
                     string provinceCode = dataInfo.grouplist[2].groupId;
@@ -607,7 +607,7 @@ namespace DALMEVIA.VALMENO.Plugin
                         cbcity.SelectedIndex = 0;
                     }
                 }
-                if (dataInfo.grouplist.Count > 1)
+                if (dataInfo.grouplist != null && dataInfo.grouplist.Count > 1)
                 {
                     cbcity.SelectedValue = dataInfo.grouplist[1].groupId;
                     string provinceCode = dataInfo.grouplist[1].groupId;
@@ -659,11 +659,12 @@ namespace DALMEVIA.VALMENO.Plugin
         {
             if (cbindustryCate.SelectedValue != null)
             {
-                // This writes into the loaded profile, so a later Refresh overwrites the change
-                // unless it was saved.
-                data.industryCodeFirst = cbindustryCate.SelectedValue.ToString();
+                // This writes into the loaded profile, if one was loaded, so a later Refresh
+                // overwrites the change unless it was saved.
+                string industryCode = cbindustryCate.SelectedValue.ToString();
+                if (data != null) data.industryCodeFirst = industryCode;
                 this.lblindustryCate.Text = this.cbindustryCate.Text;
-                var industryCategories = bll.GetIndustryCategories(data.industryCodeFirst);
+                var industryCategories = bll.GetIndustryCategories(industryCode);
                 // An empty subcategory list keeps the previous subcategory items.
                 if (industryCategories.Count > 0)
                 {
@@ -678,7 +679,7 @@ namespace DALMEVIA.VALMENO.Plugin
         /// </summary>
         void loadGrouplist(CompanyInfoModel dataInfo)
         {
-            if (dataInfo.grouplist.Count > 2)
+            if (dataInfo.grouplist != null && dataInfo.grouplist.Count > 2)
             {
                 cbprovince.SelectedValue = dataInfo.grouplist[2].groupId;
                 string provinceCode = dataInfo.grouplist[2].groupId;
@@ -700,7 +701,7 @@ namespace DALMEVIA.VALMENO.Plugin
                     cbcity.SelectedIndex = 0;
                 }
             }
-            if (dataInfo.grouplist.Count > 1)
+            if (dataInfo.grouplist != null && dataInfo.grouplist.Count > 1)
             {
                 cbcity.SelectedValue = dataInfo.grouplist[1].groupId;
                 string provinceCode = dataInfo.grouplist[1].groupId;
