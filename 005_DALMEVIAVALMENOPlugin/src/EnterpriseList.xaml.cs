@@ -436,7 +436,7 @@ namespace DALMEVIA.VALMENO.Plugin
                             // holds the previous taxpayer number.
                             UserAndSoftInfo.taxpayer_No = CurrentEnterpriseList[0].nsrsbh;
                         }
-                        else
+                        else if (list.Count > 0)
                         {
                             // When the stored ORGID is no longer in the list, the first company
                             // becomes the active one. It is not marked in the grid.
