@@ -82,9 +82,15 @@ namespace DALMEVIA.VALMENO.Plugin
                     lblmsg.Text = "请选择职位名称！";
                     return;
                 }
+                if (cbAreaCode1.SelectedValue == null)
+                {
+                    lblmsg.Visibility = Visibility.Visible;
+                    lblmsg.Text = "请选择所在地区！";
+                    return;
+                }
                 lblmsg.Visibility = Visibility.Hidden;
-                // data() reads SelectedValue of both combo boxes, so a null area sub-selection
-                // throws here; only the position selection is checked above.
+                // data() reads SelectedValue of both combo boxes; both selections are checked
+                // above.
                 string info = data();
                 string message = "";
                 tiripPackage package = CommonBLL.PostData(info, "ZXTFPGL_UPLOAD_PERSONAL", ref message);
