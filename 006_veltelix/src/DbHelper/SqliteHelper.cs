@@ -27,8 +27,9 @@ namespace veltelix.DbHelper
         private static volatile SqliteHelper instance = null;
         private static object lockHelper = new object();
         /// <summary>
-        /// Taken only by the two mark-time upserts, so each one's select and its following insert
-        /// or update run without the other upsert interleaving on the shared connection.
+        /// Taken by the two mark-time upserts, GetFpkjTime, the syspara and the taxpayer methods, so
+        /// each one's statements and transaction run without another of them interleaving on the
+        /// shared connection.
         /// </summary>
         private static object lockHelper1 = new object();
         private SQLiteConnection _connection;
@@ -75,8 +76,9 @@ namespace veltelix.DbHelper
                     if (_connection == null)
                     {
 
-                        _connection = new SQLiteConnection(veltelix.Global.ConString);
-                        _connection.Open();
+                        SQLiteConnection conn = new SQLiteConnection(veltelix.Global.ConString);
+                        conn.Open();
+                        _connection = conn;
                     }
                 }
                 catch (Exception)
@@ -268,9 +270,11 @@ namespace veltelix.DbHelper
             // matches, or an exception is thrown, all four stay null.
             String[] result = new String[4];
             DataTable dt = new DataTable();
+            lock (lockHelper1)
+            {
             try
             {
-                // Runs without lockHelper1, so it can read while an upsert is in progress.
+                // Takes lockHelper1 so that it never shares the connection with an upsert in progress.
                 DbTransaction tran = connection.BeginTransaction();
 
                 SQLiteCommand command = new SQLiteCommand(connection);
@@ -303,6 +307,7 @@ namespace veltelix.DbHelper
             catch (Exception)
             {
             }
+            }
 
             return result;
         }
@@ -322,6 +327,8 @@ namespace veltelix.DbHelper
             Dictionary<string, string> sysparas = new Dictionary<string, string>();
           
             DataTable dt = new DataTable();
+            lock (lockHelper1)
+            {
             try
             {
                 DbTransaction tran = connection.BeginTransaction();
@@ -353,6 +360,7 @@ namespace veltelix.DbHelper
                 // The only method here that logs its failure. The logged SQL is the select text.
                 LogHelper.ErrorLog(" GetSyspara出错!" + sql, ex);
             }
+            }
 
             return sysparas;
         }
@@ -367,9 +375,12 @@ namespace veltelix.DbHelper
         {
 
             int count = 0;
+            lock (lockHelper1)
+            {
+            DbTransaction tran = null;
             try
             {
-                DbTransaction tran = connection.BeginTransaction();
+                tran = connection.BeginTransaction();
                 SQLiteCommand command = new SQLiteCommand(connection);
                 SQLiteParameter[] commandParameters = new SQLiteParameter[]{
 
@@ -392,6 +403,11 @@ namespace veltelix.DbHelper
             }
             catch (Exception)
             {
+                if (tran != null)
+                {
+                    tran.Dispose();
+                }
+            }
             }
 
 
@@ -409,6 +425,8 @@ namespace veltelix.DbHelper
         {
 
             int count = 0;
+            lock (lockHelper1)
+            {
             try
             {
                 DbTransaction tran = connection.BeginTransaction();
@@ -437,6 +455,7 @@ namespace veltelix.DbHelper
 
 
 
+            }
             return count;
         }
 
@@ -450,6 +469,8 @@ namespace veltelix.DbHelper
         {
             int count = 0;
 
+            lock (lockHelper1)
+            {
             try
             {
                 DbTransaction tran = connection.BeginTransaction();
@@ -470,6 +491,7 @@ namespace veltelix.DbHelper
             {
             }
 
+            }
             return count;
         }
 
@@ -481,6 +503,8 @@ namespace veltelix.DbHelper
         public int UpdateSysparaWebservice(string webservice)
         {
             int count = 0;
+            lock (lockHelper1)
+            {
             try
             {
                 DbTransaction tran = connection.BeginTransaction();
@@ -508,6 +532,7 @@ namespace veltelix.DbHelper
             }
 
 
+            }
             return count;
         }
 
@@ -524,6 +549,8 @@ namespace veltelix.DbHelper
         {
 
             int count = 0;
+            lock (lockHelper1)
+            {
             try
             {
                 DbTransaction tran = connection.BeginTransaction();
@@ -546,6 +573,7 @@ namespace veltelix.DbHelper
             catch (Exception)
             {
             }
+            }
 
 
             return count;
@@ -559,6 +587,8 @@ namespace veltelix.DbHelper
         {
             int count = 0;
 
+            lock (lockHelper1)
+            {
             try
             {
                 DbTransaction tran = connection.BeginTransaction();
@@ -580,6 +610,7 @@ namespace veltelix.DbHelper
             catch (Exception)
             {
             }
+            }
 
 
             return count;
@@ -595,6 +626,8 @@ namespace veltelix.DbHelper
             // Returns the first taxpayerinfo row SQLite yields, since there is no ORDER BY.
             // Returns null when the table is empty or on any exception.
             DataTable dt = new DataTable();
+            lock (lockHelper1)
+            {
             try
             {
                 StringBuilder sbWhere = new StringBuilder();
@@ -630,6 +663,7 @@ namespace veltelix.DbHelper
             {
                 return null;
             }
+            }
 
         }
 
@@ -640,6 +674,8 @@ namespace veltelix.DbHelper
         public Taxpayerinfo GetTaxpayerInfoModel(Taxpayerinfo taxpayer)
         {
             DataTable dt = new DataTable();
+            lock (lockHelper1)
+            {
             try
             {
                 StringBuilder sbWhere = new StringBuilder();
@@ -677,6 +713,7 @@ namespace veltelix.DbHelper
             catch (Exception)
             {
                 return null;
+            }
             }
         }
 
