@@ -40,8 +40,8 @@ namespace veltelix
 
         /// <summary>
         /// Reads the device without prompts, forces a 10-minute interval and auto mode on the UI
-        /// thread, then saves silently. With showWarning false, SaveWithoutUI leaves _hasError as
-        /// it is, so the value returned is whatever was set before this call.
+        /// thread, then saves silently. SaveWithoutUI sets _hasError when the network is down or
+        /// the device read fails.
         /// </summary>
         public int StartAutoThing(string timeInterval)
         {
@@ -52,11 +52,13 @@ namespace veltelix
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => {
                tbxInterval.Text = "10";//间隔时间设置为10分钟
                CbxIsAuto.IsChecked = true;//设置为自动
+               Global.SettingModel.Interval = 10;
+               Global.SettingModel.IsAuto = "1";
             }));
 
-            // This saves Global.SettingModel as it stands. The text boxes set just above are not
-            // copied into it here.
-            SaveWithoutUI(false);
+            // This saves Global.SettingModel, including the interval and auto flag set just
+            // above.
+            SaveWithoutUI(true);
             return this._hasError;
         }
 
@@ -567,8 +569,17 @@ namespace veltelix
                     return;
                 }
 
-                // The result of StartEx does not affect the messages below.
+                // A failed StartEx shows its result and stops here.
                 result = IDC.Instance.StartEx();
+                if (!string.IsNullOrEmpty(result))
+                {
+                    if (showWarning)
+                    {
+                        this._hasError = 1;
+                        MessageBoxHelper.Show(result, "提示", MessageBoxButton.OK, 347, 187);
+                    }
+                    return;
+                }
 
                 if (Global.SettingModel.IsAuto == "1")
                 {
