@@ -118,6 +118,12 @@ namespace DALMEVIA.VALMENO.MainApp
                     txtpwd.Focus();
                     return;
                 }
+                else
+                {
+                    MessageBoxHelper.Show(result.msgData, "提示", MessageBoxButton.OK, 347, 187);
+                    txtpwd.Focus();
+                    return;
+                }
                
                 
             }
