@@ -99,6 +99,7 @@ namespace DALMEVIA.VALMENO.MainApp
         {
             Topmost = true;//窗口置顶
             this._lstRelAppid = lstRelAppid;
+            _isUpgradeLast = true;
             InitializeComponent();
             Window curr = Application.Current.MainWindow;
             System.Reflection.MethodInfo showShadeMethod = curr.GetType().GetMethod("ShowMainShade");
@@ -408,6 +409,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 // returns, but SetupCallBack reads it inside Dispatcher.Invoke, which cannot run
                 // until this handler returns.
                 _currentUpgradeIndex += 1;
+                isInstallSuccess = false;
                 InitUpdate();
                 if (_currentUpgradeIndex == _updateModels.Count - 1)
                 {
