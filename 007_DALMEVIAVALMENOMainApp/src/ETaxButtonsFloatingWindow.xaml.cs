@@ -346,8 +346,12 @@ namespace DALMEVIA.VALMENO.MainApp
             }
 
             // Both animations are removed from Left and Width once they finish.
+            double finalLeft = Left;
+            double finalWidth = Width;
             this.BeginAnimation(LeftProperty, null);
             this.BeginAnimation(WidthProperty, null);
+            Left = finalLeft;
+            Width = finalWidth;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
