@@ -153,6 +153,7 @@ namespace DALMEVIA.VALMENO.MainApp
         {
             Button btn = (Button)sender;
             int type = 1;
+            int newType = _type;
             string m = this.tab.SelectedItem.ToString();
             string value = "";
             if (btn.Tag.Equals("btnNext"))
@@ -175,7 +176,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 lblMsg.Text = "";
                 value = this.txtTell.Text;
                 type = 1;
-                _type = 1;
+                newType = 1;
             }
             else if (btn.Tag.Equals("btnNext1"))
             {
@@ -196,7 +197,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 lblmsg1.Text = "";
                 value = this.txtMaile.Text;
                 type = 0;
-                _type = 2;
+                newType = 2;
             }
             string ss = CommonBLL.FindIsPersonal(value, type);
             if (ss.Equals("0"))
@@ -218,6 +219,22 @@ namespace DALMEVIA.VALMENO.MainApp
               return;
           }
           MessageBoxHelper.Show("2", "系统提示", MessageBoxButton.OK, 347, 187);
+          if (timer.Enabled && _type != newType)
+          {
+              if (_type == 1)
+              {
+                  btnSendVerificationCode.IsEnabled = true;
+                  btnSendVerificationCode.Content = "发送验证码";
+              }
+              else if (_type == 2)
+              {
+                  btnSendVerificationCode1.IsEnabled = true;
+                  btnSendVerificationCode1.Content = "获取验证码";
+              }
+          }
+          timer.Stop();
+          count = 60;
+          _type = newType;
           btn.IsEnabled = false;
           btn.Content = "重新发送";
           timer.Enabled = true;
