@@ -182,6 +182,10 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 this.btnLogin.IsEnabled = true;
                 this.btnLogin.Content = "登   录";
+                if (e.Error != null)
+                {
+                    MessageBoxHelper.Show("登录失败!", "提示", MessageBoxButton.OK, 347, 187);
+                }
             }), null);
 
         }
@@ -203,8 +207,11 @@ namespace DALMEVIA.VALMENO.MainApp
             //网络检测
             if (!NetWorkHelper.IsConnectedInternet())
             {
-                MainWindow mw = (MainWindow)Application.Current.MainWindow;
-                mw.NetworkState();
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    MainWindow mw = (MainWindow)Application.Current.MainWindow;
+                    mw.NetworkState();
+                }), null);
                 return;
             }
 
@@ -321,6 +328,15 @@ namespace DALMEVIA.VALMENO.MainApp
                     }
                 }
 
+                if (loginReturn == null)
+                {
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        MessageBoxHelper.Show("登录失败!", "提示", MessageBoxButton.OK, 347, 187);
+                    }), null);
+                    return;
+                }
+
                 loginReturn.isIndividualUser = true;
 
                 //获取 ysfpkhdfw 的版本
@@ -341,7 +357,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 UserAndSoftInfo.companyInfo = ent.GetUserOrg(UserAndSoftInfo.loginReturnInfo.TAXPAYERID);
 
                 string code = "";
-                if (!string.IsNullOrEmpty(UserAndSoftInfo.orgID))
+                if (!string.IsNullOrEmpty(UserAndSoftInfo.orgID) && UserAndSoftInfo.companyInfo != null)
                 {
                     code = UserAndSoftInfo.companyInfo.areaCode;
                 }
