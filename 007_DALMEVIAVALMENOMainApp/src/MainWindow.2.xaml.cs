@@ -245,6 +245,10 @@ namespace DALMEVIA.VALMENO.MainApp
 
             //修改读取目录;
             _pluginModels = SystemHelper.readNavList("");
+            if (_pluginModels == null)
+            {
+                return;
+            }
             //Srart Sorting.
             //Update Order
             _pluginModels.Sort((x, y) =>
@@ -438,8 +442,8 @@ namespace DALMEVIA.VALMENO.MainApp
                     {
                         SetToUnLogin(true);
                     }
-                    LoadPlugins();
                     _navRetryCount--;   //递归失败一次，失败次数递减;
+                    LoadPlugins();
                     return;
                 }
                 else
@@ -837,7 +841,12 @@ namespace DALMEVIA.VALMENO.MainApp
             }
 
             var tag = tab.Tag.ToString();
-            var plugin = _plugins[tag];
+            IPlugin plugin;
+            if (!_plugins.TryGetValue(tag, out plugin) || plugin == null)
+            {
+                e.Handled = true;
+                return;
+            }
             var isNeedLogin = plugin.IsNeedLogin;
             if (plugin.IsOpenUrl)
             {
