@@ -50,21 +50,28 @@ namespace DALMEVIA.VALMENO.MainApp
             }
             else
             {
-                SystemParamsModel res = JsonConvert.DeserializeObject<SystemParamsModel>(result);
-                // The parameter value arrives as a JSON string nested inside the reply and is
-                // deserialized a second time to read the sizes.
-                SystemParamInfo sys = JsonConvert.DeserializeObject<SystemParamInfo>(res.data.value);
-                // Convert.ToInt32 throws if a size field is not numeric, and nothing in this
-                // method catches that.
-                UserAndSoftInfo.CWindowH =
-                    Convert.ToInt32(sys.CWindowH);
-                UserAndSoftInfo.CWindowWidth =
-                    Convert.ToInt32(sys.CWindowWidth);
-                UserAndSoftInfo.RDWindowH =
-                    Convert.ToInt32(sys.RDWindowH);
-                UserAndSoftInfo.RDWindowWidth =
-                    Convert.ToInt32(sys.RDWindowWidth);
-                UserAndSoftInfo.MiddlePageUrl = sys.URL;
+                try
+                {
+                    SystemParamsModel res = JsonConvert.DeserializeObject<SystemParamsModel>(result);
+                    // The parameter value arrives as a JSON string nested inside the reply and is
+                    // deserialized a second time to read the sizes.
+                    SystemParamInfo sys = JsonConvert.DeserializeObject<SystemParamInfo>(res.data.value);
+                    // Convert.ToInt32 throws if a size field is not numeric; that is caught and
+                    // logged below.
+                    UserAndSoftInfo.CWindowH =
+                        Convert.ToInt32(sys.CWindowH);
+                    UserAndSoftInfo.CWindowWidth =
+                        Convert.ToInt32(sys.CWindowWidth);
+                    UserAndSoftInfo.RDWindowH =
+                        Convert.ToInt32(sys.RDWindowH);
+                    UserAndSoftInfo.RDWindowWidth =
+                        Convert.ToInt32(sys.RDWindowWidth);
+                    UserAndSoftInfo.MiddlePageUrl = sys.URL;
+                }
+                catch (Exception e)
+                {
+                    LogHelper.ErrorLog("GetSysParam", e);
+                }
             }
         }
         #endregion
