@@ -405,7 +405,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     Process[] processes = System.Diagnostics.Process.GetProcesses();
                     foreach (Process tempp in processes)
                     {
-                        if (srmodel.InstallPath.Contains(tempp.ProcessName))
+                        if (string.Equals(Path.GetFileNameWithoutExtension(srmodel.InstallPath), tempp.ProcessName, StringComparison.OrdinalIgnoreCase))
                         {
                             code = "500";
                             LogHelper.WriteLog("已经在运行");
@@ -433,6 +433,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     "\"productId\":\"" + srmodel.AppID + "\"," +
                     "\"productVersion\":\"" + srmodel.LocalVer + "\"" +
                     "}";
+                                fireAngularEvent("updateAppInfo", code, msg, data, sendPlugins);
                                 return;
                             }
                             code = "200";
@@ -445,6 +446,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     "\"productId\":\"" + srmodel.AppID + "\"," +
                     "\"productVersion\":\"" + srmodel.LocalVer + "\"" +
                     "}";
+                            fireAngularEvent("updateAppInfo", code, msg, data, sendPlugins);
                         }));
 
                         return true;
@@ -882,15 +884,15 @@ namespace DALMEVIA.VALMENO.MainApp
 
         private void userInfoCloseCallBack(Object state)
         {
-            if (!userinfoFloatingWindow.IsMouseOver && !loginedGrid.IsMouseOver)
+            this.Dispatcher.Invoke(new Action(delegate ()
             {
-                this.Dispatcher.Invoke(new Action(delegate ()
+                if (!userinfoFloatingWindow.IsMouseOver && !loginedGrid.IsMouseOver)
                 {
                     userinfoTimer = null;
                     userinfoFloatingWindow.Visibility = Visibility.Hidden;
                     isUserinfoShown = false;
-                }));
-            }
+                }
+            }));
         }
 
         private void NsrDropDownButton_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
