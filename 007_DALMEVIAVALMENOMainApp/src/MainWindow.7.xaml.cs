@@ -665,6 +665,10 @@ namespace DALMEVIA.VALMENO.MainApp
 
         private void btnleft_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            if (_OffsetCount > _dicOffset.Count)
+            {
+                _OffsetCount = _dicOffset.Count;
+            }
             if (_OffsetCount > 0)
             {
                 ScrollViewer sv = tabtopPanl.Template.FindName("scrollviewer", tabtopPanl) as ScrollViewer;
