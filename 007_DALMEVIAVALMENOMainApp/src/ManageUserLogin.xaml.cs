@@ -84,6 +84,10 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 this.btnLogin.IsEnabled = true;
                 this.btnLogin.Content = "登录";
+                if (e.Error != null)
+                {
+                    MessageBoxHelper.Show("登录失败：" + e.Error.Message, MessageBoxType.Info, MessageBoxButton.OK, 347, 187);
+                }
             }));
         }
         void bgMeet_DoWork(object sender, DoWorkEventArgs e)
@@ -209,7 +213,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     subSoftInfo subSoft = DALMEVIA.VALMENO.BLL.Common.SystemBLL.Instance().GetSubSoftInfoByName(EnumType.VatUserClass.Manager.ToString());
                     string version = subSoft.subVersion;//注册时上送的版本号
                     //判断ORGID是否为空，如果为空则采用企业基本信息的默认值
-                    if (string.IsNullOrEmpty(login.ORGID))
+                    if (string.IsNullOrEmpty(login.ORGID) && dataInfo != null)
                     {
                         login.ORGID = dataInfo.orgId;
                     }
@@ -240,7 +244,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     UserAndSoftInfo.orgID = login.ORGID;
                     //记录下最后登录的地域，方便地域开关控制时使用，如果orgid不为空就用企业的地域，否则用登录人员的地域
                     string lastUserArea = "";
-                    if (!string.IsNullOrEmpty(UserAndSoftInfo.orgID))
+                    if (!string.IsNullOrEmpty(UserAndSoftInfo.orgID) && UserAndSoftInfo.companyInfo != null)
                     {
                         lastUserArea = UserAndSoftInfo.companyInfo.areaCode;
                     }
@@ -552,7 +556,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 {
                     return;
                 }
-                btnLogin_Click(null, null);
+                btnLogin_Click(sender, e);
             }
         }
 
