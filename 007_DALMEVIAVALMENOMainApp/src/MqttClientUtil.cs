@@ -85,7 +85,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     this.MqttConnect();
                 }
                 client.Unsubscribe(topic);
-                topicList.Remove(topic);
+                topicList.RemoveAll(t => t.All(s => topic.Contains(s)));
             }
             catch (Exception ex)
             {
