@@ -35,8 +35,19 @@ namespace DALMEVIA.VALMENO.MainApp
 
             System.Action action = () =>
             {
+                NamedPipeServerStream createdServer;
+                try
+                {
+                    createdServer = new NamedPipeServerStream("mainappPipe", PipeDirection.In, 1);
+                }
+                catch (Exception)
+                {
+                    //管道创建失败，不再等待
+                    this._waitMsgState = PipeWaitMsgSate.OutTime;
+                    return;
+                }
                 using (NamedPipeServerStream pipeServer =
-                   this._pipeServer = new NamedPipeServerStream("mainappPipe", PipeDirection.In, 1))
+                   this._pipeServer = createdServer)
                 {
                     try
                     {
