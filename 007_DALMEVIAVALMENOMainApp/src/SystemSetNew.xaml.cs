@@ -142,6 +142,7 @@ namespace DALMEVIA.VALMENO.MainApp
             // This creates a new worker on every call, including the re-entrant calls from
             // StartWork and DoWork. Earlier workers are replaced, not disposed.
             workerThread = new BackgroundWorker();
+            workerThread.WorkerSupportsCancellation = true;
             workerThread.DoWork += new DoWorkEventHandler(workerThread_DoWork);
             workerThread.RunWorkerCompleted += new RunWorkerCompletedEventHandler(workerThread_RunWorkerCompleted);
         }
@@ -538,12 +539,11 @@ namespace DALMEVIA.VALMENO.MainApp
                         certificatePwd = ""
                     };
                     AddCertificatePwd addCertificatePwd = new AddCertificatePwd(_taxdiscModel);
-                    addCertificatePwd.ShowDialog();
-                    // This reads the result field, which is only assigned in the code-4 branch,
-                    // and pwdcer is likewise only filled there. In this branch both keep whatever
-                    // earlier runs left in them.
+                    result = addCertificatePwd.ShowDialog() == true;
+                    // The result field and pwdcer are both taken from this dialog.
                     if (result)
                     {
+                        pwdcer = addCertificatePwd._taxdiscModel.certificatePwd;
                         _taxdiscModel = TaxDiscBLL.Instance().GetTaxDiscByDiscId(data.discId, taxPayerNo);
 
                         _taxdiscModel.certificatePwd = SystemSetNew.pwdcer;
@@ -1096,8 +1096,8 @@ namespace DALMEVIA.VALMENO.MainApp
 
                     // A count of zero returns without showing any message. Counts of 1 or 2 get
                     // the longer lock-out warning below. Any other count gets the short warning.
-                    // If the marker is absent, PwdMax stays empty and the code falls through to
-                    // the upload even though the check failed.
+                    // If the marker is absent, PwdMax stays empty and the check's message is
+                    // shown without uploading.
                     if (!string.IsNullOrEmpty(PwdMax) && int.Parse(PwdMax) == 0)
                     {
                         return;
@@ -1114,6 +1114,8 @@ namespace DALMEVIA.VALMENO.MainApp
                         DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(Expr_msg, "提示", MessageBoxButton.OK, 347, 187);
                         return;
                     }
+                    DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(data.msgData, "提示", MessageBoxButton.OK, 347, 187);
+                    return;
                 }
                 // discNo comes from the label text, so the disk number shown by the last read is
                 // what gets saved. If no read has filled lblDiskNo, its current text is sent
