@@ -97,7 +97,17 @@ namespace DALMEVIA.VALMENO.MainApp
                         {
                             DriveCheckHelper.StartService("FWQ_Monitoring");
                         }
-                        LoadTaxDiscInformation();
+                        data = DriveCheckHelper.CheckDrive();
+                        if (data.code == -1 && data.msgData == "驱动未安装")
+                        {
+                            taxServiceStatus.Text = "驱动安装失败";
+                            btnUpdate.IsEnabled = false;
+                            txtCertificatePwd.IsEnabled = false;
+                        }
+                        else
+                        {
+                            LoadTaxDiscInformation();
+                        }
                     }
                     else
                     {
@@ -222,10 +232,11 @@ namespace DALMEVIA.VALMENO.MainApp
 
                     //打开密码窗口
                     AddCertificatePwd addcer = new AddCertificatePwd(model);
-                    addcer.ShowDialog();
+                    result = addcer.ShowDialog() == true;
 
                     if (result)
                     {
+                        pwdcer = addcer._taxdiscModel.certificatePwd;
                         model = TaxDiscBLL.Instance().GetTaxDiscByDiscId(data.discId, taxpayer_No);
                         model.certificatePwd = pwdcer;
                         model.ip = NetWorkHelper.GetAddressIP();
@@ -469,6 +480,11 @@ namespace DALMEVIA.VALMENO.MainApp
                             string errmsg = "系统检测到您的金税盘备案密码错误，剩余重试"
                                         + dataerrtime + "次机会，尝试次数用完后金税盘将被封锁并需要重置，请输入正确密码。如有问题，请联系客服人员：13000000000";
                             MessageBoxHelper.Show(errmsg, "提示信息", MessageBoxButton.OK, 347, 187);
+                            return;
+                        }
+                        else
+                        {
+                            MessageBoxHelper.Show(msgdata.msgData, "提示信息", MessageBoxButton.OK, 347, 187);
                             return;
                         }
                     }
