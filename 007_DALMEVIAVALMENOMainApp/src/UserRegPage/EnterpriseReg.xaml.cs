@@ -207,7 +207,7 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
                 tbtaxName.IsReadOnly = true;
                 tbtaxName.Text = companyModel.orgName;
             }
-            else
+            else if (tbNsrsbh.IsEnabled)
             {
                 tbtaxName.IsEnabled = false;
                 tbtaxName.IsReadOnly = true;
