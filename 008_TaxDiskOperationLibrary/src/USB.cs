@@ -175,9 +175,9 @@ namespace TaxDiskOperationLibrary
                                         //循环设备集合
                                         foreach (ManagementObject quipID in quipIDCol)
                                         {
-                                            // Throws if the entity has no ClassGuid, since a null
-                                            // string is not a valid Guid.
-                                            Guid iClassGuid = new Guid(quipID["ClassGuid"] as string);//获取设备类型
+                                            // An entity with no ClassGuid is given Guid.Empty.
+                                            string classGuidText = quipID["ClassGuid"] as string;
+                                            Guid iClassGuid = classGuidText == null ? Guid.Empty : new Guid(classGuidText);//获取设备类型
                                             if (ClassGuid == Guid.Empty || (ClassGuid != Guid.Empty && ClassGuid == iClassGuid))
                                             {
                                                 PnPEntityInfo info;
@@ -240,9 +240,8 @@ namespace TaxDiskOperationLibrary
                     foreach (var usbController in datastorageOfUSBController)
                     {
                         string deviceID = (usbController["Dependent"] as string).Split('=')[1];//取USB信息
-                        // Needs PNPDeviceID to be at least 2 characters long, and deviceID at
-                        // least as long as PNPDeviceID minus 1, or IndexOf throws.
-                        if (string.IsNullOrEmpty(PNPDeviceID) || -1 != deviceID.IndexOf(PNPDeviceID, 1, PNPDeviceID.Length - 2, StringComparison.OrdinalIgnoreCase))
+                        // The search skips the opening and closing quotes of deviceID.
+                        if (string.IsNullOrEmpty(PNPDeviceID) || -1 != deviceID.IndexOf(PNPDeviceID, 1, deviceID.Length - 2, StringComparison.OrdinalIgnoreCase))
                         {
                             Match match = Regex.Match(deviceID, @"VID_[0-9|A-F]{4}&PID_[0-9|A-F]{4}");//匹配VID_XXXX&PID_XXXX
                             if (match.Success)
@@ -525,7 +524,7 @@ namespace TaxDiskOperationLibrary
                         if (match.Success)
                         {
                             string vendors = Convert.ToUInt16(match.Value.Substring(13, 4), 16).ToString();
-                            if (vendors.Equals("3"))
+                            if (vendors.Equals("3") && match.Value.StartsWith("VID_101D", StringComparison.Ordinal))
                             {
                                 //西门子
                                 PnPEntityInfo info;
@@ -541,7 +540,7 @@ namespace TaxDiskOperationLibrary
                                 info.DiskTtpe = 1;
                                 result.Add(info);//将设备基本信息添加到集合中
                             }
-                            else if (vendors.Equals("2012"))
+                            else if (vendors.Equals("2012") && match.Value.StartsWith("VID_1432", StringComparison.Ordinal))
                             {
                                 //金税
 
@@ -558,7 +557,7 @@ namespace TaxDiskOperationLibrary
                                 info.DiskTtpe = 2;
                                 result.Add(info);//将设备基本信息添加到集合中
                             }
-                            else if (vendors.Equals("1568"))
+                            else if (vendors.Equals("1568") && match.Value.StartsWith("VID_163C", StringComparison.Ordinal))
                             {
                                 //文思
 
