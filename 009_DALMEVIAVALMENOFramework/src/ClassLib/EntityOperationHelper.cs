@@ -280,9 +280,9 @@ namespace DALMEVIA.VALMENO.Framework.ClassLib
                         }
                         else
                         {
-                            // ChangeType does not handle Nullable<> targets and throws, so such
-                            // properties need a non-nullable type.
-                            p.SetValue(entity, Convert.ChangeType(row[p.Name], p.PropertyType), null);
+                            // ChangeType does not handle Nullable<> targets, so the underlying
+                            // type is used for such properties.
+                            p.SetValue(entity, Convert.ChangeType(row[p.Name], Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType), null);
                         }
                     }
                 }
