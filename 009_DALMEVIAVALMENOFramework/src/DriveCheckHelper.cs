@@ -31,7 +31,7 @@ namespace DALMEVIA.VALMENO.Framework
 
         private static CryptCtl cryTool;
         private static ClientSocket c;
-        private static msg msgInfo;
+        private static volatile msg msgInfo;
         private static msg infodata;
         #region 检查是否插入税盘
         public static msg CheckDrive()
@@ -197,9 +197,9 @@ namespace DALMEVIA.VALMENO.Framework
                     m.type = "税控盘";
                     cySingle = "NISEC CSP V1.0";
                 }
+                cryTool.ErrCode = 0;
                 ((_CryptCtl)cryTool).OpenDevice(cySingle, "", 0, "");
                 //检查密码
-                cryTool.ErrCode = 0;
                 var s = cryTool.strResult;
                 LogHelper.WriteLogInfo("OCX调用" + cryTool.ErrMsg);
                 m.code = cryTool.ErrCode;
@@ -346,9 +346,8 @@ public static msg GetTaxInfojx()
         }
 
         // 先打开设备
-        ((_CryptCtl)cryTool).OpenDevice(cySingle, "", 0, "");
-
         cryTool.ErrCode = 0;
+        ((_CryptCtl)cryTool).OpenDevice(cySingle, "", 0, "");
         var s = cryTool.strResult;
         LogHelper.WriteLogInfo("OCX调用" + cryTool.ErrMsg);
 
@@ -534,9 +533,18 @@ public static msg GetTaxInfojx()
                 msgInfo = infodata;
             }
             // This loop ends only when msgInfo is set: by a reply in OnReceiveMsg, by a send
-            // failure above, or by a failed socket close in OnFaildConnect. No timeout is applied.
+            // failure above, by a failed socket close in OnFaildConnect, or by the wait timing out.
+            var waitTimer = Stopwatch.StartNew();
             while (msgInfo == null)
             {
+                if (waitTimer.Elapsed.TotalSeconds > 30)
+                {
+                    infodata.msgData = "服务未启动";
+                    infodata.code = -1;
+                    msgInfo = infodata;
+                    break;
+                }
+                Thread.Sleep(10);
             }
             c._isConnected = false;
             return msgInfo;
@@ -692,10 +700,11 @@ public static msg GetTaxInfojx()
                 InstallDriver(mainform, "安装(&I)");
 
                 IntPtr finshed = FindWindowEx(mainform, IntPtr.Zero, null, "完成(&F)");
-                // This polls with no delay and no limit until a Finish button appears under the
-                // window found by title.
-                while (finshed == IntPtr.Zero)
+                // This polls until a Finish button appears under the window found by title, or
+                // until the installer process exits.
+                while (finshed == IntPtr.Zero && !proc.HasExited)
                 {
+                    Thread.Sleep(100);
                     finshed = FindWindowEx(mainform, IntPtr.Zero, null, "完成(&F)");
                 }
                 InstallDriver(mainform, "完成(&F)");
