@@ -571,6 +571,10 @@ namespace DALMEVIA.VALMENO.Framework
             xd.Load(configPath);
 
             XmlNode xmfather = xd.SelectSingleNode("//" + root ?? "") as XmlNode;
+            if (xmfather == null)
+            {
+                xmfather = xd.DocumentElement.AppendChild(xd.CreateElement(root));
+            }
             XmlNode xmlnd = xd.SelectSingleNode("//" + root + "//" + key) as XmlNode;
             if (xmlnd == null)
             {
