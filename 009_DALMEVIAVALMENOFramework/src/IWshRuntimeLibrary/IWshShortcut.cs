@@ -28,8 +28,12 @@ namespace IWshRuntimeLibrary
     [DispId(1001)]
     string Description { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(1001)] [return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall)] [DispId(1001)] [param: In] [param: MarshalAs(UnmanagedType.BStr)] set; }
 
+    void _VtblGap1_2();
+
     [DispId(1003)]
     string IconLocation { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(1003)] [return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall)] [DispId(1003)] [param: In] [param: MarshalAs(UnmanagedType.BStr)] set; }
+
+    void _VtblGap2_1();
 
     [DispId(1005)]
     string TargetPath { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(1005)] [return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall)] [DispId(1005)] [param: In] [param: MarshalAs(UnmanagedType.BStr)] set; }
@@ -39,6 +43,8 @@ namespace IWshRuntimeLibrary
 
     [DispId(1007)]
     string WorkingDirectory { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(1007)] [return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall)] [DispId(1007)] [param: In] [param: MarshalAs(UnmanagedType.BStr)] set; }
+
+    void _VtblGap3_1();
 
     /// <summary>
     /// Property changes stay in memory until Save writes the shortcut file.
