@@ -21,11 +21,11 @@ namespace DALMEVIA.VALMENO.Framework
         {
             // The second check inside the lock stops two threads that both saw null from each
             // creating an instance.
-            if (_instance == null)
+            if (_instance == null || _instance.SubscribeClient == null)
             {
                 lock (LockHelper)
                 {
-                    if (_instance == null)
+                    if (_instance == null || _instance.SubscribeClient == null)
                     {
                         _instance = new MqttClientService();
                     }
@@ -37,7 +37,7 @@ namespace DALMEVIA.VALMENO.Framework
         public void SetInstanceNull()
         {
             _instance = null;
-            if (SubscribeClient.IsConnected)
+            if (SubscribeClient != null && SubscribeClient.IsConnected)
             {
                 SubscribeClient.Disconnect();
             }
@@ -138,10 +138,15 @@ namespace DALMEVIA.VALMENO.Framework
                     try
                     {
                         LogHelper.WriteLog(string.Concat(new object[] { base.GetType(), "订阅服务断开开始重新连接" }));
-                        // Clears the shared instance so the next CreateInstance call builds a new
-                        // service with its own client, and disconnects the client of the instance
-                        // it returns; Connect below still uses this object's client.
-                        CreateInstance().SetInstanceNull();
+                        // Keeps the shared instance on this service, whose client Connect below
+                        // reopens.
+                        lock (LockHelper)
+                        {
+                            if (_instance == null)
+                            {
+                                _instance = this;
+                            }
+                        }
                         if (Connect())
                         {
                             LogHelper.WriteLog(string.Concat(new object[] { base.GetType(), "订阅服务断开重新连接成功" }));
