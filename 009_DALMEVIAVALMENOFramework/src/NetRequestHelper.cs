@@ -35,17 +35,16 @@ namespace DALMEVIA.VALMENO.Framework
         /// <returns>请求后返回的结果</returns>
        public static string GetNetRequest( string url, string json)
         {
-            // Posts JSON text. Both the length and the bytes come from ASCII encoding, so each
-            // character is one byte. For example, a 12-character body gives ContentLength 12.
-            // Characters outside ASCII are sent as '?', which keeps the count equal.
+            // Posts JSON text. Both the length and the bytes come from UTF-8 encoding. For
+            // example, a 12-character ASCII body gives ContentLength 12. Characters outside
+            // ASCII take several bytes each, and the count includes them.
             try
             {
                 string mUrl = url;//服务器端的子程序，负责处理post data
                 string info = json;//Post的数据
-                // The length is counted in characters. It matches the byte count only because
-                // ASCIIEncoding always writes one byte per character.
-                int infolength = info.Length;//取要发送数据的长度
-                ASCIIEncoding encoding = new ASCIIEncoding();//采用ASCII编码方法
+                // The length is counted in UTF-8 bytes, the same bytes that are written.
+                UTF8Encoding encoding = new UTF8Encoding(false);//采用UTF-8编码方法
+                int infolength = encoding.GetByteCount(info);//取要发送数据的长度
                 HttpWebRequest myRequest = (HttpWebRequest)WebRequest.Create(mUrl);//创建到服务器的连接
                 myRequest.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;) eqjs_client";
                 myRequest.Method = "POST";//设置连接方式为post
@@ -400,6 +399,20 @@ namespace DALMEVIA.VALMENO.Framework
                 {
                     return refreshRes;
                 }
+                JWTModel refreshEntity = null;
+                try
+                {
+                    refreshEntity = JsonConvert.DeserializeObject<JWTModel>(refreshRes);
+                }
+                catch (Exception)
+                {
+                }
+                if (refreshEntity == null || refreshEntity.status != "200" || refreshEntity.data == null)
+                {
+                    return refreshRes;
+                }
+                UserAndSoftInfo.currentAccessJWT = refreshEntity.data.accessToken;
+                UserAndSoftInfo.currentRefreshJWT = refreshEntity.data.refreshToken;
                 // The retry reads UserAndSoftInfo.currentAccessJWT again, so it only succeeds if
                 // the renewal updated that value.
                 return SendAutoJsonRequest(urlStr, body, timeout);
