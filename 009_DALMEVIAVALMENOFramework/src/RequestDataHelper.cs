@@ -176,10 +176,12 @@ namespace DALMEVIA.VALMENO.Framework
                 StreamReader sr = null;
                 // Failures while receiving, including HTTP error statuses, fall into the outer
                 // catch and become "999".
-                HttpWebResponse httpResp = (HttpWebResponse)httpReq.GetResponse();
-                sr = new StreamReader(httpResp.GetResponseStream(), Encoding.UTF8);
-                string result = sr.ReadToEnd();
-                httpResp.Close();
+                string result;
+                using (HttpWebResponse httpResp = (HttpWebResponse)httpReq.GetResponse())
+                using (sr = new StreamReader(httpResp.GetResponseStream(), Encoding.UTF8))
+                {
+                    result = sr.ReadToEnd();
+                }
                 returnModel.returnCode = "0000";
                 returnModel.returnMsg = string.Format("连接服务器正常", returnModel.returnCode);
                 returnModel.content = result;
@@ -188,6 +190,8 @@ namespace DALMEVIA.VALMENO.Framework
             }
             catch (Exception ex)
             {
+                WebException respEx = ex as WebException;
+                if (respEx != null && respEx.Response != null) respEx.Response.Close();
                 LogHelper.ErrorLog("RequestDataHelper.SendPostRequest", ex);
 
                 returnModel.returnCode = "999";
