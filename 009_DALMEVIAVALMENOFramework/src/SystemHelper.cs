@@ -335,7 +335,7 @@ namespace DALMEVIA.VALMENO.Framework
         {
             try
             {
-                Stream fStream = new FileStream("\\DataBase\\libj_" + userID + ".dll", FileMode.Open);
+                Stream fStream = new FileStream(".\\DataBase\\libj" + userID + ".dll", FileMode.Open);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 JWTDataModel model = (JWTDataModel)binaryFormatter.Deserialize(fStream);
                 fStream.Close();
