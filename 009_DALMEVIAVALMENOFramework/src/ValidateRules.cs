@@ -15,13 +15,13 @@ namespace DALMEVIA.VALMENO.Framework
         public string ErrorMessage { get; set; }
 
         /// <summary>
-        /// A null value throws here, because ToString is called on it. Any non-empty text passes
+        /// A null value is treated as empty and fails validation. Any non-empty text passes
         /// with no pattern checked.
         /// </summary>
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
            
-            if (string.IsNullOrEmpty(value.ToString()))
+            if (value == null || string.IsNullOrEmpty(value.ToString()))
             {
                 //4、在界面绑定时，验证不通过，会由WPF控件自动创建一个验证未通过的样式锁附加给绑定控件
                 //5、注意：如果不让该样式锁限制，需要配置AdornedElementPlaceholder，而且控件的位置会显示这个样式锁
