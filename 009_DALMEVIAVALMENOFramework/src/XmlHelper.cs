@@ -21,15 +21,15 @@ namespace DALMEVIA.VALMENO.Framework
             //创建内存流对象
             MemoryStream memoryStream = new MemoryStream();
              //指定XmlSerializer对象的编码方法等属性
-            XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, System.Text.Encoding.UTF8);
+            XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, new System.Text.UTF8Encoding(false));
             //序列化对象
             XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces();
             xmlSerializer.Serialize(xmlTextWriter, obj, namespaces);
             // The writer must be closed before the stream is read, otherwise buffered bytes may
             // still be missing from the array.
             xmlTextWriter.Close();
-            // The UTF-8 writer may emit a byte-order mark, and GetString keeps it as a leading
-            // character in the result.
+            // The UTF-8 writer emits no byte-order mark, so the result has no leading
+            // invisible character.
             string strXmlStr = System.Text.Encoding.UTF8.GetString(memoryStream.ToArray());
 
             string start1 = "<tiripPackage  version=\"1.0\">";
