@@ -15,9 +15,10 @@ namespace DALMEVIA.VALMENO.Common.Library {
 
         #region 公用方法
         /// <summary>
-        /// Marked as a field-free event target for serialization purposes is not done here, so
-        /// subscribers on this event are part of the serialized graph when Clone runs.
+        /// The backing field is marked NonSerialized, so subscribers on this event are not part
+        /// of the serialized graph when Clone runs.
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
