@@ -282,10 +282,12 @@ namespace DALMEVIA.VALMENO.Plugin
         {
             if (IsNumber(pageGo.Text))
             {
-                // The regex allows only ASCII digits, but a string longer than int range still
-                // makes int.Parse throw OverflowException. An input of 0 leaves the page
+                // The regex allows only ASCII digits; a string longer than int range is treated
+                // as past the last page. An input of 0 leaves the page
                 // unchanged.
-                int num = int.Parse(pageGo.Text);
+                int num;
+                if (!int.TryParse(pageGo.Text, out num))
+                    num = int.MaxValue;
                 if (num > 0 && num <= this.MaxIndex)
                 {
                     pIndex = num;
