@@ -108,6 +108,11 @@ namespace DALMEVIA.VALMENO.Plugin
                 btnSetup.IsEnabled = false;
                 btnSetup.Content = "已安装";
             }
+            else
+            {
+                btnSetup.IsEnabled = true;
+                btnSetup.Content = "安装";
+            }
 
             // An install already running for this app is shown again with its current progress, so
             // a rebuilt item reflects it.
@@ -284,6 +289,8 @@ namespace DALMEVIA.VALMENO.Plugin
 
 
 
+            AppInfoModel model = _model;
+
             //界面UI先设置，不然会在异步过程中有延后效果
             prgSetup.Visibility = Visibility.Visible;
             // Disabling the button at once keeps a second click from starting another install
@@ -296,7 +303,7 @@ namespace DALMEVIA.VALMENO.Plugin
             {
                 // Authorization runs on its own fire-and-forget thread and is not awaited before
                 // setup starts.
-                AppBLLNew.AppAuthorizeSync(_model.AppID, _model.NewVer);
+                AppBLLNew.AppAuthorizeSync(model.AppID, model.NewVer);
             };
             asyncAuthorize.BeginInvoke(null, null);
 
@@ -305,7 +312,7 @@ namespace DALMEVIA.VALMENO.Plugin
             {
                 // The callbacks run off the UI thread; every control change inside them goes
                 // through the Dispatcher.
-                AppTaskManager.Instance.AppSetup(_model.AppID,
+                AppTaskManager.Instance.AppSetup(model.AppID,
                  //关联应用安装成功后的操作Action
 
                  (string yyid) =>
@@ -320,11 +327,11 @@ namespace DALMEVIA.VALMENO.Plugin
                      if (!string.IsNullOrEmpty(localPath))
                      {
                          // An empty localPath keeps the model's existing LocalPath.
-                         _model.LocalPath = localPath;
+                         model.LocalPath = localPath;
                      }
 
                      //先将应用信息写入到本地DB
-                     AppBLLNew.AddAppInfoToDB(_model);
+                     AppBLLNew.AddAppInfoToDB(model);
 
                      //设置应用商店和我的应用需要刷新
                      AppBLLNew.NeedReGetAppStore = true;
@@ -371,7 +378,7 @@ namespace DALMEVIA.VALMENO.Plugin
                              btnSetup.IsEnabled = true;
                              btnSetup.Content = "安装";
 
-                             MessageBoxHelper.Show(string.Format("{0}安装失败，请联系服务商！", _model.ShowName), "提示");
+                             MessageBoxHelper.Show(string.Format("{0}安装失败，请联系服务商！", model.ShowName), "提示");
                          }));
                      }
                  },
@@ -387,7 +394,7 @@ namespace DALMEVIA.VALMENO.Plugin
                          IAppCenter appService = obj as IAppCenter;
                          if (appService != null)
                          {
-                             appService.AppSetupReportProgress(_model.AppID, msg, MaxValue, CurValue);
+                             appService.AppSetupReportProgress(model.AppID, msg, MaxValue, CurValue);
                          }
                      }
                  }
