@@ -63,29 +63,32 @@ namespace DALMEVIA.VALMENO.Plugin
             }
             else
             {
-                if (AppUnInstallBLL.UnInstallApp(_appid, ref appExceptNotice, bll_DownLoadProgress))
+                new Action(() =>
                 {
-                    //卸载成功
-                    action = new Action(() =>
+                    if (AppUnInstallBLL.UnInstallApp(_appid, ref appExceptNotice, bll_DownLoadProgress))
                     {
-                        this.Dispatcher.Invoke(new Action(() =>
+                        //卸载成功
+                        action = new Action(() =>
                         {
-                            tbTishi.Text = "卸载成功！";
-                        }));
-                    });
-                    action.BeginInvoke(new AsyncCallback(this.ComplateCallBack), null);
-                }
-                else
-                {
-                    action = new Action(() =>
+                            this.Dispatcher.Invoke(new Action(() =>
+                            {
+                                tbTishi.Text = "卸载成功！";
+                            }));
+                        });
+                        action.BeginInvoke(new AsyncCallback(this.ComplateCallBack), null);
+                    }
+                    else
                     {
-                        this.Dispatcher.Invoke(new Action(() =>
+                        action = new Action(() =>
                         {
-                            tbTishi.Text = "卸载失败！";
-                        }));
-                    });
-                    action.BeginInvoke(new AsyncCallback(this.ComplateCallBack), null);
-                }
+                            this.Dispatcher.Invoke(new Action(() =>
+                            {
+                                tbTishi.Text = "卸载失败！";
+                            }));
+                        });
+                        action.BeginInvoke(new AsyncCallback(this.ComplateCallBack), null);
+                    }
+                }).BeginInvoke(null, null);
             }
         }
 
