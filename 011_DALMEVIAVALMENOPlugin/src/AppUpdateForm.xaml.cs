@@ -30,6 +30,11 @@ namespace DALMEVIA.VALMENO.Plugin
         /// rolls back.
         /// </summary>
         private int _waitTimes = 0;
+        /// <summary>
+        /// Set to 1 by whichever of WndProc and the timeout rollback runs first; the other then
+        /// does nothing.
+        /// </summary>
+        private int _settled = 0;
         private AppInfoModel _model;
         /// <summary>
         /// Set to true only on the UI thread, after the new version has been recorded locally and
@@ -86,8 +91,8 @@ namespace DALMEVIA.VALMENO.Plugin
             UpdateLog.WriteLog(_model.AppID, "开始执行StartNewUpdateTask执行升级任务！");
 
             AppServerInfoModel sModel = AppBLL.MyAppServerRoleInfo[_model.AppID];
-            // With no server entry for this AppID nothing is updated, yet true is returned, so the
-            // caller takes the success path.
+            // With no server entry for this AppID nothing is updated and false is returned, so the
+            // caller takes the failure path.
             if (sModel != null)
             {
                 UpdateLog.WriteLog(_model.AppID, string.Format("升级模块类型{0}，升级模块名称{1}，升级模块安装路径{2}，升级模块路径{3}", sModel.productId, sModel.productVersion, sModel.productInstallPath, sModel.productUpgradeUrl, sModel.md5));
@@ -105,7 +110,7 @@ namespace DALMEVIA.VALMENO.Plugin
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -206,6 +211,8 @@ namespace DALMEVIA.VALMENO.Plugin
             // rollback starts.
             if (_waitTimes > 10)
             {
+                if (Interlocked.CompareExchange(ref _settled, 1, 0) != 0)
+                    return;
                 try
                 {
                     //如果大于10次，停掉定时器
@@ -306,6 +313,8 @@ namespace DALMEVIA.VALMENO.Plugin
             // message still gets default processing.
             if (msg == 36994)
             {
+                if (Interlocked.CompareExchange(ref _settled, 1, 0) != 0)
+                    return IntPtr.Zero;
                 Debug.Print("升级自动启动");
                 Debug.Print(msg.ToString());
                 // The timer is null if the message arrives before the relaunch path created it.
