@@ -215,6 +215,8 @@ namespace DALMEVIA.VALMENO.Plugin
             }
             else
             {
+                spbtn.Content = "打开";
+                spbtn.Visibility = Visibility.Visible;
                 if (upInfo == null)
                 {
                     spbtnUpdate.Visibility = Visibility.Collapsed; 
