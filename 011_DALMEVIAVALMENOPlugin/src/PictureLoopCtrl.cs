@@ -53,8 +53,16 @@ namespace DALMEVIA.VALMENO.Plugin
                     {
                         // Each comma-separated entry is appended to the base address with a '/'
                         // and downloaded synchronously, one after another.
-                        var result = NetRequestHelper.DownloadFile(ImageBaseUrl + "/" + third);
-                        var image = Bitmap.FromStream(result);
+                        Image image = null;
+                        try
+                        {
+                            var result = NetRequestHelper.DownloadFile(ImageBaseUrl + "/" + third);
+                            image = Bitmap.FromStream(result);
+                        }
+                        catch (Exception)
+                        {
+                            image = null;
+                        }
                         // Only images that decoded are kept. If none remain, the error picture is
                         // used instead.
                         if (image != null)
