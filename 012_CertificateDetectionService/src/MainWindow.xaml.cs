@@ -362,6 +362,10 @@ namespace CertificateDetectionService
                                     string result = yq.strResult;
                                     int error = yq.ErrCode;
                                     string errMsg = yq.ErrMsg;
+                                    if (error == 0)
+                                    {
+                                        yq.CloseDevice();
+                                    }
                                     if (errMsg.Equals("设备已经打开!") || errMsg.Equals("设备已经被打开!"))
                                     {
                                         richstate.Dispatcher.Invoke(new Action(delegate
@@ -386,7 +390,7 @@ namespace CertificateDetectionService
                                     }
                                     else
                                     {
-                                        string webUrl = "willDisconnect?nsrsbh={0}&type={1}&ip={2}&pwd={3}&sbh={4}&port={5}";
+                                        string webUrl = "willConnect?nsrsbh={0}&type={1}&ip={2}&pwd={3}&sbh={4}&port={5}";
                                         webUrl = string.Format(webUrl, discModel.TaxpayerId, discModel.DiscType, discModel.IP, discModel.CertificatePwd, discModel.discNo, discModel.Port);
                                         string result2 = NetRequestHelper.HttpGet(GlobalManager.instance.GetServerUrl("Business/CertificateInformationSBUP.ashx"), webUrl);
                                     }
@@ -453,6 +457,10 @@ namespace CertificateDetectionService
                                         int error = yq.ErrCode;
                                         string errMsg = yq.ErrMsg;
                                         LogHelper.WriteLogInfo(errMsg);
+                                        if (error == 0)
+                                        {
+                                            yq.CloseDevice();
+                                        }
                                         if (errMsg.Equals("设备已经打开!") || errMsg.Equals("设备已经被打开!") || errMsg.Equals("机构代码校验未通过"))
                                         {
                                             t1.Start();
@@ -1040,7 +1048,7 @@ namespace CertificateDetectionService
                                     string errMsg = this.cryTool.ErrMsg;
                                     if (errMsg.IndexOf("验证密码错误,次数还有") > -1)
                                     {
-                                        if (!taxDiscBLL.DelTaxDiscByDiscNo(rData.diskId, cerpwd))
+                                        if (!taxDiscBLL.DelTaxDiscByDiscNo(rData.diskId, rData.nsrsbh))
                                         {
                                             LogHelper.WriteLogInfo("删除表中的纳税人信息失败。");
                                         }
@@ -1068,7 +1076,7 @@ namespace CertificateDetectionService
                                     string errMsg = this.cryTool.ErrMsg;
                                     if (errMsg.IndexOf("验证密码错误,次数还有") > -1)
                                     {
-                                        if (!taxDiscBLL.DelTaxDiscByDiscNo(rData.diskId, cerpwd))
+                                        if (!taxDiscBLL.DelTaxDiscByDiscNo(rData.diskId, rData.nsrsbh))
                                         {
                                             LogHelper.WriteLogInfo("删除表中的纳税人信息失败。");
                                         }
@@ -1250,7 +1258,11 @@ namespace CertificateDetectionService
                 LogHelper.WriteLogInfo(e.ToString());
                 this.cerpwd = "";
                 this.Status = true;
-                _sm = new ServerSocket(ip, port);
+                _sm.Stop();
+                _sm = new ServerSocket(this.ip, port);
+                _sm.OnReceiveMsg += new ServerSocket.OnReceiveMsgHandler(OnReceiveMsg);
+                _sm.OnConnected += new ServerSocket.OnConnectedHandler(OnConnected);
+                _sm.OnDisConnected += new ServerSocket.OnReceiveMsgHandler(OnDisConnected);
                 _sm.Start();
                 return;
             }
@@ -1273,7 +1285,7 @@ namespace CertificateDetectionService
                 string errNum = "";
                 if (result.msgData.IndexOf("验证密码错误,次数还有") > -1)
                 {
-                    errNum = result.msgData.Substring(result.msgData.IndexOf("验证密码错误,次数还有") + 9, 1);
+                    errNum = result.msgData.Substring(result.msgData.IndexOf("验证密码错误,次数还有") + "验证密码错误,次数还有".Length, 1);
                 }
                 if (!string.IsNullOrEmpty(errNum))
                 {
