@@ -34,7 +34,7 @@ namespace CertificateDetectionService.TaxDiskServiceBLL
             if (taxdiscModelInfo.SUCCESS == null) { //如果SUCCESS为空则代表无法连接服务器
                 return null;
             }
-            if (!string.IsNullOrEmpty(taxdiscModelInfo.SUCCESS) || taxdiscModelInfo.SUCCESS.Equals(@"true"))
+            if (!string.IsNullOrEmpty(taxdiscModelInfo.SUCCESS) && taxdiscModelInfo.SUCCESS.Equals(@"true"))
             {
                 return taxdiscModelInfo.data;
             }
@@ -80,10 +80,10 @@ namespace CertificateDetectionService.TaxDiskServiceBLL
             StringBuilder sb = new StringBuilder();
             // Along with the password, each row gets a fresh updatedate and isuploaded is set back
             // to 0.
-            sb.Append("update taxdisc t set t.pwd = @pwd,t.updatedate = datetime(),t.isuploaded = 0 ");
+            sb.Append("update taxdisc set pwd = @pwd,updatedate = datetime(),isuploaded = 0 ");
             // The subquery finds the taxpayer id for the given narsbh, and every taxdisc row with
             // that id gets the new password.
-            sb.Append(" where t.taxpayerid = (select p.taxpayerid from taxpayer p where p.narsbh = @narsbh) ");
+            sb.Append(" where taxpayerid = (select p.taxpayerid from taxpayer p where p.narsbh = @narsbh) ");
 
             SQLiteParameter[] parms = {
                 new SQLiteParameter("@pwd",System.Data.DbType.String,20),
