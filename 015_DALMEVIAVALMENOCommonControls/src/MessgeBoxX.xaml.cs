@@ -62,7 +62,8 @@ namespace DALMEVIA.VALMENO.Common.Controls
         {
             // The borderless window can be dragged from any point. DragMove needs the left button
             // to be down.
-            this.DragMove();
+            if (e.ChangedButton == MouseButton.Left)
+                this.DragMove();
         }
 
         private void Window_Closed(object sender, System.EventArgs e)
