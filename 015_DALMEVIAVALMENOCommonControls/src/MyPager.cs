@@ -153,12 +153,13 @@ namespace DALMEVIA.VALMENO.Common.Controls
                 btnNext.IsEnabled = true;
                 btnLast.IsEnabled = true;
             }
-            tbkRecords.Text = string.Format("    共{0}页/{1}条记录", pageNum, allNum);
+            tbkRecords.Text = string.Format("    共{0}页/{1}条记录", MaxIndex, allNum);
             // Shows up to six page numbers, starting four before the current page: page 7 of 20
             // shows 3 to 8, page 2 shows 1 to 6, and 3 pages show 1 to 3.
             int start = pIndex - 4 > 0 ? pIndex - 4 : 1;
             int end = start + 5 > MaxIndex ? MaxIndex : start + 5;
             grid.Children.Clear();
+            grid.ColumnDefinitions.Clear();
             for (int i = start; i <= end; i++)
             {
                 ColumnDefinition colD = new ColumnDefinition();
@@ -280,7 +281,8 @@ namespace DALMEVIA.VALMENO.Common.Controls
         {
             if (IsNumber(pageGo.Text))
             {
-                int idx = int.Parse(pageGo.Text);
+                int idx;
+                if (!int.TryParse(pageGo.Text, out idx)) idx = int.MaxValue;
                 if (idx > 0 && idx <= MaxIndex)
                 {
                     pIndex = idx;
