@@ -622,7 +622,7 @@ namespace DALMEVIA.VALMENO.Plugin
                     item.Inlines.Clear();
                     for (int i = 0; i < values.Length; i++)
                     {
-                        if (regex.Match(values[i]).Success)
+                        if (i % 2 == 1)
                         {
                             var run = new System.Windows.Documents.Run(values[i]);
                             run.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Red);
