@@ -67,6 +67,10 @@ namespace DALMEVIA.VALMENO.Plugin
 
         private List<string> GetUserImages(List<ADInfo> listAd)
         {
+            if (listAd.Count == 0)
+            {
+                return null;
+            }
             List<string> images = new List<string>();
              
             //上一个，为了构造出循环
@@ -129,7 +133,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 if (CurrentMiddleIndex == totolcount - 2)
                 {
                     isadd = false;
-                    CurrentMiddleIndex = CurrentMiddleIndex - 1;
+                    CurrentMiddleIndex = Math.Max(1, CurrentMiddleIndex - 1);
                 }
                 else
                 {
@@ -141,7 +145,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 if (CurrentMiddleIndex == 1)
                 {
                     isadd = true;
-                    CurrentMiddleIndex = CurrentMiddleIndex + 1;
+                    CurrentMiddleIndex = Math.Min(totolcount - 2, CurrentMiddleIndex + 1);
                 }
                 else
                 {
@@ -199,9 +203,9 @@ namespace DALMEVIA.VALMENO.Plugin
 
                 Storyboard.SetTargetProperty(animationangle, new PropertyPath("(Transform).Children[0].(RotateTransform3D.Rotation).(AxisAngleRotation3D.Angle)"));
                 Storyboard.SetTargetProperty(animationoffsetx, new PropertyPath("(Transform).Children[1].(TranslateTransform3D.OffsetX)"));
-                // Unlike the other two paths this one starts at the Transform3DGroup rather than
-                // the visual, so it only resolves if the target is the group.
-                Storyboard.SetTargetProperty(animationoffsetz, new PropertyPath("Children[1].OffsetZ"));
+                // Like the other two paths this one starts at the visual and goes through its
+                // Transform3DGroup.
+                Storyboard.SetTargetProperty(animationoffsetz, new PropertyPath("(Transform).Children[1].(TranslateTransform3D.OffsetZ)"));
                 storyboard.Begin(this);
             } 
         }
@@ -240,7 +244,7 @@ namespace DALMEVIA.VALMENO.Plugin
 
                     Storyboard.SetTargetProperty(animationangle, new PropertyPath("(Transform).Children[0].(RotateTransform3D.Rotation).(AxisAngleRotation3D.Angle)"));
                     Storyboard.SetTargetProperty(animationoffsetx, new PropertyPath("(Transform).Children[1].(TranslateTransform3D.OffsetX)"));
-                    Storyboard.SetTargetProperty(animationoffsetz, new PropertyPath("Children[1].OffsetZ"));
+                    Storyboard.SetTargetProperty(animationoffsetz, new PropertyPath("(Transform).Children[1].(TranslateTransform3D.OffsetZ)"));
                     storyboard.Begin(this);
                 }
             }
@@ -367,9 +371,9 @@ namespace DALMEVIA.VALMENO.Plugin
             BitmapImage image = null;
             try
             {
-                // A relative URI is built from an absolute file path here; if construction throws,
+                // A URI is built from the absolute file path here; if construction throws,
                 // the image stays null and the card is shown empty instead of failing.
-                image = new BitmapImage(new Uri(imagefile, UriKind.Relative));
+                image = new BitmapImage(new Uri(imagefile, UriKind.RelativeOrAbsolute));
                 _3DiamgeWidth = 2.5;
                 _3DimageHeight = 0.3;
             }
