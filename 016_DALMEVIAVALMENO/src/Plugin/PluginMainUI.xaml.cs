@@ -882,8 +882,16 @@ namespace DALMEVIA.VALMENO.Plugin
             //获取委托目标方法的返回值
             Func<bool> updatefunc = (Func<bool>)result.AsyncDelegate;
             // EndInvoke returns the update result and rethrows any exception thrown by
-            // StartNewUpdateTask.
-            bool updateresult = updatefunc.EndInvoke(r);
+            // StartNewUpdateTask. Such an exception is logged and counted as a failed update.
+            bool updateresult = false;
+            try
+            {
+                updateresult = updatefunc.EndInvoke(r);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.ErrorLog(this.GetType().ToString() + ".NewUpdateTaskCallBack()", ex);
+            }
             if (updateresult)
             {
                 UpdateSuccess(curappbtn);
@@ -963,14 +971,16 @@ namespace DALMEVIA.VALMENO.Plugin
 
             #region P00005 2013-02-08更新应用时，先修改本地版本号再底转应用，可以解决由于应用更新情况写入失败，导致重新下载更新的问题以及优化了转底逻辑
             //更新本地数据库的新的版本号
-            AppBLL.UpdateAppVerToLocalDBNew(appbtn.AppID, appinfo.clientVersion);
+            if (appinfo != null)
+                AppBLL.UpdateAppVerToLocalDBNew(appbtn.AppID, appinfo.clientVersion);
             AppTaskManager.Instance.ClearAppTask(appbtn.AppID);
             UpdateLog.WriteLog(appbtn.AppID, "应用更新完毕，改写本地应用版本号完成。");
             #endregion
 
 
             //应用更新，如果不是来源市场（自有应用），需要上传到E签保
-            AppBLL.UploadAllOrgidAppToServerNew(appinfo.clientId,curapp.AppName,curapp.ShowName,appinfo.clientVersion);
+            if (appinfo != null)
+                AppBLL.UploadAllOrgidAppToServerNew(appinfo.clientId,curapp.AppName,curapp.ShowName,appinfo.clientVersion);
             UpdateLog.WriteLog(appbtn.AppID, "应用更新完毕，已上传应用更新数据到E签保。");
 
             //刷新UI
