@@ -135,16 +135,18 @@ namespace DALMEVIA.VALMENO.Plugin
             }
 
             var subsoftInfo = SystemBLL.Instance().GetSubSoftInfoByName("我的366");
+            string questionToken = Guid.NewGuid().ToString("N");
             string searchUrl = string.Format(myworldurl
                 , UserAndSoftInfo.userName
                 , UserAndSoftInfo.loginReturnInfo.TAXPAYERID
                 , UserAndSoftInfo.loginReturnInfo.isIndividualUser ? "twxhqyz_gr" : "twxhqyz_zgr"
                 , subsoftInfo.subVersion
-                , question
+                , questionToken
                 , state);
             // Escapes the whole URL after formatting, so free text typed into the search box ends
             // up percent-encoded.
             searchUrl = Uri.EscapeUriString(searchUrl);
+            searchUrl = searchUrl.Replace(questionToken, Uri.EscapeDataString(question));
             try
             {
                 browser.Navigate(searchUrl);
