@@ -140,7 +140,7 @@ namespace DALMEVIA.VALMENO.Plugin
             // the panel.
             doc.documentElement.style.overflow = "hidden";
             doc.body.setAttribute("scroll", "no", 1);
-            if (url.StartsWith("http://"))
+            if (url.StartsWith("res://"))
             {
                 imgNeterror.Visibility = Visibility.Visible;
                 webBrowser.Visibility = Visibility.Hidden;
