@@ -274,7 +274,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 return;
             }
 
-            // If the result is null, the arrow stays disabled.
+            // If the result is null, the arrow is re-enabled.
             var mdl = LotteryBLL.GetLotteryResult();
             if (mdl != null)
             {
@@ -285,12 +285,18 @@ namespace DALMEVIA.VALMENO.Plugin
                 _curGradeName = mdl.awardName;
 
                 // The wheel position is the prize's index in the award list, matched by name. With
-                // no match there is no spin, and the arrow stays disabled.
+                // no match there is no spin, and the arrow is re-enabled.
                 _idxJiang = _lstGrade.FindIndex(ele => ele.awardName == mdl.awardName);
                 // Each prize slot is 60°, giving six slots. The target is ten full turns minus the
                 // slot angle. For index 2: 3600 − 120 = 3480°.
                 if (_idxJiang > -1)
                     RotateAnimation(backgroundImage, 3600 - 60 * _idxJiang);
+                else
+                    imgArrow.IsEnabled = true;
+            }
+            else
+            {
+                imgArrow.IsEnabled = true;
             }
         }
         /// <summary>
