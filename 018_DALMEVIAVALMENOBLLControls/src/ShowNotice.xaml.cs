@@ -100,6 +100,7 @@ namespace DALMEVIA.VALMENO.BLL.Controls
         public void LoadListNotice(List<NoticeModel> noticeEntityList)
         {
             _noticeEntityList = noticeEntityList;
+            index = 0;
             lblaepage.Visibility = Visibility.Visible;
             if (_noticeEntityList != null && _noticeEntityList.Count > 0)
             {
