@@ -524,7 +524,7 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
                 // cbcity and index 0 to cbTaxOffice. Each level's child list is loaded before the
                 // next level's value is set. Count > 2 guards index 2, and Count > 1 guards
                 // indexes 1 and 0.
-                if (dataInfo.grouplist.Count > 2)
+                if (dataInfo.grouplist != null && dataInfo.grouplist.Count > 2)
                 {
                     cbprovince.SelectedValue = dataInfo.grouplist[2].groupId;
                     var parentCode = dataInfo.grouplist[2].groupId;
@@ -546,7 +546,7 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
                         cbcity.SelectedIndex = 0;
                     }
                 }
-                if (dataInfo.grouplist.Count > 1)
+                if (dataInfo.grouplist != null && dataInfo.grouplist.Count > 1)
                 {
                     var count = dataInfo.grouplist.Count - 1;
                     cbcity.SelectedValue = dataInfo.grouplist[1].groupId;
@@ -597,9 +597,9 @@ namespace DALMEVIA.VALMENO.MainApp.UserRegPage
                 msg1.ORGNAME = tbtaxName.Text;
                 msg1.ORG_TYPE = companyInfo.orgType;
                 msg1.AREACODE = companyInfo.areaCode;
-                // GROUPID takes the last grouplist entry (index Count - 1). An empty list sends
-                // "".
-                if (companyInfo.grouplist.Count > 0)
+                // GROUPID takes the last grouplist entry (index Count - 1). An empty or missing
+                // list sends "".
+                if (companyInfo.grouplist != null && companyInfo.grouplist.Count > 0)
                 {
                     var count = companyInfo.grouplist.Count - 1;
                     msg1.GROUPID = companyInfo.grouplist[count].groupId;
