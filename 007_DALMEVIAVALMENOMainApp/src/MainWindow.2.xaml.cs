@@ -1053,7 +1053,7 @@ namespace DALMEVIA.VALMENO.MainApp
 
                             //订阅区域消息
                             string currenAreaCode = "";
-                            if (!string.IsNullOrEmpty(UserAndSoftInfo.orgID))
+                            if (!string.IsNullOrEmpty(UserAndSoftInfo.orgID) && UserAndSoftInfo.companyInfo != null)
                             {
                                 currenAreaCode = UserAndSoftInfo.companyInfo.areaCode;
                             }
