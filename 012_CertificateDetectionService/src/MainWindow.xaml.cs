@@ -1305,6 +1305,7 @@ namespace CertificateDetectionService
                         return status;
                     }
                 }
+                status = result.msgData;
             }
             return status;
         }
