@@ -64,7 +64,17 @@ namespace DALMEVIA.VALMENO.UpdateApp
             new Action(() =>
             {
                 // At most one server instance may exist under this pipe name.
-                NamedPipeServerStream pipeServer = _pipeServer = new NamedPipeServerStream("updateappPipe", PipeDirection.In, 1);
+                NamedPipeServerStream pipeServer;
+                try
+                {
+                    pipeServer = _pipeServer = new NamedPipeServerStream("updateappPipe", PipeDirection.In, 1);
+                }
+                catch (Exception)
+                {
+                    //管道创建失败，不再等待
+                    _waitMsgState = PipeWaitMsgSate.OutTime;
+                    return;
+                }
                 try
                 {
                     Log.WriteLog("等待主程序回发消息");
