@@ -142,7 +142,9 @@ namespace DALMEVIA.VALMENO.MainApp
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.DragMove();
+            // DragMove throws unless the left button is down.
+            if (e.ChangedButton == MouseButton.Left)
+                this.DragMove();
         }
     }
 }
