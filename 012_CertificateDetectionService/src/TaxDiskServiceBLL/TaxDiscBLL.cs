@@ -31,7 +31,7 @@ namespace CertificateDetectionService.TaxDiskServiceBLL
             string reqArgs = @"taxpayerId=" + discId + @"&narsbh=" + narsbh;
             string str = NetRequestHelper.HttpGet(GlobalManager.instance.GetServerUrl(Constant.NET_CONFIG_GET_ONE), reqArgs);
             TaxdiscModelInfoResult taxdiscModelInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<TaxdiscModelInfoResult>(str);
-            if (taxdiscModelInfo.SUCCESS == null) { //如果SUCCESS为空则代表无法连接服务器
+            if (taxdiscModelInfo == null || taxdiscModelInfo.SUCCESS == null) { //如果SUCCESS为空则代表无法连接服务器
                 return null;
             }
             if (!string.IsNullOrEmpty(taxdiscModelInfo.SUCCESS) && taxdiscModelInfo.SUCCESS.Equals(@"true"))
