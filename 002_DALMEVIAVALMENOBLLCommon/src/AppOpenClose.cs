@@ -182,7 +182,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             Process[] processes = Process.GetProcesses();
             foreach (Process process in processes)
             {
-                if (procName.Contains(process.ProcessName))
+                if (string.Equals(Path.GetFileNameWithoutExtension(procName), process.ProcessName, StringComparison.OrdinalIgnoreCase))
                 {
                     //根据客户端填写的安装程序安装路径定位
                     if (string.IsNullOrEmpty(installPath))

@@ -59,15 +59,15 @@ namespace DALMEVIA.VALMENO.MainApp
         /// </summary>
         private void userInfoCloseCallBack(object state)
         {
-            if (!IsMouseOver)
+            // The close message is posted to the UI thread, and only when the pointer has not
+            // come back over the popup.
+            this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                // The close message is posted to the UI thread, and only when the pointer has not
-                // come back over the popup.
-                this.Dispatcher.BeginInvoke(new Action(() =>
+                if (!IsMouseOver)
                 {
                     SystemHelper.SendCustomMessage(MessageType.WM_GETFOCUSWINDOW, "", 0);
-                }));
-            }
+                }
+            }));
         }
     }
 
