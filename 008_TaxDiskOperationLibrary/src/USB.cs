@@ -428,7 +428,7 @@ namespace TaxDiskOperationLibrary
 
                                 info.VendorID = Convert.ToUInt16(match.Value.Substring(4, 4), 16);//取USB VendorID
                                 info.ProductID = Convert.ToUInt16(match.Value.Substring(13, 4), 16);//取USB ProductID
-                                info.ClassGuid = new Guid(quipID["ClassGuid"] as string);//取设备类型
+                                info.ClassGuid = quipID["ClassGuid"] == null ? Guid.Empty : new Guid(quipID["ClassGuid"] as string);//取设备类型
                                 info.DiskTtpe = 1;
                                 result.Add(info);//将设备基本信息添加到集合中
                             }
@@ -446,7 +446,7 @@ namespace TaxDiskOperationLibrary
 
                                 info.VendorID = Convert.ToUInt16(match.Value.Substring(4, 4), 16);//取USB VendorID
                                 info.ProductID = Convert.ToUInt16(match.Value.Substring(13, 4), 16);//取USB ProductID
-                                info.ClassGuid = new Guid(quipID["ClassGuid"] as string);//取设备类型
+                                info.ClassGuid = quipID["ClassGuid"] == null ? Guid.Empty : new Guid(quipID["ClassGuid"] as string);//取设备类型
                                 info.DiskTtpe = 2;
                                 result.Add(info);//将设备基本信息添加到集合中
                             }
@@ -463,7 +463,7 @@ namespace TaxDiskOperationLibrary
 
                                 info.VendorID = Convert.ToUInt16(match.Value.Substring(4, 4), 16);//取USB VendorID
                                 info.ProductID = Convert.ToUInt16(match.Value.Substring(13, 4), 16);//取USB ProductID
-                                info.ClassGuid = new Guid(quipID["ClassGuid"] as string);//取设备类型
+                                info.ClassGuid = quipID["ClassGuid"] == null ? Guid.Empty : new Guid(quipID["ClassGuid"] as string);//取设备类型
                                 info.DiskTtpe = 3;
                                 result.Add(info);//将设备基本信息添加到集合中
                             }
