@@ -122,11 +122,20 @@ namespace DALMEVIA.VALMENO.Plugin
             UpdateLog.WriteLog(_model.AppID, "开始执行NewUpdateTaskCallBack");
 
             // A delegate's BeginInvoke hands back an AsyncResult, which gives the delegate back so
-            // EndInvoke can return its bool and rethrow any exception from the task.
+            // EndInvoke can return its bool and rethrow any exception from the task. Such an
+            // exception is logged and counted as a failed update.
             AsyncResult res = r as AsyncResult;
 
             Func<bool> updateTask = res.AsyncDelegate as Func<bool>;
-            bool isUpdateOk = updateTask.EndInvoke(r);
+            bool isUpdateOk = false;
+            try
+            {
+                isUpdateOk = updateTask.EndInvoke(r);
+            }
+            catch (Exception ex)
+            {
+                UpdateLog.WriteLog(_model.AppID, "升级任务异常：" + ex.Message);
+            }
 
             if (isUpdateOk)
             {
