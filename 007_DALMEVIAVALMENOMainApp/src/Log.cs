@@ -5,12 +5,17 @@ namespace DALMEVIA.VALMENO.MainApp
 {
     public class Log
     {
+        private static readonly object _logLock = new object();
+
         public static void WriteLog(string msg)
         {
             string log = string.Format("ID：{0}  [{1}]   {2}", MainAppUpdateBLL.instance.MyProcessID, System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"), msg);
-            using (StreamWriter writer = new StreamWriter("AAAMainAppLog.log", true))
+            lock (_logLock)
             {
-                writer.WriteLine(log);
+                using (StreamWriter writer = new StreamWriter("AAAMainAppLog.log", true))
+                {
+                    writer.WriteLine(log);
+                }
             }
 
         }

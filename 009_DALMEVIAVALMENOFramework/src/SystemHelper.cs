@@ -442,14 +442,19 @@ namespace DALMEVIA.VALMENO.Framework
     /// </summary> 
     public class UpdateLog
     {
+        private static readonly object _logLock = new object();
+
         public static void WriteLog(string appid, string msg)
         {
             //日志格式为： 日期：（DateTime）   日志：XXOO
             string logString = string.Format("[{0}]   {1}", DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"), msg);
             string logFilePath = GetAppLogFilePath(appid);
-            using (StreamWriter sw = new StreamWriter(logFilePath, true))
+            lock (_logLock)
             {
-                sw.WriteLine(logString);
+                using (StreamWriter sw = new StreamWriter(logFilePath, true))
+                {
+                    sw.WriteLine(logString);
+                }
             }
         }
         public static string GetAppLogFilePath(string appid)
