@@ -685,8 +685,12 @@ namespace DALMEVIA.VALMENO.MainApp
                 }
                 string tag = "";
                 tag = item.Tag.ToString();
-                // Every tab's Tag must match a key in _plugins, otherwise the indexer throws.
-                IPlugin plugin = _plugins[tag];
+                // A tab whose Tag has no plugin in _plugins is ignored.
+                IPlugin plugin;
+                if (!_plugins.TryGetValue(tag, out plugin) || plugin == null)
+                {
+                    return;
+                }
                 // A plugin that opens a URL never becomes the selected tab; a 10 ms timer puts the
                 // selection back on LastTabIndex after this event has finished.
                 if (plugin.IsOpenUrl)
