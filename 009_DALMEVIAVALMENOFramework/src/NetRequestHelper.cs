@@ -519,11 +519,13 @@ namespace DALMEVIA.VALMENO.Framework
                 {
                     return "402";
                 }
-                else if (res.StatusCode == HttpStatusCode.Unauthorized)
+                HttpStatusCode status = res.StatusCode;
+                res.Close();
+                if (status == HttpStatusCode.Unauthorized)
                 {
                     return "401";
                 }
-                else if (res.StatusCode == HttpStatusCode.PaymentRequired)
+                else if (status == HttpStatusCode.PaymentRequired)
                 {
                     return "402";
                 }
@@ -695,7 +697,9 @@ namespace DALMEVIA.VALMENO.Framework
             catch (WebException ex)
             {
                 var res = (HttpWebResponse)ex.Response;
-                if (res != null && res.StatusCode == HttpStatusCode.PaymentRequired)
+                bool paymentRequired = res != null && res.StatusCode == HttpStatusCode.PaymentRequired;
+                if (res != null) res.Close();
+                if (paymentRequired)
                 {
                     return "402";
                 }
