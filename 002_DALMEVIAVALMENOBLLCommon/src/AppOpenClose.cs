@@ -109,7 +109,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
             foreach (Process process in processes)
             {
-                if (process.ProcessName.Contains(procName))
+                if (process.ProcessName == procName)
                 {
                     process.Kill();
                 }
