@@ -157,13 +157,13 @@ namespace DALMEVIA.VALMENO.BLL.Common
             string postData = "discNo=" + discId + "&nsrsbh=" + narsbh;
             string responseStr = NetRequestHelper.HttpGet(GlobalManager.instance.GetServerUrl("GetTaxDiscByDiscNoUrl"), postData);
             TaxdiscModelInfoResult data = Newtonsoft.Json.JsonConvert.DeserializeObject< TaxdiscModelInfoResult>(responseStr);
-            // Null SUCCESS means failure. Any non-empty SUCCESS text counts as success, not just
-            // "成功", because of the "||".
+            // Null SUCCESS means failure. Only "true" (what GetTaxDiscByDiscNoUrl sends) or "成功"
+            // counts as success; "false" returns null.
             if (data == null || data.SUCCESS == null)
             {
                 return null;
             }
-            else if (!string.IsNullOrEmpty(data.SUCCESS) || data.SUCCESS.Equals("成功"))
+            else if (data.SUCCESS.Equals("true") || data.SUCCESS.Equals("成功"))
             {
                 return data.data;
             }
