@@ -368,10 +368,10 @@ namespace DALMEVIA.VALMENO.Plugin
                                 IAppCenter appCenterPlugin = appCenterPluginObj as IAppCenter;
                                 if (appCenterPlugin != null)
                                 {
-                                    // Progress goes through IAppCenter, keyed by _appid, and not
+                                    // Progress goes through IAppCenter, keyed by appid, and not
                                     // straight to this control. The row showing the app may be
                                     // replaced when the list is refreshed.
-                                    appCenterPlugin.AppUnSetupReportProgress(_appid, msg, maxvalue, curvalue);
+                                    appCenterPlugin.AppUnSetupReportProgress(appid, msg, maxvalue, curvalue);
                                 }
                             }
                         }));
@@ -526,7 +526,7 @@ namespace DALMEVIA.VALMENO.Plugin
                     {
                         
                         //更新主界面和应用中心界面的显示
-                        AppBLLNew.RemoveUpdateInfoFromMemory(_model.AppID);
+                        AppBLLNew.RemoveUpdateInfoFromMemory(appid);
                         AppBLLNew.NeedReGetMyAppList = true;
                         AppTaskManager.Instance.RefreshAppUI(false, true, false);
                     })
@@ -548,7 +548,7 @@ namespace DALMEVIA.VALMENO.Plugin
                             IAppCenter appCenterPlugin = appCenterPluginObj as IAppCenter;
                             if (appCenterPlugin != null)
                             {
-                                appCenterPlugin.AppUpdateReportProgress(_appid, msg, maxvalue, curvalue);
+                                appCenterPlugin.AppUpdateReportProgress(appid, msg, maxvalue, curvalue);
                             }
                         }
 
@@ -558,7 +558,7 @@ namespace DALMEVIA.VALMENO.Plugin
                         if (mainPageObj != null)
                         {
                             IMainPage mainPage = mainPageObj as IMainPage;
-                            mainPage.AppReportProgress(_appid, maxvalue, curvalue);
+                            mainPage.AppReportProgress(appid, maxvalue, curvalue);
                         }
                     }));
 
