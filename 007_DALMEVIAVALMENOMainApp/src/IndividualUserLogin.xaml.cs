@@ -639,7 +639,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 {
                     return;
                 }
-                btnLogin_Click(null, null);
+                btnLogin_Click(sender, e);
             }
         }
 
@@ -653,7 +653,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     return;
                 }
                 tb_account_MouseLeave(null, null);
-                btnLogin_Click(null, null);
+                btnLogin_Click(sender, e);
             }
         }
 
