@@ -124,6 +124,32 @@ namespace Tests
         }
 
         [Fact]
+        public void AddingAnExistingSysparaKeyLeavesLaterWritesCommitted()
+        {
+            string connString = "Data Source=" + Base("veltelix.db") + ";Version=3;";
+            Func<string> stored = () =>
+            {
+                using (var conn = new SQLiteConnection(connString))
+                {
+                    conn.Open();
+                    return (string)new SQLiteCommand("select value from syspara where key='webserviceurl'", conn).ExecuteScalar();
+                }
+            };
+            string original = stored();
+            try
+            {
+                // The key is the table's primary key, so the insert fails and returns 0.
+                Assert.Equal(0, SqliteHelper.Instance.AddSyspara(new Syspara { key = "webserviceurl", value = "x" }));
+                Assert.Equal(1, SqliteHelper.Instance.UpdateSysparaWebservice("http://127.0.0.1:1/changed"));
+                Assert.Equal("http://127.0.0.1:1/changed", stored());
+            }
+            finally
+            {
+                SqliteHelper.Instance.UpdateSysparaWebservice(original);
+            }
+        }
+
+        [Fact]
         public void InvoiceRequestCarriesTheInvoiceItsItemsAndTheDeviceType()
         {
             var fpkj = new Fpkj { fpzldm = "0", fpdm = "1100", fphm = "00000001", kprq = "2026-01-01 08:00:00", gf_nsrmc = "A&B" };
