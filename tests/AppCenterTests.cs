@@ -148,6 +148,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUpdatePackageThatIsNotAZipFailsAndKeepsTheInstalledVersion()
+        {
+            string appid = NewAppId();
+            AddPackage(appid, "1.0.0", "v1");
+            Assert.Null(Setup(FromStore(appid)));
+            // Damaged before it is listed: the listed MD5 is the damaged file's, so only unpacking fails.
+            File.WriteAllText(AddPackage(appid, "1.1.0", "v2"), "not a zip");
+
+            AppBLLNew.GetAppUpdateInfoFromWeb();
+            AppTaskResult failed = null;
+            AppTaskManager.Instance.AppUpdate(appid, () => true, null, r => failed = r, null);
+
+            Assert.NotNull(failed);
+            Assert.Equal("1.0.0", Query("select AppVer from T_OrgApp where OrgID=@p0 and AppID=@p1", org, appid).Rows[0][0]);
+            Assert.Equal("v1", File.ReadAllText(InstalledFile(appid)));
+            Directory.Delete(Path.GetDirectoryName(InstalledFile(appid)), true);
+        }
+
+        [Fact]
         public void OpeningAnInstalledAppGivesItsRoleAndStartParametersAndOneTrial()
         {
             string appid = NewAppId();
