@@ -1,5 +1,8 @@
+using System;
+using System.Data;
 using CertificateDetectionService.Model;
 using CertificateDetectionService.TaxDiskServiceBLL;
+using DALMEVIA.DAL;
 using DALMEVIA.VALMENO.Framework;
 using Xunit;
 
@@ -30,6 +33,28 @@ namespace Tests
             Assert.True(bll.DelTaxDiscByDiscNo("661200000012", "91110000TEST0012"));
             Assert.Null(bll.GetTaxDiscByDiscId("661200000012", "91110000TEST0012"));
             Assert.False(bll.DelTaxDiscByDiscNo("661200000012", "91110000TEST0012"));
+        }
+
+        [Fact]
+        public void UpdatingTheDiskPasswordChangesTheLocalRowOfTheTaxpayer()
+        {
+            IDAL dal = GlobalManager.instance.GetLocalDAL();
+            string id = Guid.NewGuid().ToString("N").Substring(0, 8), taxpayer = "T-" + id, narsbh = "N-" + id;
+            try
+            {
+                dal.ExecuteNonQuery("insert into taxpayer(taxpayerid, narsbh) values(@t, @n)", PluginsTests.P("@t", taxpayer, "@n", narsbh));
+                dal.ExecuteNonQuery("insert into taxdisc(TaxpayerId, pwd, isuploaded) values(@t, 'old', '1')", PluginsTests.P("@t", taxpayer));
+
+                Assert.True(new TaxDiscBLL().UpdateTaxdiscPwd("new", narsbh));
+
+                DataRow row = dal.ExecuteDataRow("select pwd, isuploaded from taxdisc where TaxpayerId=@t", PluginsTests.P("@t", taxpayer));
+                Assert.Equal(new[] { "new", "0" }, new[] { row["pwd"].ToString(), row["isuploaded"].ToString() });
+            }
+            finally
+            {
+                dal.ExecuteNonQuery("delete from taxdisc where TaxpayerId=@t", PluginsTests.P("@t", taxpayer));
+                dal.ExecuteNonQuery("delete from taxpayer where taxpayerid=@t", PluginsTests.P("@t", taxpayer));
+            }
         }
 
         [Fact]
