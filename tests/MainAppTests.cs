@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO.Pipes;
 using System.Linq;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.BLL.Update;
@@ -40,7 +41,8 @@ namespace Tests
         }
     }
 
-    /// <summary>007 main app: MainAppUpdateBLL.Update, what App.OnStartup hands the command line to.</summary>
+    /// <summary>007 main app: MainAppUpdateBLL.Update, what App.OnStartup hands the command line to, and the wait it then
+    /// starts for the updater's message (PipeMessageManager).</summary>
     public class MainAppStartTests
     {
         [Fact]
@@ -58,6 +60,17 @@ namespace Tests
             Assert.True(MainAppUpdateBLL.Update(new[] { "DKL", "handle12345" }, ref msg));
             Assert.Equal(StarterType.DKL, MainAppUpdateBLL.instance.Starter);
             Assert.Equal("12345", MainAppUpdateBLL.GetUpdateAppHandle());
+        }
+
+        [Fact]
+        public void WaitingForTheUpdaterEndsWhenItsPipeIsAlreadyHeld()
+        {
+            using (new NamedPipeServerStream("mainappPipe", PipeDirection.In, 1))
+            {
+                var pipe = new PipeMessageManager();
+                pipe.WaitMessage();
+                UpdateAppTests.WaitFor(() => pipe.IsWaitGetMsg() == PipeWaitMsgSate.OutTime, "the wait to end as OutTime");
+            }
         }
     }
 }
