@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using DALMEVIA.DAL;
@@ -254,6 +255,31 @@ namespace Tests
                 dal.ExecuteNonQuery("delete from T_OrgApp where OrgID=@o", new IDataParameter[] { new SQLiteParameter("@o", org) });
                 dal.ExecuteNonQuery("delete from T_AppInfo where AppID=@a", new IDataParameter[] { new SQLiteParameter("@a", app) });
                 if (Directory.Exists(appDir)) Directory.Delete(appDir, true);
+            }
+        }
+
+        [Fact]
+        public void ClosingAnAppLeavesAProcessWhoseNameIsOnlyPartOfTheAppsExeName()
+        {
+            // A copy of sleep that this test starts, named so that its name, and no other process's, is part of "qzjvkqj.exe".
+            string dir = Path.Combine(Path.GetTempPath(), "bll-close-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy("/bin/sleep", Path.Combine(dir, "qzjvkq"));
+            Process own = Process.Start(new ProcessStartInfo(Path.Combine(dir, "qzjvkq"), "60") { UseShellExecute = false });
+            try
+            {
+                UpdateAppTests.WaitFor(() => Process.GetProcessById(own.Id).ProcessName == "qzjvkq", "the copy of sleep to run");
+                Assert.DoesNotContain(Process.GetProcesses(), p => p.Id != own.Id && "qzjvkqj.exe".Contains(p.ProcessName));
+
+                AppOpenClose.CloseApp("bll-app-" + Guid.NewGuid(), "BllApp\\qzjvkqj.exe");
+
+                Assert.False(own.HasExited, "closing the app killed another process");
+            }
+            finally
+            {
+                if (!own.HasExited) own.Kill();
+                own.WaitForExit(10000);
+                Directory.Delete(dir, true);
             }
         }
     }
