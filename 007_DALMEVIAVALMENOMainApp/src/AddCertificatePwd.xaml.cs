@@ -118,6 +118,12 @@ namespace DALMEVIA.VALMENO.MainApp
                     txtpwd.Focus();
                     return;
                 }
+                else
+                {
+                    MessageBoxHelper.Show(result.msgData, "提示", MessageBoxButton.OK, 347, 187);
+                    txtpwd.Focus();
+                    return;
+                }
                
                 
             }
@@ -136,7 +142,9 @@ namespace DALMEVIA.VALMENO.MainApp
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.DragMove();
+            // DragMove throws unless the left button is down.
+            if (e.ChangedButton == MouseButton.Left)
+                this.DragMove();
         }
     }
 }

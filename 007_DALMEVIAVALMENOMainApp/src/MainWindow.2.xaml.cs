@@ -245,6 +245,10 @@ namespace DALMEVIA.VALMENO.MainApp
 
             //修改读取目录;
             _pluginModels = SystemHelper.readNavList("");
+            if (_pluginModels == null)
+            {
+                return;
+            }
             //Srart Sorting.
             //Update Order
             _pluginModels.Sort((x, y) =>
@@ -438,8 +442,8 @@ namespace DALMEVIA.VALMENO.MainApp
                     {
                         SetToUnLogin(true);
                     }
-                    LoadPlugins();
                     _navRetryCount--;   //递归失败一次，失败次数递减;
+                    LoadPlugins();
                     return;
                 }
                 else
@@ -837,7 +841,12 @@ namespace DALMEVIA.VALMENO.MainApp
             }
 
             var tag = tab.Tag.ToString();
-            var plugin = _plugins[tag];
+            IPlugin plugin;
+            if (!_plugins.TryGetValue(tag, out plugin) || plugin == null)
+            {
+                e.Handled = true;
+                return;
+            }
             var isNeedLogin = plugin.IsNeedLogin;
             if (plugin.IsOpenUrl)
             {
@@ -1044,7 +1053,7 @@ namespace DALMEVIA.VALMENO.MainApp
 
                             //订阅区域消息
                             string currenAreaCode = "";
-                            if (!string.IsNullOrEmpty(UserAndSoftInfo.orgID))
+                            if (!string.IsNullOrEmpty(UserAndSoftInfo.orgID) && UserAndSoftInfo.companyInfo != null)
                             {
                                 currenAreaCode = UserAndSoftInfo.companyInfo.areaCode;
                             }
