@@ -844,9 +844,9 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 List<AppVerInfo> localOrgAppInfoVerList = GetAppInfoVerFromDB();
 
                 ArrayList sqlList = new ArrayList();
-                ArrayList sqlList_2 = new ArrayList();
+                ArrayList appInfoSqlList = new ArrayList();
                 List<string> dupList = new List<string>();
-                List<string> dupList_2 = new List<string>();
+                List<string> appInfoDupList = new List<string>();
                 //防止有默认不需存储的应用，但指定版本存储的情况（以后少用）,默认主应用和升级应用，主应用可以指定
                 foreach (AppVerInfoS appVer in listOrgApp)
                 {
@@ -887,10 +887,10 @@ namespace DALMEVIA.VALMENO.BLL.Common
                         //如果本地没有的话，插入一条基本信息，由后续的AppInfoSync进行升级
                         if (localOrgAppInfoVerList.FindIndex(m=>m.AppID == appVer.clientId) < 0)
                         {
-                            if (!dupList_2.Contains(UserAndSoftInfo.loginReturnInfo.ORGID + appVer.clientId))
+                            if (!appInfoDupList.Contains(UserAndSoftInfo.loginReturnInfo.ORGID + appVer.clientId))
                             {
-                                sqlList_2.Add(string.Format("insert into T_AppInfo(AppID,AppVer,UpdateTime) values('{0}','{1}','1900-01-01 00:00:01')", SqlValue(appVer.clientId), SqlValue(appVer.clientVersion)));
-                                dupList_2.Add(UserAndSoftInfo.loginReturnInfo.ORGID + appVer.clientId);
+                                appInfoSqlList.Add(string.Format("insert into T_AppInfo(AppID,AppVer,UpdateTime) values('{0}','{1}','1900-01-01 00:00:01')", SqlValue(appVer.clientId), SqlValue(appVer.clientVersion)));
+                                appInfoDupList.Add(UserAndSoftInfo.loginReturnInfo.ORGID + appVer.clientId);
                             }
                         }
                     }
@@ -906,7 +906,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
                     NeedReGetMyAppList = true;
                 }
 
-                GlobalManager.instance.GetLocalDAL().ExecuteSqlTran(sqlList_2);
+                GlobalManager.instance.GetLocalDAL().ExecuteSqlTran(appInfoSqlList);
             }
         }
 

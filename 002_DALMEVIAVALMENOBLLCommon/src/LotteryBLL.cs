@@ -25,8 +25,8 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 List<LotteryWinMode> dataList = LsitWin.data;
                 while (dataList.Count > 0 && dataList.Count<500)
                 {
-                    LotteryWinListReturnModel LsitWin1 = JsonConvert.DeserializeObject<LotteryWinListReturnModel>(listStr);
-                    dataList.AddRange(LsitWin1.data);
+                    LotteryWinListReturnModel repeatedWinList = JsonConvert.DeserializeObject<LotteryWinListReturnModel>(listStr);
+                    dataList.AddRange(repeatedWinList.data);
                 }
                 return dataList;
             }

@@ -307,11 +307,11 @@ namespace DALMEVIA.VALMENO.BLL.Common
                 // The old row is removed by ID and user only, so a copy of that ID stored under a
                 // different taxID is deleted too.
                 string strSql = "delete from notice where ID=@ID and USERID=@USERID";
-                List<SQLiteParameter> parms__ = new List<SQLiteParameter>();
-                parms__.Add(new SQLiteParameter("@ID", info.ID));
-                parms__.Add(new SQLiteParameter("@USERID", userID));
+                List<SQLiteParameter> deleteParams = new List<SQLiteParameter>();
+                deleteParams.Add(new SQLiteParameter("@ID", info.ID));
+                deleteParams.Add(new SQLiteParameter("@USERID", userID));
 
-                dal.ExecuteNonQuery(strSql.ToString(), parms__.ToArray());
+                dal.ExecuteNonQuery(strSql.ToString(), deleteParams.ToArray());
             }
 
                         //系统消息保存Model

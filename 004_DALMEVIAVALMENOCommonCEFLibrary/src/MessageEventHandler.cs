@@ -127,11 +127,11 @@ namespace DALMEVIA.VALMENO.Common.CEFLibrary
         public String getAd()
         {
             AdBLL abll = new AdBLL();
-            string zstbs = "";
+            string userId = "";
             string orgid = "";
             if (UserAndSoftInfo.loginReturnInfo != null)
             {
-                zstbs = UserAndSoftInfo.loginReturnInfo.USER_ID;
+                userId = UserAndSoftInfo.loginReturnInfo.USER_ID;
                 if (!String.IsNullOrEmpty(UserAndSoftInfo.loginReturnInfo.ORGID))
                 {
                     orgid = UserAndSoftInfo.loginReturnInfo.ORGID;

@@ -8,7 +8,7 @@ using Microsoft.Win32;
 namespace DALMEVIA.VALMENO.MainApp
 {
     /// <summary>
-    /// 登录用到的常量（配置键与主窗体 SetToLogin1 写入的键一致）
+    /// 登录用到的常量（配置键与主窗体 ApplyLogin 写入的键一致）
     /// </summary>
     public static class Constants
     {

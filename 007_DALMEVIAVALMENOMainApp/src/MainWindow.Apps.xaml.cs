@@ -403,9 +403,9 @@ namespace DALMEVIA.VALMENO.MainApp
                 else
                 {
                     Process[] processes = System.Diagnostics.Process.GetProcesses();
-                    foreach (Process tempp in processes)
+                    foreach (Process process in processes)
                     {
-                        if (string.Equals(Path.GetFileNameWithoutExtension(srmodel.InstallPath), tempp.ProcessName, StringComparison.OrdinalIgnoreCase))
+                        if (string.Equals(Path.GetFileNameWithoutExtension(srmodel.InstallPath), process.ProcessName, StringComparison.OrdinalIgnoreCase))
                         {
                             code = "500";
                             LogHelper.WriteLog("已经在运行");

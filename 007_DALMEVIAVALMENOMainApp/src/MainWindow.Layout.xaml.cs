@@ -27,7 +27,7 @@ namespace DALMEVIA.VALMENO.MainApp
 {
 	public partial class MainWindow : Window, IMainForm
 	{
-		public static object obj = new object();
+		public static object mqLock = new object();
 
 		#region 界面元素（InitializeComponent 中创建）
 		internal MainWindow ZXTEMainWindow;

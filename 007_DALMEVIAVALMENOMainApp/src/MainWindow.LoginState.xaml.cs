@@ -28,7 +28,6 @@ namespace DALMEVIA.VALMENO.MainApp
     using Microsoft.Win32;
 
     using Image = System.Windows.Controls.Image;
-    using Letter = System.Windows.Controls.Image;
     using MessageBox = System.Windows.MessageBox;
     using Point = System.Windows.Point;
     using Timer = System.Timers.Timer;
@@ -198,7 +197,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 return;
             }
 
-            SetToLogin1();
+            ApplyLogin();
         }
 
         private void Dispacher_Completed(object sender, EventArgs e)
@@ -215,11 +214,11 @@ namespace DALMEVIA.VALMENO.MainApp
             _timer.Dispose();
             this.Dispatcher.Invoke(new Action(delegate
             {
-                SetToLogin1();
+                ApplyLogin();
             }));
         }
 
-        private void SetToLogin1()
+        private void ApplyLogin()
         {
             try
             {
@@ -384,16 +383,16 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 this.Dispatcher.Invoke(new Action(delegate
                 {
-                    SetToUnLogin1();
+                    ApplyLogout();
                 }));
             }
             else
             {
-                SetToUnLogin1();
+                ApplyLogout();
             }
         }
 
-        private void SetToUnLogin1()
+        private void ApplyLogout()
         {
             Activate();
             UnSubMessage();

@@ -584,7 +584,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 PluginEntry pp = _mainPagePlugin as PluginEntry;
                 if (pp != null)
                 {
-                    (pp.MainUI.browser.browser as ChromiumWebBrowser).FrameLoadEnd += Browser_FrameLoadEnd1;
+                    (pp.MainUI.browser.browser as ChromiumWebBrowser).FrameLoadEnd += MainPageBrowser_FrameLoadEnd;
                 }
             }
             if (plugin.pluginName == "CEFAppCenter")
@@ -735,7 +735,7 @@ namespace DALMEVIA.VALMENO.MainApp
 
         }
 
-        private void Browser_FrameLoadEnd1(object sender, CefSharp.FrameLoadEndEventArgs e)
+        private void MainPageBrowser_FrameLoadEnd(object sender, CefSharp.FrameLoadEndEventArgs e)
         {
             if (e.Url.Contains(_mainPagePlugin.Url))
             {
@@ -772,7 +772,7 @@ namespace DALMEVIA.VALMENO.MainApp
                         PluginEntry pp = _mainPagePlugin as PluginEntry;
                         if (pp != null)
                         {
-                            (pp.MainUI.browser.browser as ChromiumWebBrowser).FrameLoadEnd -= Browser_FrameLoadEnd1;
+                            (pp.MainUI.browser.browser as ChromiumWebBrowser).FrameLoadEnd -= MainPageBrowser_FrameLoadEnd;
                         }
 
                         if (_lastSelectedIndex > -1)
@@ -1015,7 +1015,7 @@ namespace DALMEVIA.VALMENO.MainApp
         /// </summary>
         private void MessageSub()
         {
-            lock (obj)
+            lock (mqLock)
             {
 
                 try

@@ -41,7 +41,7 @@ namespace DALMEVIA.VALMENO.MainApp
         public void GetMQMessage(string notice, int infoType = -1)
         {
             System.Threading.Thread.Sleep(500);
-            lock (obj)
+            lock (mqLock)
             {
                 if (_plugins.ContainsKey("MessageCenter"))
                 {
@@ -564,10 +564,9 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 foreach (IPlugin plugin in _sendPlugins)
                 {
-                    IPlugin plgg = plugin;
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        ReflectionService.ReflectInvokeMethod(plgg, "RunJS", paramTypes, param);
+                        ReflectionService.ReflectInvokeMethod(plugin, "RunJS", paramTypes, param);
                     }));
                 }
             }))
@@ -796,8 +795,8 @@ namespace DALMEVIA.VALMENO.MainApp
             {
                 ProcessStartInfo info = new ProcessStartInfo(exeName, param);//定义一个程序的启动信息  
                 info.WorkingDirectory = System.IO.Path.GetDirectoryName(exeName); //定义程序的路径  
-                Process exep = Process.Start(info);
-                if (exep.HasExited)
+                Process process = Process.Start(info);
+                if (process.HasExited)
                 {
                     statusCode = "300";
                     msg = "打开失败";
@@ -808,8 +807,8 @@ namespace DALMEVIA.VALMENO.MainApp
 
         private string getStringFromParam(IntPtr lParam)
         {
-            COPYDATASTRUCT mystr = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
-            return mystr.lpData;
+            COPYDATASTRUCT copyData = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+            return copyData.lpData;
         }
 
         void CertificateDetection(Object obj)

@@ -511,8 +511,8 @@ namespace DALMEVIA.VALMENO.MainApp
             form.Height = 324;
             form.lbltitle.Text = "关于软件";
             form.Title = "关于软件";
-            DALMEVIA.VALMENO.MainApp.AdbortMain abort = new AdbortMain();
-            form.gdMain.Children.Add(abort);
+            DALMEVIA.VALMENO.MainApp.AboutMain about = new AboutMain();
+            form.gdMain.Children.Add(about);
             form.ShowDialog();
         }
 

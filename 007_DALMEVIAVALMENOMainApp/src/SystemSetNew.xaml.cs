@@ -558,15 +558,15 @@ namespace DALMEVIA.VALMENO.MainApp
 
                         #region 上传税盘信息
                         _taxdiscModel.ip = DALMEVIA.VALMENO.Framework.NetWorkHelper.GetAddressIP();
-                        DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew bbb = TaxDiscBLL.Instance().UpLoadTaxDisc(_taxdiscModel);
-                        if (bbb.status == "200")
+                        DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew uploadResult = TaxDiscBLL.Instance().UpLoadTaxDisc(_taxdiscModel);
+                        if (uploadResult.status == "200")
                         {
                             this.btnUpdate.IsEnabled = true;
                             this.txtCertificatePwd.Password = SystemSetNew.pwdcer;
                         }
                         else
                         {
-                            DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(bbb.message, "提示", MessageBoxButton.OK, 347, 187);
+                            DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(uploadResult.message, "提示", MessageBoxButton.OK, 347, 187);
                         }
                         #endregion
                     }
@@ -619,15 +619,15 @@ namespace DALMEVIA.VALMENO.MainApp
                     // upload.
                     taxdiscModel.certificatePwd = addCertificatePwd._taxdiscModel.certificatePwd;
                     taxdiscModel.ip = NetWorkHelper.GetAddressIP();
-                    DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew aaa = TaxDiscBLL.Instance().UpLoadTaxDisc(taxdiscModel);
-                    if (aaa.status == "200")
+                    DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew uploadResult = TaxDiscBLL.Instance().UpLoadTaxDisc(taxdiscModel);
+                    if (uploadResult.status == "200")
                     {
                         btnUpdate.IsEnabled = true;
                         this.txtCertificatePwd.Password = pwdcer;
                     }
                     else
                     {
-                        DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(aaa.message, "提示", MessageBoxButton.OK, 347, 187);
+                        DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(uploadResult.message, "提示", MessageBoxButton.OK, 347, 187);
                     }
                 }
                 else
@@ -777,8 +777,8 @@ namespace DALMEVIA.VALMENO.MainApp
                                         if (_taxdiscModel.status.Equals("1"))
                                         {
                                             _taxdiscModel.ip = NetWorkHelper.GetAddressIP();
-                                            DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew bbb = TaxDiscBLL.Instance().UpLoadTaxDisc(_taxdiscModel);
-                                            if (bbb.status == "200")
+                                            DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew uploadResult = TaxDiscBLL.Instance().UpLoadTaxDisc(_taxdiscModel);
+                                            if (uploadResult.status == "200")
                                             {
                                                 ret = true;
                                             }
@@ -789,8 +789,8 @@ namespace DALMEVIA.VALMENO.MainApp
                                             if (!res)
                                             {
                                                 _taxdiscModel.ip = NetWorkHelper.GetAddressIP();
-                                                DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew bbb = TaxDiscBLL.Instance().UpLoadTaxDisc(_taxdiscModel);
-                                                if (bbb.status == "200")
+                                                DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew uploadResult = TaxDiscBLL.Instance().UpLoadTaxDisc(_taxdiscModel);
+                                                if (uploadResult.status == "200")
                                                 {
                                                     ret = true;
                                                 }
@@ -812,14 +812,14 @@ namespace DALMEVIA.VALMENO.MainApp
                                             this.txtCertificatePwd.BorderThickness = new Thickness(1);
 
                                             model.ip = DALMEVIA.VALMENO.Framework.NetWorkHelper.GetAddressIP();
-                                            DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew bbb = TaxDiscBLL.Instance().UpLoadTaxDisc(model);
-                                            if (bbb.status == "200")
+                                            DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew uploadResult = TaxDiscBLL.Instance().UpLoadTaxDisc(model);
+                                            if (uploadResult.status == "200")
                                             {
                                                 ret = true;
                                             }
                                             else
                                             {
-                                                DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(bbb.message, "提示", MessageBoxButton.OK, 347, 187);
+                                                DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(uploadResult.message, "提示", MessageBoxButton.OK, 347, 187);
                                                 ret = false;
                                             }
                                         }
@@ -848,14 +848,14 @@ namespace DALMEVIA.VALMENO.MainApp
                                         this.txtCertificatePwd.IsEnabled = true;
                                         this.txtCertificatePwd.BorderThickness = new Thickness(1);
                                         model.ip = DALMEVIA.VALMENO.Framework.NetWorkHelper.GetAddressIP();
-                                        DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew bbb = TaxDiscBLL.Instance().UpLoadTaxDisc(model);
-                                        if (bbb.status == "200")
+                                        DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew uploadResult = TaxDiscBLL.Instance().UpLoadTaxDisc(model);
+                                        if (uploadResult.status == "200")
                                         {
                                             ret = true;
                                         }
                                         else
                                         {
-                                            DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(bbb.message, "提示", MessageBoxButton.OK, 347, 187);
+                                            DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(uploadResult.message, "提示", MessageBoxButton.OK, 347, 187);
                                             ret = false;
                                         }
                                     }
@@ -875,14 +875,14 @@ namespace DALMEVIA.VALMENO.MainApp
                                     this.txtCertificatePwd.IsEnabled = true;
                                     this.txtCertificatePwd.BorderThickness = new Thickness(1);
                                     model.ip = DALMEVIA.VALMENO.Framework.NetWorkHelper.GetAddressIP();
-                                    DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew bbb = TaxDiscBLL.Instance().UpLoadTaxDisc(model);
-                                    if (bbb.status == "200")
+                                    DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew uploadResult = TaxDiscBLL.Instance().UpLoadTaxDisc(model);
+                                    if (uploadResult.status == "200")
                                     {
                                         ret = true;
                                     }
                                     else
                                     {
-                                        DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(bbb.message, "提示", MessageBoxButton.OK, 347, 187);
+                                        DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(uploadResult.message, "提示", MessageBoxButton.OK, 347, 187);
                                         ret = false;
                                     }
                                 }
@@ -1104,14 +1104,14 @@ namespace DALMEVIA.VALMENO.MainApp
                     }
                     else if (!string.IsNullOrEmpty(PwdMax) && int.Parse(PwdMax) <= 2)
                     {
-                        string Expr_msg = "  打开加密设备时验证用户口令失败，您还剩" + "\r\n\r\n" + PwdMax + "次重试机会！" + "\r\n\r\n" + "  继续输错口令将导致证书锁死，将无法开票" + "\r\n\r\n" + "及勾选认证，请您谨慎操作！" + "\r\n\r\n" + "  提示：成功登录开票软件后即可恢复口令重" + "\r\n\r\n" + "试次数";
-                        DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(Expr_msg, "提示", MessageBoxButton.OK, 347, 187);
+                        string retryMessage = "  打开加密设备时验证用户口令失败，您还剩" + "\r\n\r\n" + PwdMax + "次重试机会！" + "\r\n\r\n" + "  继续输错口令将导致证书锁死，将无法开票" + "\r\n\r\n" + "及勾选认证，请您谨慎操作！" + "\r\n\r\n" + "  提示：成功登录开票软件后即可恢复口令重" + "\r\n\r\n" + "试次数";
+                        DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(retryMessage, "提示", MessageBoxButton.OK, 347, 187);
                         return;
                     }
                     else if (!string.IsNullOrEmpty(PwdMax))
                     {
-                        string Expr_msg = "     打开加密设备时验证用户口令失败，" + "\r\n\r\n" + "     您还剩" + PwdMax + "次重试机会！";
-                        DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(Expr_msg, "提示", MessageBoxButton.OK, 347, 187);
+                        string retryMessage = "     打开加密设备时验证用户口令失败，" + "\r\n\r\n" + "     您还剩" + PwdMax + "次重试机会！";
+                        DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(retryMessage, "提示", MessageBoxButton.OK, 347, 187);
                         return;
                     }
                     DALMEVIA.VALMENO.Common.Controls.MessageBoxHelper.Show(data.msgData, "提示", MessageBoxButton.OK, 347, 187);
@@ -1129,10 +1129,10 @@ namespace DALMEVIA.VALMENO.MainApp
                     port = "1113",
                     certificatePwd = txtCertificatePwd.Password
                 };
-                DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew bbb = TaxDiscBLL.Instance().UpLoadTaxDisc(model);
+                DALMEVIA.VALMENO.Framework.RequestData.ReturnDataModelNew uploadResult = TaxDiscBLL.Instance().UpLoadTaxDisc(model);
                 // Only on status "200" does the button return to "修改" and the box lock again. On
                 // failure, the box stays editable so the user can retry.
-                if (bbb.status == "200")
+                if (uploadResult.status == "200")
                 {
                     btn.Content = "修改";
                     this.txtCertificatePwd.IsEnabled = false;

@@ -171,7 +171,7 @@ namespace CertificateDetectionService
             }));
             t1 = new System.Timers.Timer();
             t1.Interval = 10 * 1000;
-            t1.Elapsed += new ElapsedEventHandler(theout);
+            t1.Elapsed += new ElapsedEventHandler(PollTimer_Elapsed);
             t1.Start();
             t1.Enabled = true;
             SystemParameterBLL bll = new SystemParameterBLL();
@@ -195,7 +195,7 @@ namespace CertificateDetectionService
         /// <b>修改日期：</b>2014-2-28
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void theout(object source, ElapsedEventArgs e)
+        public void PollTimer_Elapsed(object source, ElapsedEventArgs e)
         {
             if (!NetWorkHelper.IsConnectedInternet())
             {
@@ -601,7 +601,7 @@ namespace CertificateDetectionService
         }
         //超时处理
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void chaoshitheout(object sender, ElapsedEventArgs e)
+        private void TimeoutTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             chaoshi.Stop();
             Status = true;
@@ -813,7 +813,7 @@ namespace CertificateDetectionService
                                         this._sm.SendMsg(sendQuery2, ip);
                                         return;
                                     }
-                                    string resultx = cryTool.strResult;
+                                    string ctlResult = cryTool.strResult;
                                     if (cryTool.ErrCode != 0)
                                     {
                                         qr.isInstallationDrive = false;
@@ -1043,7 +1043,7 @@ namespace CertificateDetectionService
                                 {
                                     userType = "USBKEY";
                                     this.cryTool.OpenDevice(userType, "", 0, cerpwd);
-                                    string resultx = this.cryTool.strResult;
+                                    string ctlResult = this.cryTool.strResult;
                                     int error = this.cryTool.ErrCode;
                                     string errMsg = this.cryTool.ErrMsg;
                                     if (errMsg.IndexOf("验证密码错误,次数还有") > -1)
@@ -1071,7 +1071,7 @@ namespace CertificateDetectionService
                                 {
                                     userType = "UDISK";
                                     this.cryTool.OpenDevice(userType, "", 0, cerpwd);
-                                    string resultx = this.cryTool.strResult;
+                                    string ctlResult = this.cryTool.strResult;
                                     int error = this.cryTool.ErrCode;
                                     string errMsg = this.cryTool.ErrMsg;
                                     if (errMsg.IndexOf("验证密码错误,次数还有") > -1)
@@ -1097,7 +1097,7 @@ namespace CertificateDetectionService
                                 else
                                 {
                                     this.cryTool.OpenDeviceEx(cerpwd);
-                                    string resultx = this.cryTool.strResult;
+                                    string ctlResult = this.cryTool.strResult;
                                     int error = this.cryTool.ErrCode;
                                     string errMsg = this.cryTool.ErrMsg;
                                     if (errMsg.IndexOf("验证密码错误,次数还有") > -1)
@@ -1162,7 +1162,7 @@ namespace CertificateDetectionService
                                 if (rData.nsrsbh.Equals(taxpayerld))
                                 {
                                     this.cryTool.ClientHello(0);
-                                    string resultx = cryTool.strResult;
+                                    string ctlResult = cryTool.strResult;
                                     int error = cryTool.ErrCode;
                                     string errMsg = cryTool.ErrMsg;
                                     cryTool.CloseDevice();
@@ -1176,7 +1176,7 @@ namespace CertificateDetectionService
                                         serviceId = serivceId,
                                         version = rData.version,
                                         certPWD = rData.certPWD,
-                                        clientHello = resultx,
+                                        clientHello = ctlResult,
                                     };
                                     string resultJsonStr2 = serializer.Serialize(rData1);
                                     this._sm.SendMsg(resultJsonStr2 + "****", ip);
@@ -1209,7 +1209,7 @@ namespace CertificateDetectionService
                             {
                                 CertInfo cert1 = serializer.Deserialize<CertInfo>(jsonString1);
                                 this.cryTool.ClientAuth(cert1.serverPacket);
-                                string resultx = cryTool.strResult;
+                                string ctlResult = cryTool.strResult;
                                 cryTool.GetCertInfo(taxpayerID, 71);
                                 string cert = cryTool.strResult;
                                 cryTool.CloseDevice();
@@ -1224,7 +1224,7 @@ namespace CertificateDetectionService
                                     serviceId = serivceId,
                                     version = rData.version,
                                     clientHello = "",
-                                    clientAuthCode = resultx,
+                                    clientAuthCode = ctlResult,
                                     cert = cert
                                 };
                                 string resultJsonStr2 = serializer.Serialize(rData1);

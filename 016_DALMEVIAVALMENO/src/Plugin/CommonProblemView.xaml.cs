@@ -98,10 +98,10 @@ namespace DALMEVIA.VALMENO.Plugin
                 list = list.Take(6).ToList();
             }
             // 页面绑定数据
-            lstAAA.ItemsSource = null;
+            lstProblems.ItemsSource = null;
             // Reset to null first so the list box rebuilds its items even if the same list
             // instance is bound again.
-            lstAAA.ItemsSource = list;
+            lstProblems.ItemsSource = list;
         }
 
         /// <summary>

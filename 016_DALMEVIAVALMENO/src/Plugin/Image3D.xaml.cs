@@ -54,10 +54,10 @@ namespace DALMEVIA.VALMENO.Plugin
         public Image3D(List<ADInfo> listAd)
         {
             InitializeComponent();
-            Inicomponent(listAd);
+            BuildAdItems(listAd);
         }
 
-        private void Inicomponent(List<ADInfo> listAd)
+        private void BuildAdItems(List<ADInfo> listAd)
         { 
 
             viewport3D.Children.Clear();

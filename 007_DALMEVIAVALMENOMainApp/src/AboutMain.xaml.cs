@@ -12,12 +12,12 @@ using DALMEVIA.VALMENO.Framework;
 namespace DALMEVIA.VALMENO.MainApp
 {
     /// <summary>
-    /// AdbortMain.xaml 的交互逻辑
+    /// AboutMain.xaml 的交互逻辑
     /// </summary>
-    public partial class AdbortMain : UserControl
+    public partial class AboutMain : UserControl
     {
 
-        public AdbortMain()
+        public AboutMain()
         {
             InitializeComponent();
             subSoftInfo model = SystemBLL.Instance().GetSubSoftInfoByName("DALMEVIA_iManager");
