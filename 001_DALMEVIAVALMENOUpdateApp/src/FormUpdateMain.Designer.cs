@@ -29,28 +29,28 @@ namespace DALMEVIA.VALMENO.UpdateApp
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormUpdateMain));
-            this.progressBar1 = new System.Windows.Forms.ProgressBar();
+            this.progressBarUpdate = new System.Windows.Forms.ProgressBar();
             this.lblTip = new System.Windows.Forms.Label();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.labelNewVer = new System.Windows.Forms.Label();
             this.labelDes = new System.Windows.Forms.Label();
-            this.label1 = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
+            this.labelUpdateContent = new System.Windows.Forms.Label();
+            this.labelWorkTitle = new System.Windows.Forms.Label();
             this.pictureBoxPrgLogo = new System.Windows.Forms.PictureBox();
             this.labelPrgTip = new System.Windows.Forms.Label();
             this.panelUpdateWork = new System.Windows.Forms.Panel();
             this.labelUpdateTopTip = new System.Windows.Forms.Label();
             this.panelDes = new System.Windows.Forms.Panel();
             this.panelGetUpdate = new System.Windows.Forms.Panel();
-            this.pictureBox3 = new System.Windows.Forms.PictureBox();
+            this.pictureBoxGetUpdateLogo = new System.Windows.Forms.PictureBox();
             this.panelShowUpdateinfoAll = new System.Windows.Forms.Panel();
-            this.label4 = new System.Windows.Forms.Label();
-            this.label3 = new System.Windows.Forms.Label();
+            this.labelUpdateDescCaption = new System.Windows.Forms.Label();
+            this.labelInfoTitle = new System.Windows.Forms.Label();
             this.labelNewVerInfo = new System.Windows.Forms.Label();
             this.panelUpdateList = new System.Windows.Forms.Panel();
             this.labelUpdateDesc = new System.Windows.Forms.Label();
             this.labelCurVer = new System.Windows.Forms.Label();
-            this.pictureBox2 = new System.Windows.Forms.PictureBox();
+            this.pictureBoxInfoLogo = new System.Windows.Forms.PictureBox();
             this.panelButton = new ControlCenterPanel();
             this.buttonUpdate = new System.Windows.Forms.Button();
             this.buttonExit = new System.Windows.Forms.Button();
@@ -59,19 +59,19 @@ namespace DALMEVIA.VALMENO.UpdateApp
             this.panelUpdateWork.SuspendLayout();
             this.panelDes.SuspendLayout();
             this.panelGetUpdate.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox3)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxGetUpdateLogo)).BeginInit();
             this.panelShowUpdateinfoAll.SuspendLayout();
             this.panelUpdateList.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxInfoLogo)).BeginInit();
             this.panelButton.SuspendLayout();
             this.SuspendLayout();
             // 
-            // progressBar1
+            // progressBarUpdate
             // 
-            this.progressBar1.Location = new System.Drawing.Point(17, 208);
-            this.progressBar1.Name = "progressBar1";
-            this.progressBar1.Size = new System.Drawing.Size(429, 15);
-            this.progressBar1.TabIndex = 0;
+            this.progressBarUpdate.Location = new System.Drawing.Point(17, 208);
+            this.progressBarUpdate.Name = "progressBarUpdate";
+            this.progressBarUpdate.Size = new System.Drawing.Size(429, 15);
+            this.progressBarUpdate.TabIndex = 0;
             // 
             // lblTip
             // 
@@ -111,26 +111,26 @@ namespace DALMEVIA.VALMENO.UpdateApp
             this.labelDes.Size = new System.Drawing.Size(0, 12);
             this.labelDes.TabIndex = 6;
             // 
-            // label1
+            // labelUpdateContent
             // 
-            this.label1.AutoSize = true;
-            this.label1.Font = new System.Drawing.Font("宋体", 11F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
-            this.label1.Location = new System.Drawing.Point(498, 10);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(71, 15);
-            this.label1.TabIndex = 7;
-            this.label1.Text = "升级内容";
-            this.label1.Visible = false;
+            this.labelUpdateContent.AutoSize = true;
+            this.labelUpdateContent.Font = new System.Drawing.Font("宋体", 11F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.labelUpdateContent.Location = new System.Drawing.Point(498, 10);
+            this.labelUpdateContent.Name = "labelUpdateContent";
+            this.labelUpdateContent.Size = new System.Drawing.Size(71, 15);
+            this.labelUpdateContent.TabIndex = 7;
+            this.labelUpdateContent.Text = "升级内容";
+            this.labelUpdateContent.Visible = false;
             // 
-            // label2
+            // labelWorkTitle
             // 
-            this.label2.AutoSize = true;
-            this.label2.Font = new System.Drawing.Font("微软雅黑", 11F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
-            this.label2.Location = new System.Drawing.Point(12, 9);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(69, 20);
-            this.label2.TabIndex = 7;
-            this.label2.Text = "升级提示";
+            this.labelWorkTitle.AutoSize = true;
+            this.labelWorkTitle.Font = new System.Drawing.Font("微软雅黑", 11F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.labelWorkTitle.Location = new System.Drawing.Point(12, 9);
+            this.labelWorkTitle.Name = "labelWorkTitle";
+            this.labelWorkTitle.Size = new System.Drawing.Size(69, 20);
+            this.labelWorkTitle.TabIndex = 7;
+            this.labelWorkTitle.Text = "升级提示";
             // 
             // pictureBoxPrgLogo
             // 
@@ -154,8 +154,8 @@ namespace DALMEVIA.VALMENO.UpdateApp
             // panelUpdateWork
             // 
             this.panelUpdateWork.Controls.Add(this.labelUpdateTopTip);
-            this.panelUpdateWork.Controls.Add(this.label2);
-            this.panelUpdateWork.Controls.Add(this.progressBar1);
+            this.panelUpdateWork.Controls.Add(this.labelWorkTitle);
+            this.panelUpdateWork.Controls.Add(this.progressBarUpdate);
             this.panelUpdateWork.Controls.Add(this.lblTip);
             this.panelUpdateWork.Controls.Add(this.labelNewVer);
             this.panelUpdateWork.Controls.Add(this.pictureBoxPrgLogo);
@@ -185,57 +185,57 @@ namespace DALMEVIA.VALMENO.UpdateApp
             // 
             // panelGetUpdate
             // 
-            this.panelGetUpdate.Controls.Add(this.pictureBox3);
+            this.panelGetUpdate.Controls.Add(this.pictureBoxGetUpdateLogo);
             this.panelGetUpdate.Controls.Add(this.labelPrgTip);
             this.panelGetUpdate.Location = new System.Drawing.Point(0, 0);
             this.panelGetUpdate.Name = "panelGetUpdate";
             this.panelGetUpdate.Size = new System.Drawing.Size(463, 276);
             this.panelGetUpdate.TabIndex = 10;
             // 
-            // pictureBox3
+            // pictureBoxGetUpdateLogo
             // 
-            this.pictureBox3.Image = global::DALMEVIA.VALMENO.UpdateApp.Properties.Resources.Logo;
-            this.pictureBox3.Location = new System.Drawing.Point(150, 58);
-            this.pictureBox3.Name = "pictureBox3";
-            this.pictureBox3.Size = new System.Drawing.Size(154, 55);
-            this.pictureBox3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.pictureBox3.TabIndex = 9;
-            this.pictureBox3.TabStop = false;
+            this.pictureBoxGetUpdateLogo.Image = global::DALMEVIA.VALMENO.UpdateApp.Properties.Resources.Logo;
+            this.pictureBoxGetUpdateLogo.Location = new System.Drawing.Point(150, 58);
+            this.pictureBoxGetUpdateLogo.Name = "pictureBoxGetUpdateLogo";
+            this.pictureBoxGetUpdateLogo.Size = new System.Drawing.Size(154, 55);
+            this.pictureBoxGetUpdateLogo.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.pictureBoxGetUpdateLogo.TabIndex = 9;
+            this.pictureBoxGetUpdateLogo.TabStop = false;
             // 
             // panelShowUpdateinfoAll
             // 
-            this.panelShowUpdateinfoAll.Controls.Add(this.label4);
-            this.panelShowUpdateinfoAll.Controls.Add(this.label3);
+            this.panelShowUpdateinfoAll.Controls.Add(this.labelUpdateDescCaption);
+            this.panelShowUpdateinfoAll.Controls.Add(this.labelInfoTitle);
             this.panelShowUpdateinfoAll.Controls.Add(this.labelNewVerInfo);
             this.panelShowUpdateinfoAll.Controls.Add(this.panelUpdateList);
             this.panelShowUpdateinfoAll.Controls.Add(this.labelCurVer);
-            this.panelShowUpdateinfoAll.Controls.Add(this.pictureBox2);
+            this.panelShowUpdateinfoAll.Controls.Add(this.pictureBoxInfoLogo);
             this.panelShowUpdateinfoAll.Location = new System.Drawing.Point(0, 0);
             this.panelShowUpdateinfoAll.Name = "panelShowUpdateinfoAll";
             this.panelShowUpdateinfoAll.Size = new System.Drawing.Size(463, 276);
             this.panelShowUpdateinfoAll.TabIndex = 11;
             this.panelShowUpdateinfoAll.Visible = false;
             // 
-            // label4
+            // labelUpdateDescCaption
             // 
-            this.label4.AutoSize = true;
-            this.label4.Font = new System.Drawing.Font("微软雅黑", 14F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((byte)(134)));
-            this.label4.Location = new System.Drawing.Point(63, 171);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(79, 20);
-            this.label4.TabIndex = 5;
-            this.label4.Text = "更新内容：";
+            this.labelUpdateDescCaption.AutoSize = true;
+            this.labelUpdateDescCaption.Font = new System.Drawing.Font("微软雅黑", 14F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((byte)(134)));
+            this.labelUpdateDescCaption.Location = new System.Drawing.Point(63, 171);
+            this.labelUpdateDescCaption.Name = "labelUpdateDescCaption";
+            this.labelUpdateDescCaption.Size = new System.Drawing.Size(79, 20);
+            this.labelUpdateDescCaption.TabIndex = 5;
+            this.labelUpdateDescCaption.Text = "更新内容：";
             // 
-            // label3
+            // labelInfoTitle
             // 
-            this.label3.AutoSize = true;
-            this.label3.Font = new System.Drawing.Font("微软雅黑", 16F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((byte)(134)));
-            this.label3.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(17)))), ((int)(((byte)(17)))), ((int)(((byte)(17)))));
-            this.label3.Location = new System.Drawing.Point(15, 16);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(74, 21);
-            this.label3.TabIndex = 4;
-            this.label3.Text = "升级提示";
+            this.labelInfoTitle.AutoSize = true;
+            this.labelInfoTitle.Font = new System.Drawing.Font("微软雅黑", 16F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((byte)(134)));
+            this.labelInfoTitle.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(17)))), ((int)(((byte)(17)))), ((int)(((byte)(17)))));
+            this.labelInfoTitle.Location = new System.Drawing.Point(15, 16);
+            this.labelInfoTitle.Name = "labelInfoTitle";
+            this.labelInfoTitle.Size = new System.Drawing.Size(74, 21);
+            this.labelInfoTitle.TabIndex = 4;
+            this.labelInfoTitle.Text = "升级提示";
             // 
             // labelNewVerInfo
             // 
@@ -279,15 +279,15 @@ namespace DALMEVIA.VALMENO.UpdateApp
             this.labelCurVer.TabIndex = 1;
             this.labelCurVer.Text = "当前版本： v1.0";
             // 
-            // pictureBox2
+            // pictureBoxInfoLogo
             // 
-            this.pictureBox2.Image = global::DALMEVIA.VALMENO.UpdateApp.Properties.Resources.Logo;
-            this.pictureBox2.Location = new System.Drawing.Point(150, 58);
-            this.pictureBox2.Name = "pictureBox2";
-            this.pictureBox2.Size = new System.Drawing.Size(154, 55);
-            this.pictureBox2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.pictureBox2.TabIndex = 0;
-            this.pictureBox2.TabStop = false;
+            this.pictureBoxInfoLogo.Image = global::DALMEVIA.VALMENO.UpdateApp.Properties.Resources.Logo;
+            this.pictureBoxInfoLogo.Location = new System.Drawing.Point(150, 58);
+            this.pictureBoxInfoLogo.Name = "pictureBoxInfoLogo";
+            this.pictureBoxInfoLogo.Size = new System.Drawing.Size(154, 55);
+            this.pictureBoxInfoLogo.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.pictureBoxInfoLogo.TabIndex = 0;
+            this.pictureBoxInfoLogo.TabStop = false;
             // 
             // panelButton
             // 
@@ -343,7 +343,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
             this.Controls.Add(this.panelShowUpdateinfoAll);
             this.Controls.Add(this.pictureBox1);
             this.Controls.Add(this.panelGetUpdate);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.labelUpdateContent);
             this.Controls.Add(this.panelUpdateWork);
             this.Controls.Add(this.panelDes);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
@@ -358,12 +358,12 @@ namespace DALMEVIA.VALMENO.UpdateApp
             this.panelDes.ResumeLayout(false);
             this.panelDes.PerformLayout();
             this.panelGetUpdate.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox3)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxGetUpdateLogo)).EndInit();
             this.panelShowUpdateinfoAll.ResumeLayout(false);
             this.panelShowUpdateinfoAll.PerformLayout();
             this.panelUpdateList.ResumeLayout(false);
             this.panelUpdateList.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxInfoLogo)).EndInit();
             this.panelButton.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -371,15 +371,15 @@ namespace DALMEVIA.VALMENO.UpdateApp
         }
 
         #endregion
-        private System.Windows.Forms.ProgressBar progressBar1;
+        private System.Windows.Forms.ProgressBar progressBarUpdate;
         private System.Windows.Forms.Button buttonUpdate;
         private System.Windows.Forms.Button buttonExit;
         private System.Windows.Forms.Label lblTip;
         private System.Windows.Forms.PictureBox pictureBox1;
         private System.Windows.Forms.Label labelNewVer;
         private System.Windows.Forms.Label labelDes;
-        private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label labelUpdateContent;
+        private System.Windows.Forms.Label labelWorkTitle;
         private System.Windows.Forms.PictureBox pictureBoxPrgLogo;
         private System.Windows.Forms.Label labelPrgTip;
         private System.Windows.Forms.Panel panelUpdateWork;
@@ -388,13 +388,13 @@ namespace DALMEVIA.VALMENO.UpdateApp
         private System.Windows.Forms.Panel panelShowUpdateinfoAll;
         private System.Windows.Forms.Panel panelUpdateList;
         private System.Windows.Forms.Label labelCurVer;
-        private System.Windows.Forms.PictureBox pictureBox2;
+        private System.Windows.Forms.PictureBox pictureBoxInfoLogo;
         private System.Windows.Forms.Label labelUpdateDesc;
         private System.Windows.Forms.Label labelUpdateTopTip;
         private System.Windows.Forms.Label labelNewVerInfo;
-        private System.Windows.Forms.Label label3;
-        private System.Windows.Forms.Label label4;
-        private System.Windows.Forms.PictureBox pictureBox3;
+        private System.Windows.Forms.Label labelInfoTitle;
+        private System.Windows.Forms.Label labelUpdateDescCaption;
+        private System.Windows.Forms.PictureBox pictureBoxGetUpdateLogo;
         private ControlCenterPanel panelButton;
     }
 }

@@ -80,7 +80,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
             InitializeComponent();
             panelButton.LayoutChild();
             this._formHandle = this.Handle;
-            this.progressBar1.Maximum = 10;
+            this.progressBarUpdate.Maximum = 10;
             Log.WriteLog("启动主界面");
             new Action(() =>
             {
@@ -338,7 +338,7 @@ namespace DALMEVIA.VALMENO.UpdateApp
         {
             this.Invoke(new Action(() =>
             {
-                progressBar1.Visible = true;
+                progressBarUpdate.Visible = true;
                 labelPrgTip.Visible = true;
                 pictureBoxPrgLogo.Visible = true;
                 lblTip.Visible = true;
@@ -549,8 +549,8 @@ namespace DALMEVIA.VALMENO.UpdateApp
             this.Invoke(new Action(() =>
             {
                 this.lblTip.Text = msg;
-                progressBar1.Maximum = maxvalue;
-                progressBar1.Value = curvalue;
+                progressBarUpdate.Maximum = maxvalue;
+                progressBarUpdate.Value = curvalue;
             }));
         }
 

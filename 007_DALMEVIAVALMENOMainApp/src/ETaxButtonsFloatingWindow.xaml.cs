@@ -54,8 +54,8 @@ namespace DALMEVIA.VALMENO.MainApp
             DALMEVIA.VALMENO.Plugin.PluginEntry pluginEntry = mainWindow._eRevPlugin as DALMEVIA.VALMENO.Plugin.PluginEntry;
             if (pluginEntry != null)
             {
-                ((CefSharp.WinForms.ChromiumWebBrowser)pluginEntry.MainUI.browser.browser).FrameLoadStart += Browser_FrameLoadStart;
-                ((CefSharp.WinForms.ChromiumWebBrowser)pluginEntry.MainUI.browser.browser).FrameLoadEnd += Browser_FrameLoadEnd;
+                pluginEntry.MainUI.browser.browser.FrameLoadStart += Browser_FrameLoadStart;
+                pluginEntry.MainUI.browser.browser.FrameLoadEnd += Browser_FrameLoadEnd;
             }
 
 

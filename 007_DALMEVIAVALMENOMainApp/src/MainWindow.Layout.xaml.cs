@@ -102,8 +102,8 @@ namespace DALMEVIA.VALMENO.MainApp
 			if (_eRevPlugin is PluginEntry)
 			{
 				PluginEntry temp = _eRevPlugin as PluginEntry;
-				(temp.MainUI.browser.browser as ChromiumWebBrowser).AddressChanged += Browser_AddressChanged;
-				(temp.MainUI.browser.browser as ChromiumWebBrowser).FrameLoadEnd += Browser_FrameLoadEnd;
+				temp.MainUI.browser.browser.AddressChanged += Browser_AddressChanged;
+				temp.MainUI.browser.browser.FrameLoadEnd += Browser_FrameLoadEnd;
 			}
 
 		}

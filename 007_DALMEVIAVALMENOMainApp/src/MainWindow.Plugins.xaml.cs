@@ -584,7 +584,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 PluginEntry pp = _mainPagePlugin as PluginEntry;
                 if (pp != null)
                 {
-                    (pp.MainUI.browser.browser as ChromiumWebBrowser).FrameLoadEnd += MainPageBrowser_FrameLoadEnd;
+                    pp.MainUI.browser.browser.FrameLoadEnd += MainPageBrowser_FrameLoadEnd;
                 }
             }
             if (plugin.pluginName == "CEFAppCenter")
@@ -772,7 +772,7 @@ namespace DALMEVIA.VALMENO.MainApp
                         PluginEntry pp = _mainPagePlugin as PluginEntry;
                         if (pp != null)
                         {
-                            (pp.MainUI.browser.browser as ChromiumWebBrowser).FrameLoadEnd -= MainPageBrowser_FrameLoadEnd;
+                            pp.MainUI.browser.browser.FrameLoadEnd -= MainPageBrowser_FrameLoadEnd;
                         }
 
                         if (_lastSelectedIndex > -1)

@@ -774,7 +774,7 @@ namespace DALMEVIA.VALMENO.MainApp
             // Command 1 restores the window through the Win32 handle, and command 0 in Hide hides
             // it. The full-screen cover and its browser windows that have openLocation "1" are
             // shown and hidden together with the main window.
-            ShowWindowAsync(new WindowInteropHelper(this).Handle, 1);
+            ShowWindowAsync(new WindowInteropHelper(this).Handle, SW_SHOWNOMAL);
 
             if (isFullScreenCoverShow)
             {
@@ -793,7 +793,7 @@ namespace DALMEVIA.VALMENO.MainApp
         private void Hide(object sender, EventArgs e)
         {
             ShowInTaskbar = false;//不显示程序图标
-            ShowWindowAsync(new WindowInteropHelper(this).Handle, 0);
+            ShowWindowAsync(new WindowInteropHelper(this).Handle, SW_HIDE);
 
 
             if (isFullScreenCoverShow)

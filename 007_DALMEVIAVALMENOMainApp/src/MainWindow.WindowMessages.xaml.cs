@@ -234,13 +234,13 @@ namespace DALMEVIA.VALMENO.MainApp
                         case 124://打开应用IDE程序
                             {
                                 LogHelper.WriteLog("收到打开应用消息");
-                                string param = getStringFromParam((IntPtr)lParam);
+                                string param = getStringFromParam(lParam);
                                 OpenApp(param);
                             }
                             break;
                         case 125://在浏览器打开url地址
                             {
-                                string param = getStringFromParam((IntPtr)lParam);
+                                string param = getStringFromParam(lParam);
                                 OpenLinkWithDALMEVIABrowser(param);
                             }
                             break;
@@ -256,33 +256,33 @@ namespace DALMEVIA.VALMENO.MainApp
                     break;
                 case MessageType.WM_OPENLINKWITHSYSTEMBROWSER://0x403
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         OpenLinkWithSystemBrowser(param);
                     }
                     break;
                 case MessageType.WM_OPENLINKWITHZXTBROWSER://0x405
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         OpenLinkWithDALMEVIABrowser(param);
                     }
                     break;
                 case MessageType.WM_OPENCEFWINDOW:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
 
                         OpenCEFWindow(param);
                     }
                     break;
                 case MessageType.WM_CLOSECEFWINDOW:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         //根据窗体id关闭CEF
                         CloseCEFWindow(param);
                     }
                     break;
                 case MessageType.WM_SETCEFWINDOWHEADER:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         var p = param.Split('▓');
                         SetPopwindowHeader(p[0], p[1], p[2]);
                     }
@@ -291,7 +291,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     //更新插件
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         string[] params1 = param.Split('▓');
                         openExeFile(params1[0], params1[1]);
                     }));
@@ -299,33 +299,33 @@ namespace DALMEVIA.VALMENO.MainApp
                 case MessageType.WM_UPDATEAPP:
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         InstallApp(param, true);
                     }));
                     break;
                 case MessageType.WM_UPGRADEAPP:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         UpgradeApp(param, true);
                     }
                     break;
                 case MessageType.WM_OPENAPPCALLBACK:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         OpenAppCallBack(param);
                     }
                     break;
                 case MessageType.WM_UNINSTALLAPP:
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         UninstallApp(param, true);
                     }));
                     break;
 
                 case MessageType.WM_INSTALLEXECOMPLETE:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         this.InstallExeComplete(param);
                     }
                     break;
@@ -336,7 +336,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     break;
                 case MessageType.WM_CHANGEMAINPAGE:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         JumpToPluginFromH5(param);
                     }
                     break;
@@ -367,19 +367,19 @@ namespace DALMEVIA.VALMENO.MainApp
                     break;
                 case MessageType.WM_SHOWNOTIFYWINDOW:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         ShowNotifyWindow(param, null);
                     }
                     break;
                 case MessageType.WM_SHOWLARGENOTIFYWINDOW:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         ShowNotifyWindow(null, JsonConvert.DeserializeObject<LargeNotifyModel>(param));
                     }
                     break;
                 case MessageType.WM_SETLOGINED:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         String[] pass = param.Split('▓');
                         SetToLogin(pass[0], pass[1]);
                     }
@@ -391,7 +391,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     break;
                 case MessageType.WM_POSTH5MESSAGE:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         String[] pass = param.Split('▓');
                         if (pass.Length != 2)
                             return IntPtr.Zero;
@@ -400,13 +400,13 @@ namespace DALMEVIA.VALMENO.MainApp
                     break;
                 case MessageType.WM_REFLUSHJWT:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         refreshJWT(param);
                     }
                     break;
                 case MessageType.WM_SETWINDOWCONVER:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         String[] pass = param.Split('▓');
                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
@@ -418,14 +418,14 @@ namespace DALMEVIA.VALMENO.MainApp
                     {
                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
-                            string param = getStringFromParam((IntPtr)lParam);
+                            string param = getStringFromParam(lParam);
                             unSetWindowConver(param);
                         }));
                     }
                     break;
                 case MessageType.WM_UPDATESCORES:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         updateUserScore(param);
                     }
                     break;
@@ -437,7 +437,7 @@ namespace DALMEVIA.VALMENO.MainApp
                 case MessageType.WM_CEFLOADCOMPLETE:
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        string page = getStringFromParam((IntPtr)lParam);
+                        string page = getStringFromParam(lParam);
                         CEFLoadComplete(page);
                     }));
                     break;
@@ -455,13 +455,13 @@ namespace DALMEVIA.VALMENO.MainApp
 
                 case MessageType.WM_OPENPRODUCT:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         OpenProduct(param);
                     }
                     break;
                 case MessageType.WM_OPENCMD:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         OpenCmd(param);
                     }
                     break;
@@ -482,7 +482,7 @@ namespace DALMEVIA.VALMENO.MainApp
                     }
                 case MessageType.WM_JUMPTOPAGE:
                     {
-                        String param = getStringFromParam((IntPtr)lParam);
+                        String param = getStringFromParam(lParam);
                         JumpToPage(param);
                         break;
                     }
@@ -493,13 +493,13 @@ namespace DALMEVIA.VALMENO.MainApp
                     }
                 case MessageType.WM_UPDATEUSERINFO:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         UpdateUserInfo(param);
                         break;
                     }
                 case MessageType.WM_REFRESHJWT:
                     {
-                        string param = getStringFromParam((IntPtr)lParam);
+                        string param = getStringFromParam(lParam);
                         SetJWT(param);
                     }
                     break;
