@@ -63,7 +63,7 @@ namespace DALMEVIA.VALMENO.Common.CEFLibrary
 
             for (int i = 0; i < dragData.FileNames.Count; i++)
             {
-                string filename = (String)dragData.FileNames[i];
+                string filename = dragData.FileNames[i];
                 browserControl.GetBrowser().FocusedFrame.ExecuteJavaScriptAsync("console.log(" + f.getLnkInfo(filename) + ")", "about:blank", 0);
             }
 

@@ -41,7 +41,7 @@ namespace DALMEVIA.VALMENO.Common.CEFLibrary
                 SystemHelper.SendCustomMessage(MessageType.MSG_NEWBROWSER, targetUrl, 0);
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    System.Windows.Window mainWin = (System.Windows.Window)System.Windows.Application.Current.MainWindow;
+                    System.Windows.Window mainWin = System.Windows.Application.Current.MainWindow;
                     mainWin.GetType().GetMethod("HiddenMainShade").Invoke(mainWin, null);
                     browserControl.Dispose();
                 }));

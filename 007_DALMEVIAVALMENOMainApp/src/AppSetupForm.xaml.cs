@@ -363,7 +363,7 @@ namespace DALMEVIA.VALMENO.MainApp
             this.Dispatcher.Invoke(new Action(() =>
             {
                 //进度更新
-                progressbar.Value = ((double)curbytes / (double)allbytes) * 100;
+                progressbar.Value = ((double)curbytes / allbytes) * 100;
                 tbbyte.Text = string.Format("字节数：{0} / {1}", curbytes, allbytes);
             })); ;
         }

@@ -661,7 +661,7 @@ namespace DALMEVIA.VALMENO.MainApp
         {
             ValidateRules validaterules = new ValidateRules();
             validaterules.ErrorMessage = errormsg;
-            ValidationResult result = ((ValidationRule)validaterules).Validate(txt, null);
+            ValidationResult result = validaterules.Validate(txt, null);
             if (!result.IsValid)
             {
                 txtAddressHint.Text = result.ErrorContent.ToString();

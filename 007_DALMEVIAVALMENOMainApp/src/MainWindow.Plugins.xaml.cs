@@ -411,7 +411,7 @@ namespace DALMEVIA.VALMENO.MainApp
 
 
             var currenAreaCode = "";
-            if (UserAndSoftInfo.userType == ((int)UserType.Assessor).ToString())
+            if (UserAndSoftInfo.userType == UserType.Assessor.ToString())
             {
                 currenAreaCode = GlobalManager.instance.GetLastUserInfoConfig("AreaCode");
             }
@@ -648,7 +648,7 @@ namespace DALMEVIA.VALMENO.MainApp
             try
             {
 
-                DALMEVIA.DAL.IDAL dalSqlite = (DALMEVIA.DAL.IDAL)GlobalManager.instance.GetLocalDAL();
+                DALMEVIA.DAL.IDAL dalSqlite = GlobalManager.instance.GetLocalDAL();
 
                 // 为保证数据完全 新增数据库升级功能
                 DataSet dsQueryTable = dalSqlite.Query(string.Format("select * from sqlite_master where type='table' and name='{0}'", "sys_forcerefresh"));

@@ -32,7 +32,7 @@ namespace DALMEVIA.VALMENO.Framework
             else
             {
                 // 使用递归查找Xaml树中的T的父控件，如果到最后的父控件是桌面则返回null
-                DependencyObject newParentObject = (DependencyObject)parentObject.FindParent<T>();
+                DependencyObject newParentObject = parentObject.FindParent<T>();
                 // The recursive call returns either a T or default(T), so this test only passes a
                 // found ancestor through.
                 if (newParentObject != null && newParentObject is T)

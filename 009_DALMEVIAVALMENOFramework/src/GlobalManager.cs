@@ -537,7 +537,7 @@ namespace DALMEVIA.VALMENO.Framework
             xd.XmlResolver = null;
             xd.Load(configPath);
 
-            XmlNode xmlndfather = xd.SelectSingleNode("//" + key ?? "") as XmlNode;
+            XmlNode xmlndfather = xd.SelectSingleNode("//" + key ?? "");
             if (xmlndfather == null)
             {
                 XmlNode xmlnd = xd.SelectSingleNode("lastUinfo");
@@ -570,12 +570,12 @@ namespace DALMEVIA.VALMENO.Framework
             xd.XmlResolver = null;
             xd.Load(configPath);
 
-            XmlNode xmfather = xd.SelectSingleNode("//" + root ?? "") as XmlNode;
+            XmlNode xmfather = xd.SelectSingleNode("//" + root ?? "");
             if (xmfather == null)
             {
                 xmfather = xd.DocumentElement.AppendChild(xd.CreateElement(root));
             }
-            XmlNode xmlnd = xd.SelectSingleNode("//" + root + "//" + key) as XmlNode;
+            XmlNode xmlnd = xd.SelectSingleNode("//" + root + "//" + key);
             if (xmlnd == null)
             {
                 XmlElement xmlelem = xd.CreateElement(key);

@@ -405,7 +405,7 @@ namespace DALMEVIA.VALMENO.Framework
                 IntPtr FDc = GetDC(IntPtr.Zero);
                 var a = GetDeviceCaps(FDc, DESKTOPHORZRES);
                 var b = GetDeviceCaps(FDc, HORZRES);
-                float result = (float)GetDeviceCaps(FDc, DESKTOPHORZRES) / (float)GetDeviceCaps(FDc, HORZRES);
+                float result = (float)GetDeviceCaps(FDc, DESKTOPHORZRES) / GetDeviceCaps(FDc, HORZRES);
                 ReleaseDC(IntPtr.Zero, FDc);
                 return result;
             }
@@ -415,7 +415,7 @@ namespace DALMEVIA.VALMENO.Framework
             get
             {
                 IntPtr FDc = GetDC(IntPtr.Zero);
-                float result = (float)GetDeviceCaps(FDc, DESKTOPVERTRES) / (float)GetDeviceCaps(FDc, VERTRES);
+                float result = (float)GetDeviceCaps(FDc, DESKTOPVERTRES) / GetDeviceCaps(FDc, VERTRES);
                 ReleaseDC(IntPtr.Zero, FDc);
                 return result;
             }

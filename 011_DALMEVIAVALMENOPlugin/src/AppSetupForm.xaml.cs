@@ -306,7 +306,7 @@ namespace DALMEVIA.VALMENO.Plugin {
             this.Dispatcher.Invoke(new Action(() =>
             {
                 // If allbytes is 0 this divides to NaN or infinity.
-                this.progressbar.Value = ((double)curbytes / (double)allbytes) * 100;
+                this.progressbar.Value = ((double)curbytes / allbytes) * 100;
                 this.tbbyte.Text = string.Format("字节数：{0} / {1}", curbytes, allbytes);
             }));
         }

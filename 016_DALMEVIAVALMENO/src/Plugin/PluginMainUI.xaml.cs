@@ -638,7 +638,7 @@ namespace DALMEVIA.VALMENO.Plugin
         {
             // Running through the Dispatcher lets this be called from any thread, for example
             // after login.
-            Dispatcher.Invoke((Action)delegate()
+            Dispatcher.Invoke(delegate()
              {
                  myapppanel.Children.Clear();
 
@@ -1040,7 +1040,7 @@ namespace DALMEVIA.VALMENO.Plugin
         //进度回调函数
         private void ReportProgress(string msg, int maxvalue, int curvalue, object par1)
         {
-            Dispatcher.Invoke((Action)delegate()
+            Dispatcher.Invoke(delegate()
             {
                 // par1 is the button passed to UpdateAppV02. Any other object is ignored.
                 if (par1 != null)
@@ -1055,7 +1055,7 @@ namespace DALMEVIA.VALMENO.Plugin
         }
         public void AppReportProgress(string appid, long maxvalue, long curvalue)
         {
-            Dispatcher.Invoke((Action)delegate()
+            Dispatcher.Invoke(delegate()
             {
                 //设置应用里的进度条
                 foreach (MyAppButtonImage myappbtn in myapppanel.Children)
