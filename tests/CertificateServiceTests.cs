@@ -42,18 +42,18 @@ namespace Tests
             string id = Guid.NewGuid().ToString("N").Substring(0, 8), taxpayer = "T-" + id, narsbh = "N-" + id;
             try
             {
-                dal.ExecuteNonQuery("insert into taxpayer(taxpayerid, narsbh) values(@t, @n)", PluginsTests.P("@t", taxpayer, "@n", narsbh));
-                dal.ExecuteNonQuery("insert into taxdisc(TaxpayerId, pwd, isuploaded) values(@t, 'old', '1')", PluginsTests.P("@t", taxpayer));
+                dal.ExecuteNonQuery("insert into taxpayer(taxpayerid, narsbh) values(@t, @n)", PluginsTests.SqlParams("@t", taxpayer, "@n", narsbh));
+                dal.ExecuteNonQuery("insert into taxdisc(TaxpayerId, pwd, isuploaded) values(@t, 'old', '1')", PluginsTests.SqlParams("@t", taxpayer));
 
                 Assert.True(new TaxDiscBLL().UpdateTaxdiscPwd("new", narsbh));
 
-                DataRow row = dal.ExecuteDataRow("select pwd, isuploaded from taxdisc where TaxpayerId=@t", PluginsTests.P("@t", taxpayer));
+                DataRow row = dal.ExecuteDataRow("select pwd, isuploaded from taxdisc where TaxpayerId=@t", PluginsTests.SqlParams("@t", taxpayer));
                 Assert.Equal(new[] { "new", "0" }, new[] { row["pwd"].ToString(), row["isuploaded"].ToString() });
             }
             finally
             {
-                dal.ExecuteNonQuery("delete from taxdisc where TaxpayerId=@t", PluginsTests.P("@t", taxpayer));
-                dal.ExecuteNonQuery("delete from taxpayer where taxpayerid=@t", PluginsTests.P("@t", taxpayer));
+                dal.ExecuteNonQuery("delete from taxdisc where TaxpayerId=@t", PluginsTests.SqlParams("@t", taxpayer));
+                dal.ExecuteNonQuery("delete from taxpayer where taxpayerid=@t", PluginsTests.SqlParams("@t", taxpayer));
             }
         }
 

@@ -19,7 +19,7 @@ namespace Tests
     {
         private readonly IDAL dal = GlobalManager.instance.GetLocalDAL();
 
-        internal static IDataParameter[] P(params object[] nv)
+        internal static IDataParameter[] SqlParams(params object[] nv)
         {
             List<IDataParameter> ps = new List<IDataParameter>();
             for (int i = 0; i < nv.Length; i += 2) ps.Add(new SQLiteParameter((string)nv[i], nv[i + 1]));
@@ -64,7 +64,7 @@ namespace Tests
             {
                 UserAndSoftInfo.loginReturnInfo = oldLogin;
                 RequestDataHelper.ServerUrl = null;
-                dal.ExecuteNonQuery("delete from Notice where USERID=@u", P("@u", user));
+                dal.ExecuteNonQuery("delete from Notice where USERID=@u", SqlParams("@u", user));
             }
         }
 

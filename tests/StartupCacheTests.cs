@@ -43,8 +43,8 @@ namespace Tests
             }
             finally
             {
-                dal.ExecuteNonQuery("delete from T_Area where AreaCode in (@p,@c)", PluginsTests.P("@p", province, "@c", city));
-                dal.ExecuteNonQuery("delete from T_Group where GroupID in (@o,@b)", PluginsTests.P("@o", office, "@b", branch));
+                dal.ExecuteNonQuery("delete from T_Area where AreaCode in (@p,@c)", PluginsTests.SqlParams("@p", province, "@c", city));
+                dal.ExecuteNonQuery("delete from T_Group where GroupID in (@o,@b)", PluginsTests.SqlParams("@o", office, "@b", branch));
             }
         }
 
@@ -91,9 +91,9 @@ namespace Tests
                 RequestDataHelper.ServerUrl = null;
                 AppBLLNew.NeedReGetMyAppList = true;
                 foreach (string zip in packages) File.Delete(zip);
-                dal.ExecuteNonQuery("delete from T_OrgApp where OrgID in (@b,@o)", PluginsTests.P("@b", before, "@o", org));
-                dal.ExecuteNonQuery("delete from T_OrgAppAuthorize where OrgID=@o", PluginsTests.P("@o", org));
-                dal.ExecuteNonQuery("delete from T_AppInfo where AppID in (@y,@x,@z)", PluginsTests.P("@y", old, "@x", app, "@z", elsewhere));
+                dal.ExecuteNonQuery("delete from T_OrgApp where OrgID in (@b,@o)", PluginsTests.SqlParams("@b", before, "@o", org));
+                dal.ExecuteNonQuery("delete from T_OrgAppAuthorize where OrgID=@o", PluginsTests.SqlParams("@o", org));
+                dal.ExecuteNonQuery("delete from T_AppInfo where AppID in (@y,@x,@z)", PluginsTests.SqlParams("@y", old, "@x", app, "@z", elsewhere));
             }
         }
 
@@ -125,9 +125,9 @@ namespace Tests
                 RequestDataHelper.ServerUrl = null;
                 AppBLLNew.NeedReGetMyAppList = true;
                 File.Delete(zip);
-                dal.ExecuteNonQuery("delete from T_OrgApp where OrgID=@o", PluginsTests.P("@o", org));
-                dal.ExecuteNonQuery("delete from T_OrgAppAuthorize where OrgID=@o", PluginsTests.P("@o", org));
-                dal.ExecuteNonQuery("delete from T_AppInfo where AppID in (@k,@r)", PluginsTests.P("@k", kept, "@r", removed));
+                dal.ExecuteNonQuery("delete from T_OrgApp where OrgID=@o", PluginsTests.SqlParams("@o", org));
+                dal.ExecuteNonQuery("delete from T_OrgAppAuthorize where OrgID=@o", PluginsTests.SqlParams("@o", org));
+                dal.ExecuteNonQuery("delete from T_AppInfo where AppID in (@k,@r)", PluginsTests.SqlParams("@k", kept, "@r", removed));
             }
         }
 
@@ -158,7 +158,7 @@ namespace Tests
             {
                 UserAndSoftInfo.loginReturnInfo = oldLogin;
                 UserAndSoftInfo.orgID = oldOrg;
-                dal.ExecuteNonQuery("delete from CommonProblem where AreaCode=@a", PluginsTests.P("@a", area));
+                dal.ExecuteNonQuery("delete from CommonProblem where AreaCode=@a", PluginsTests.SqlParams("@a", area));
             }
         }
     }

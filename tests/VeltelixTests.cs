@@ -44,9 +44,9 @@ namespace Tests
             string appBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
             if (!appBase.EndsWith("/") && !appBase.EndsWith("\\"))
             {
-                Global.DatabasePath = Base("veltelix.db");
-                Global.BackupDatabasePath = Base("veltelix_bak.db");
-                Global.ConString = "Data Source=" + Base("veltelix.db") + ";Version=3;";
+                Global.DatabasePath = DataBasePath("veltelix.db");
+                Global.BackupDatabasePath = DataBasePath("veltelix_bak.db");
+                Global.ConString = "Data Source=" + DataBasePath("veltelix.db") + ";Version=3;";
             }
         }
 
@@ -57,7 +57,7 @@ namespace Tests
             XmlService service = XmlService.Instance;
         }
 
-        private static string Base(string name)
+        private static string DataBasePath(string name)
         {
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DataBase", name);
         }
@@ -65,8 +65,8 @@ namespace Tests
         /// <summary>Writes issued invoices into the billing program's database (stubs/BillingDb/kprj.db).</summary>
         private static void BillingInvoices(string nsrsbh, int count, DateTime first, string voidedOn)
         {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BillingDb", "kprj.db"), Base("kprj.db"), true);
-            using (var conn = new SQLiteConnection("Data Source=" + Base("kprj.db") + ";Version=3;"))
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BillingDb", "kprj.db"), DataBasePath("kprj.db"), true);
+            using (var conn = new SQLiteConnection("Data Source=" + DataBasePath("kprj.db") + ";Version=3;"))
             {
                 conn.Open();
                 for (int i = 0; i < count; i++)
@@ -89,7 +89,7 @@ namespace Tests
         public void SavedSettingsThenCollectedInvoicesAreUploadedInBatchesAndMarkedInTheDatabase()
         {
             UseStandIn();
-            using (var conn = new SQLiteConnection("Data Source=" + Base("veltelix.db") + ";Version=3;"))
+            using (var conn = new SQLiteConnection("Data Source=" + DataBasePath("veltelix.db") + ";Version=3;"))
             {
                 conn.Open();
                 new SQLiteCommand("delete from fpkjmark; delete from taxpayerinfo;", conn).ExecuteNonQuery();
@@ -126,7 +126,7 @@ namespace Tests
         [Fact]
         public void AddingAnExistingSysparaKeyLeavesLaterWritesCommitted()
         {
-            string connString = "Data Source=" + Base("veltelix.db") + ";Version=3;";
+            string connString = "Data Source=" + DataBasePath("veltelix.db") + ";Version=3;";
             Func<string> stored = () =>
             {
                 using (var conn = new SQLiteConnection(connString))

@@ -14,11 +14,11 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 007 MainWindow's joins beneath the window (WPF doesn't run here): the tokens after a native login, the
+    /// What runs beneath 007's MainWindow (WPF doesn't run here): the tokens after a native login, the
     /// unread badges (RefreshMessage) and the online-service window's providers.
     /// </summary>
     [Collection("bll")]
-    public class MainWindowJoinTests
+    public class MainWindowTests
     {
         static PlatformServer.PlatformServer Server
         {
@@ -41,7 +41,7 @@ namespace Tests
             Assert.NotEqual(guest, mine);
             Assert.True(Server.CheckAccessToken(mine));
 
-            // SetToUnLogin1: logout, then SetCurrentUserToGest reads the saved guest pair back.
+            // ApplyLogout: logout, then SetCurrentUserToGest reads the saved guest pair back.
             string logout = NetRequestHelper.SendAutoJsonRequest(GlobalManager.instance.get143APIUrl("logout"), SystemHelper.getSign(""), 10 * 1000);
             Assert.Equal("200", (string)JObject.Parse(logout)["status"]);
             Assert.False(Server.CheckAccessToken(mine));
