@@ -47,7 +47,7 @@ namespace DALMEVIA.VALMENO.MainApp
         public const string USER_REGISTER = "USER_REGISTER";
         public const string SERVICE_CODE_SUCCESS = "00000000";
         public const string SERVICE_MESSAGE_ERROR = "服务器连接异常，请稍后重试！";
-        public const string ASSISTANT_SOFT = "DALMEVIA_iManager";
+        public const string ASSISTANT_SOFT = DALMEVIA.VALMENO.Common.Library.AppIDConst.DALMEVIA_I_MANAGER;
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ namespace DALMEVIA.VALMENO.MainApp
     /// </summary>
     public static class ReturnState
     {
-        public const string SUCCESS = "00000000";
+        public const string SUCCESS = ConstUtil.SERVICE_CODE_SUCCESS;
     }
 
     /// <summary>
@@ -79,7 +79,7 @@ namespace DALMEVIA.VALMENO.MainApp
     /// </summary>
     public static class SoftName
     {
-        public const string ELEMENTSOFTWARE = "DALMEVIA_iManager";
+        public const string ELEMENTSOFTWARE = DALMEVIA.VALMENO.Common.Library.AppIDConst.DALMEVIA_I_MANAGER;
     }
 
     public static class EnumType

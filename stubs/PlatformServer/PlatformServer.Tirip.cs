@@ -123,8 +123,7 @@ namespace PlatformServer
 
         static SymmetricAlgorithm Aes(string key)
         {
-            RijndaelManaged aes = new RijndaelManaged { Key = Encoding.UTF8.GetBytes(key), Mode = CipherMode.ECB, Padding = PaddingMode.PKCS7 };
-            return aes;
+            return new RijndaelManaged { Key = Encoding.UTF8.GetBytes(key), Mode = CipherMode.ECB, Padding = PaddingMode.PKCS7 };
         }
 
         /// <summary>DER SubjectPublicKeyInfo of an RSA public key (what Java's getEncoded gives).</summary>
