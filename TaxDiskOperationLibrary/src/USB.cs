@@ -84,6 +84,15 @@ namespace TaxDiskOperationLibrary
             }
 
             /// <summary>
+            /// The entity's ClassGuid; an entity with none is given Guid.Empty.
+            /// </summary>
+            private static Guid ClassGuidOf(ManagementObject entity)
+            {
+                string classGuidText = entity["ClassGuid"] as string;
+                return classGuidText == null ? Guid.Empty : new Guid(classGuidText);
+            }
+
+            /// <summary>
             /// 从USB设备事件查询USB USBControllerDevice信息
             /// </summary>
             /// <param name="e">USB设备事件参数</param>
@@ -175,9 +184,7 @@ namespace TaxDiskOperationLibrary
                                         //循环设备集合
                                         foreach (ManagementObject quipID in quipIDCol)
                                         {
-                                            // An entity with no ClassGuid is given Guid.Empty.
-                                            string classGuidText = quipID["ClassGuid"] as string;
-                                            Guid iClassGuid = classGuidText == null ? Guid.Empty : new Guid(classGuidText);//获取设备类型
+                                            Guid iClassGuid = ClassGuidOf(quipID);//获取设备类型
                                             if (ClassGuid == Guid.Empty || (ClassGuid != Guid.Empty && ClassGuid == iClassGuid))
                                             {
                                                 PnPEntityInfo info;
@@ -428,7 +435,7 @@ namespace TaxDiskOperationLibrary
 
                                 info.VendorID = Convert.ToUInt16(match.Value.Substring(4, 4), 16);//取USB VendorID
                                 info.ProductID = Convert.ToUInt16(match.Value.Substring(13, 4), 16);//取USB ProductID
-                                info.ClassGuid = quipID["ClassGuid"] == null ? Guid.Empty : new Guid(quipID["ClassGuid"] as string);//取设备类型
+                                info.ClassGuid = ClassGuidOf(quipID);//取设备类型
                                 info.DiskTtpe = 1;
                                 result.Add(info);//将设备基本信息添加到集合中
                             }
@@ -446,7 +453,7 @@ namespace TaxDiskOperationLibrary
 
                                 info.VendorID = Convert.ToUInt16(match.Value.Substring(4, 4), 16);//取USB VendorID
                                 info.ProductID = Convert.ToUInt16(match.Value.Substring(13, 4), 16);//取USB ProductID
-                                info.ClassGuid = quipID["ClassGuid"] == null ? Guid.Empty : new Guid(quipID["ClassGuid"] as string);//取设备类型
+                                info.ClassGuid = ClassGuidOf(quipID);//取设备类型
                                 info.DiskTtpe = 2;
                                 result.Add(info);//将设备基本信息添加到集合中
                             }
@@ -463,7 +470,7 @@ namespace TaxDiskOperationLibrary
 
                                 info.VendorID = Convert.ToUInt16(match.Value.Substring(4, 4), 16);//取USB VendorID
                                 info.ProductID = Convert.ToUInt16(match.Value.Substring(13, 4), 16);//取USB ProductID
-                                info.ClassGuid = quipID["ClassGuid"] == null ? Guid.Empty : new Guid(quipID["ClassGuid"] as string);//取设备类型
+                                info.ClassGuid = ClassGuidOf(quipID);//取设备类型
                                 info.DiskTtpe = 3;
                                 result.Add(info);//将设备基本信息添加到集合中
                             }
