@@ -134,7 +134,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
             foreach (Process process in processes)
             {
-                if (string.Equals(Path.GetFileNameWithoutExtension(procName), process.ProcessName, StringComparison.OrdinalIgnoreCase))
+                if (IsProcessOf(procName, process))
                 {
                     process.Kill();
                 }
@@ -159,7 +159,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
 
             foreach (Process process in processes)
             {
-                if (string.Equals(Path.GetFileNameWithoutExtension(procName), process.ProcessName, StringComparison.OrdinalIgnoreCase))
+                if (IsProcessOf(procName, process))
                 {
                     process.Kill();
                 }
@@ -169,6 +169,15 @@ namespace DALMEVIA.VALMENO.BLL.Common
             KillNeedCloseProcess(model);
 
             Thread.Sleep(2000);
+        }
+
+        /// <summary>
+        /// Whether the process runs the given exe: its name is the exe's file name without the
+        /// extension, in any case.
+        /// </summary>
+        private static bool IsProcessOf(string exeName, Process process)
+        {
+            return string.Equals(Path.GetFileNameWithoutExtension(exeName), process.ProcessName, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -182,7 +191,7 @@ namespace DALMEVIA.VALMENO.BLL.Common
             Process[] processes = Process.GetProcesses();
             foreach (Process process in processes)
             {
-                if (string.Equals(Path.GetFileNameWithoutExtension(procName), process.ProcessName, StringComparison.OrdinalIgnoreCase))
+                if (IsProcessOf(procName, process))
                 {
                     //根据客户端填写的安装程序安装路径定位
                     if (string.IsNullOrEmpty(installPath))
