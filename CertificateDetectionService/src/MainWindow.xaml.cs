@@ -156,13 +156,7 @@ namespace CertificateDetectionService
             #endregion
             //获取IP地址
             ip = NetWorkHelper.GetAddressIP();
-            _sm = new ServerSocket(ip, port);
-            //绑定接受消息事件、接受客户端连接事件、客户端丢失连接事件
-            _sm.OnReceiveMsg += new ServerSocket.OnReceiveMsgHandler(OnReceiveMsg);
-            _sm.OnConnected += new ServerSocket.OnConnectedHandler(OnConnected);
-            _sm.OnDisConnected += new ServerSocket.OnReceiveMsgHandler(OnDisConnected);
-            //开始监听，并定时判断与客户端的连接是否正常
-            _sm.Start();
+            StartServerSocket();
             //服务已启动：删除主程序等待的标记文件
             System.IO.File.Delete(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestTxt.txt"));
             richstate.Dispatcher.Invoke(new Action(delegate
@@ -1259,11 +1253,7 @@ namespace CertificateDetectionService
                 this.cerpwd = "";
                 this.Status = true;
                 _sm.Stop();
-                _sm = new ServerSocket(this.ip, port);
-                _sm.OnReceiveMsg += new ServerSocket.OnReceiveMsgHandler(OnReceiveMsg);
-                _sm.OnConnected += new ServerSocket.OnConnectedHandler(OnConnected);
-                _sm.OnDisConnected += new ServerSocket.OnReceiveMsgHandler(OnDisConnected);
-                _sm.Start();
+                StartServerSocket();
                 return;
             }
             finally
@@ -1271,6 +1261,20 @@ namespace CertificateDetectionService
                 connLocker.Set();//set属性标记为signaled
             }
         }
+        /// <summary>
+        /// Creates the server socket on ip and port, binds its events and starts listening.
+        /// </summary>
+        private void StartServerSocket()
+        {
+            _sm = new ServerSocket(ip, port);
+            //绑定接受消息事件、接受客户端连接事件、客户端丢失连接事件
+            _sm.OnReceiveMsg += new ServerSocket.OnReceiveMsgHandler(OnReceiveMsg);
+            _sm.OnConnected += new ServerSocket.OnConnectedHandler(OnConnected);
+            _sm.OnDisConnected += new ServerSocket.OnReceiveMsgHandler(OnDisConnected);
+            //开始监听，并定时判断与客户端的连接是否正常
+            _sm.Start();
+        }
+
         /// <summary>
         /// <b>方法内容：</b>CheckPwd检测设备密码
         /// <b>修改日期：</b>2014-4-30
