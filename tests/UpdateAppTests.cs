@@ -215,8 +215,9 @@ namespace Tests
             AddPackage(Path.GetFileName(zip), "changed");
             Click(form, "buttonUpdate");
 
-            WaitFor(() => Text(form, "buttonExit") == "跳过", "the failed upgrade");
-            Assert.Equal("文件校验不一致，升级失败，请联系服务商或稍后再试。", Text(form, "lblTip"));
+            // UpdateFail shows 跳过 before the reason.
+            WaitFor(() => Text(form, "lblTip") == "文件校验不一致，升级失败，请联系服务商或稍后再试。", "the failed upgrade");
+            Assert.Equal("跳过", Text(form, "buttonExit"));
             Assert.False((bool)form.Invoke(new Func<bool>(() => Ctl(form, "buttonUpdate").Visible)));
             Assert.Equal("old", File.ReadAllText(Path.Combine(root, "readme.txt")));
             Assert.Equal(curVer, AppBLL.GetMainAppVersionNew());
