@@ -138,6 +138,22 @@ namespace Tests
             // 006: the collection's pause in minutes, and the automatic upload on.
             Assert.True(int.Parse(veltelix.IDC.GetSettingValueByKey("UoloadInoiceInfoTime")) > 0);
             Assert.Equal("1", veltelix.IDC.GetSettingValueByKey("UoloadInoiceInfoSwitch"));
+
+            // Unreadable at first, the pause is the default 10 minutes, and the parameter is read again the next time.
+            System.Reflection.FieldInfo kept = typeof(veltelix.IDC).GetField("IntervalValue", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            try
+            {
+                kept.SetValue(null, null);
+                Server.SetSystemParam("UoloadInoiceInfoTime", null);
+                Assert.Equal(10, veltelix.IDC.GetIntervalValue());
+                Server.SetSystemParam("UoloadInoiceInfoTime", "15");
+                Assert.Equal(15, veltelix.IDC.GetIntervalValue());
+            }
+            finally
+            {
+                Server.SetSystemParam("UoloadInoiceInfoTime", "10");
+                kept.SetValue(null, null);
+            }
         }
     }
 }

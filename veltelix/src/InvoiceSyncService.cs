@@ -130,7 +130,7 @@ namespace veltelix
             {
                 if (IntervalValue == null)
                 {
-                    IntervalValue = Convert.ToInt32(IDC.GetSettingValueByKey("UoloadInoiceInfoTime"));
+                    IntervalValue = int.Parse(IDC.GetSettingValueByKey("UoloadInoiceInfoTime"));
                 }
                 return IntervalValue.Value;
             }
