@@ -49,6 +49,36 @@ namespace Tests
         }
 
         [Fact]
+        public void AnAreaAndTaxOfficeDeletedHereWhileInvalidAreCachedAgainWhenTheServerEnablesThem()
+        {
+            Stand server = ConfiguredPlatformServer.Instance;
+            string id = Guid.NewGuid().ToString("N").Substring(0, 8), area = "R" + id, office = "H" + id, synced = "S" + id;
+            string areas = Path.Combine(server.PackageFolder, "areas.json"), groups = Path.Combine(server.PackageFolder, "groups.json");
+            try
+            {
+                NetRequestHelper.getJWT();
+                // Both were cached before the last sync (in 2021), then marked invalid there and deleted here.
+                dal.ExecuteNonQuery("insert into T_Area(AreaCode,UpdateTime) values(@s,'2021-01-01 00:00:00')", PluginsTests.SqlParams("@s", synced));
+                dal.ExecuteNonQuery("insert into T_Group(GroupID,UpdateTime) values(@s,'2021-01-01 00:00:00')", PluginsTests.SqlParams("@s", synced));
+                // Enabled again now; created in 2020.
+                string now = DateTime.Now.AddMinutes(1).ToString("yyyy-MM-dd HH:mm:ss");
+                File.WriteAllText(areas, Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new { areaCode = area, areaName = "区" + id, areaSuperCode = "000000", createTime = "2020-01-01 00:00:00", updateTime = now } }));
+                File.WriteAllText(groups, Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new { groupId = office, groupName = "局" + id, groupParent = "00000000000", areaCode = area, createTime = "2020-01-01 00:00:00", updateTime = now } }));
+
+                DataCacheBLL.StartTask_BeforeLogin();
+
+                UpdateAppTests.WaitFor(() => CommonBLL.GetAreaInfo("").List.Any(a => a.areaCode == area) && CommonBLL.GetProvince("", area).List.Any(g => g.groupId == office), "the area and tax office back");
+            }
+            finally
+            {
+                File.Delete(areas);
+                File.Delete(groups);
+                dal.ExecuteNonQuery("delete from T_Area where AreaCode in (@a,@s)", PluginsTests.SqlParams("@a", area, "@s", synced));
+                dal.ExecuteNonQuery("delete from T_Group where GroupID in (@o,@s)", PluginsTests.SqlParams("@o", office, "@s", synced));
+            }
+        }
+
+        [Fact]
         public void AfterASwitchTheListIsTheNewCompanysAppsWithTheirUpdatesAndTheAppsItHasElsewhere()
         {
             Stand server = ConfiguredPlatformServer.Instance;

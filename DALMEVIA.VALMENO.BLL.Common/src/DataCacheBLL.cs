@@ -108,12 +108,14 @@ namespace DALMEVIA.VALMENO.BLL.Common
                         else if (item.isValidate == "1")
                         {
                             // A record whose createDate is at or before the last sync time is
-                            // taken to exist locally and is updated. For example, with a last sync
-                            // of 2020-05-01 00:00:00, a record created on 2020-04-30 is updated
-                            // while one created on 2020-05-02 is inserted. A null createDate makes
-                            // DateTime.Parse throw and ends the whole sync.
+                            // updated when it exists locally. For example, with a last sync of
+                            // 2020-05-01 00:00:00, a record created on 2020-04-30 is updated while
+                            // one created on 2020-05-02, or one deleted here while it was invalid,
+                            // is inserted. A null createDate makes DateTime.Parse throw and ends
+                            // the whole sync.
                             DateTime createTime = DateTime.Parse(item.createTime);
-                            if (dtUpdateTime >= createTime)//修改
+                            if (dtUpdateTime >= createTime && GlobalManager.instance.GetLocalDAL().ExecuteDataRow("select AreaCode from T_Area where AreaCode=@AreaCode",
+                                new System.Data.IDataParameter[] { new System.Data.SQLite.SQLiteParameter("@AreaCode", item.areaCode) }) != null)//修改
                             {
                                 entSqlArrList.Add(string.Format("update T_Area set AreaName='{0}',PAreaCode='{1}',AreaShortName='{2}',CreateUser='{3}',UpdateUser='{4}',IsValidate='1',CreateTime='{5}',UpdateTime='{6}' where AreaCode='{7}'", SqlValues(
                                     item.areaName == null ? "" : item.areaName,
@@ -179,9 +181,10 @@ namespace DALMEVIA.VALMENO.BLL.Common
                         else if (item.isValidate == "1")
                         {
                             // The same createDate rule as for areas: at or before the last sync
-                            // time means update, otherwise insert.
+                            // time and present locally means update, otherwise insert.
                             DateTime createTime = DateTime.Parse(item.createTime);
-                            if (dtUpdateTime >= createTime)//修改
+                            if (dtUpdateTime >= createTime && GlobalManager.instance.GetLocalDAL().ExecuteDataRow("select GroupID from T_Group where GroupID=@GroupID",
+                                new System.Data.IDataParameter[] { new System.Data.SQLite.SQLiteParameter("@GroupID", item.groupId) }) != null)//修改
                             {
                                 entSqlArrList.Add(string.Format("update T_Group set GroupNum='{0}',GroupName='{1}',GroupType='{2}',GroupShort='{3}',PGroupID='{4}',AreaCode='{5}',CreateUser='{6}',UpdateUser='{7}',IsValidate='1',CreateTime='{8}',UpdateTime='{9}' where GroupID='{10}'", SqlValues(
                                     item.groupNum == null ? "" : item.groupNum,
