@@ -239,9 +239,9 @@ namespace DALMEVIA.VALMENO.UpdateApp
             //可更新小版本
             string silentUpVer = "";
 
-            AppUpdateConfigModel upModel = new AppUpdateConfigModel();
             foreach (UpgradeConfigModel config in rspModel.data)
             {
+                AppUpdateConfigModel upModel = new AppUpdateConfigModel();
                 upModel.Ver = config.mainProductVersion;
                 upModel.MD5 = config.md5;
                 upModel.Url = config.slientUpgradePath;
