@@ -139,7 +139,7 @@ namespace DALMEVIA.VALMENO.Plugin
             {
                 // When the handler is invoked with a TextBlock built in code, DataContext is null.
                 // GetExperience then logs the problem and returns null.
-                UserAndSoftInfo.loginReturnInfo.EXPERIENCE = GetExperience(testBlock.DataContext as DataRowView);
+                UserAndSoftInfo.loginReturnInfo.EXPERIENCE = GetExperience(testBlock.DataContext as EnterpriseListInfo);
             }
             catch (Exception ex)
             {
@@ -491,7 +491,7 @@ namespace DALMEVIA.VALMENO.Plugin
             main.GetType().GetMethod("RefreshUserInfo").Invoke(main, null);
         }
 
-        private string GetExperience(DataRowView row)
+        private string GetExperience(EnterpriseListInfo row)
         {
             try
             {
@@ -499,7 +499,7 @@ namespace DALMEVIA.VALMENO.Plugin
                 {
                     // "experience" holds the linked-company history. Empty or missing values are
                     // logged and returned as null rather than as an empty string.
-                    string relatedEnterpriseHistory = row["experience"] as string;//关联企业履历
+                    string relatedEnterpriseHistory = row.experience;//关联企业履历
                     if (string.IsNullOrEmpty(relatedEnterpriseHistory))
                     {
                         LogHelper.WriteLog(this.GetType().ToString() + ".GetExperience，针对getPersonalOrg接口，服务端返回的json串的experience字段存在错误！");
