@@ -53,8 +53,8 @@ namespace DALMEVIA.VALMENO.MainApp
 
         /// <summary>
         /// Auto start is applied to the system through AutoRunHelper before the flag is stored, and
-        /// it is stored through SystemBLL, not SystemSettingBLL. The Unchecked handler mirrors this
-        /// with false.
+        /// it is stored through SystemSettingBLL, the settings initSetting loads. The Unchecked
+        /// handler mirrors this with false.
         /// </summary>
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
