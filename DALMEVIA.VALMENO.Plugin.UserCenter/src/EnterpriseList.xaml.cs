@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Data;
 using DALMEVIA.VALMENO.BLL.Model;
 using DALMEVIA.VALMENO.Common.Controls;
 using DALMEVIA.VALMENO.BLL.Common;
